@@ -1,0 +1,7 @@
+namespace BelbeZo
+{
+    /// <summary>
+    /// Timeout handlers receive GwEventArgs rather than plain EventArgs.
+    /// </summary>
+    public delegate void ConnectionTimeoutEventHandler(object sender, GwEventArgs e);
+}

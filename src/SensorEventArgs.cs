@@ -1,0 +1,22 @@
+using System;
+
+namespace BelbeZo
+{
+    public class SensorEventArgs : EventArgs
+    {
+        public string[] values { get; set; }
+
+        public string type { get; set; }
+
+        public string ipAddress { get; set; }
+        /// <summary>
+        /// Constructor order is address, values, type; the values array is stored as given.
+        /// </summary>
+        public SensorEventArgs(string add, string[] v, string t)
+        {
+            ipAddress = add;
+            values = v;
+            type = t;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelbeZo
+{
+    /// <summary>
+    /// Handlers receive status update details through StatusEventArgs.
+    /// </summary>
+    public delegate void StatusUpdateReceivedEventHandler(object sender, StatusEventArgs e);
+}

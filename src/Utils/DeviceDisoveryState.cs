@@ -1,0 +1,12 @@
+namespace BelbeZo.Utils
+{
+	/// <summary>
+	/// Default value (zero) is FastDiscovery, so unset fields start there.
+	/// </summary>
+	public enum DeviceDisoveryState
+	{
+		FastDiscovery,
+		SlowDiscovery,
+		ResourceUpdate
+	}
+}
