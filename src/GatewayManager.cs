@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using BelbeZo.Devices;
 using BelbeZo.Models;
 using BelbeZo.MonitorManager;
-using BelbeZo.Services;
 using BelbeZo.LogManager;
 using BelbeZo.Utils;
 using Newtonsoft.Json.Linq;

@@ -7,9 +7,6 @@ using BelbeZo;
 using BelbeZo.LogManager;
 using BelbeZo.Models;
 using BelbeZo.Utils;
-using BelbeZo.Sequence;
-using BelbeZo.GroupActuator;
-using BelbeZo.Settings;
 using System.Collections.Concurrent;
 using Newtonsoft.Json.Linq;
 

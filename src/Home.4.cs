@@ -12,24 +12,15 @@ using System.Net.Sockets;
 using System.Diagnostics;
 using System.Reflection;
 using System.Security.Principal;
-using Microsoft.VisualBasic.PowerPacks;
 using BelbeZo.LogManager;
 using BelbeZo.Models;
 using BelbeZo.Properties;
-using BelbeZo.Core;
-using BelbeZo.Core.CoAP;
 using BelbeZo.Devices;
 using CoAP;
-using CoAP.Examples;
 using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json;
-using CoAP.Util;
-using ToggleSwitch;
-using CoAP.Net;
-using CoAP.Option;
 using Newtonsoft.Json.Linq;
-using Tftp.Net;
 
 namespace BelbeZo
 {

@@ -9,8 +9,6 @@ using BelbeZo.Devices;
 using System.Net.NetworkInformation;
 using BelbeZo.Utils;
 using BelbeZo.Properties;
-using UpgradeBinary;
-using BelbeZo.DbApi;
 using System.Threading.Tasks;
 using JCS;
 

@@ -9,11 +9,6 @@ namespace BelbeZo
 {
     public partial class Home : Form
     {
-        public enum SCREEN
-        {
-            Settings,
-            Devices
-        }
 
         /// <summary>
         /// Toggles the sort dropdown beside the clicked arrow. It opens below the arrow when it

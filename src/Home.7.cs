@@ -15,19 +15,12 @@ namespace BelbeZo
 
     using Newtonsoft.Json;
 
-    using CalmeVex.Utils;
 
-    using Tftp.Net;
-    using WisunDemo;
-    using BelbeZo.BAEngine;
     using System.Data;
 
     using CoAP;
-    using CoAP.Util;
 
-    using Microsoft.VisualBasic.PowerPacks;
 
-    using Help = CalmeVex.Help;
     using System.Threading.Tasks;
     using System.Net.NetworkInformation;
 

@@ -10,7 +10,6 @@ using System.ComponentModel;
 
 using System.Threading;
 using BelbeZo.Utils;
-using OpenVPNService.Helpers;
 using JCS;
 using System.Timers;
 using BelbeZo.Properties;
@@ -137,12 +136,6 @@ namespace BelbeZo
         Thread gatewayresetThread = null;
 
 
-        enum SCREEN
-        {
-            SEARCH_RESULTS = 0,
-            ADVANCED_SEARCH = 1,
-            SETTINGS = 2
-        }
         bool bScroll = false;
         Home.SCREEN currentScreen;
 

@@ -18,15 +18,6 @@ using System.Net.NetworkInformation;
 namespace BelbeZo
 {
     /// <summary>
-    /// Status Event handler notifies the parent Home about the new events/commands received.
-    /// </summary>
-    /// <param name="sender"></param>
-    /// <param name="e"></param>
-    public delegate void StatusUpdateReceivedEventHandler(object sender, StatusEventArgs e);
-    public delegate void SensorValueReceivedEventHandler(object sender, SensorEventArgs e);
-    public delegate void DispenserEventReceivedHandler(object sender, DispenserEventArgs e);
-
-    /// <summary>
     /// MessageProcessor class is the core of the Gateway Status Monitoring system.  It maintains two threads – one to receive UDP messages and one to process
     /// this messages.  The receive thread receives the UDP messages and adds them to a message queue, while the 
     /// parser timer task dequeues the messages and processes them.

@@ -1,9 +1,4 @@
-using BelbeZo.DBAccess;
 using BelbeZo.Devices;
-using BelbeZo.Devices.CBOR;
-using BelbeZo.Receiver;
-using BelbeZo.UDP;
-using BelbeZo.UDP.DaliEngine;
 using BelbeZo.Utils;
 using Newtonsoft.Json.Linq;
 using System;

@@ -9,13 +9,9 @@ using BelbeZo;
 using BelbeZo.LogManager;
 using BelbeZo.Models;
 using BelbeZo.Utils;
-using BelbeZo.Sequence;
-using BelbeZo.GroupActuator;
-using BelbeZo.Settings;
 using Newtonsoft.Json.Linq;
 using CoAP.Server.Resources;
 using CoAP.Server;
-using CoAP.Util;
 using CoAP;
 using PeterO.Cbor;
 

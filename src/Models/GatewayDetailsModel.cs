@@ -1,10 +1,8 @@
 using System;
-using CBOR;
 using CoAP;
 using Newtonsoft.Json.Linq;
 using BelbeZo.Utils;
 using Newtonsoft.Json;
-using Tftp.Net;
 using System.ServiceProcess;
 
 namespace BelbeZo.Models

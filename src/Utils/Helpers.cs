@@ -11,7 +11,6 @@ namespace BelbeZo.Utils
     using CoAP;
     using BelbeZo.Devices;
     using BelbeZo.Dispatcher;
-    using Tftp.Net;
     using System.Net.Sockets;
     using PeterO.Cbor;
     using BelbeZo.LogManager;
