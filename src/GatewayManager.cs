@@ -747,11 +747,10 @@ namespace BelbeZo
       	        foreach (WebLink wl in weblinks)
                 {
                     string strTemp = wl.Uri.ToString();
-                    // A path such as "/prirotec/actuators/12" splits into "", "prirotec", "actuators",
-                    // "12", so parts[1] is "prirotec", not "actuators". Both branches below only
-                    // match links with no leading '/'. A link with fewer than two segments throws
+                    // A path such as "/prirotec/actuators/12" splits, without its leading '/', into
+                    // "prirotec", "actuators", "12". A link with fewer than two segments throws
                     // IndexOutOfRangeException.
-                    string[] parts = strTemp.Split(delim1);
+                    string[] parts = strTemp.TrimStart('/').Split(delim1);
                     
                     if (parts[1] == "actuators")
                     {

@@ -61,7 +61,8 @@ namespace BelbeZo
 
                 this.Resize += new EventHandler(frmMain_Resize);
 
-                //Optional debug window
+                //Optional debug window (a Windows console only)
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
                 if (BelbeZo.Properties.Settings.Default.ViewDebugWindow == true )
                 {
                     // GetConsoleWindow and ShowWindow are native calls; the second argument 1

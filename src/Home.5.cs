@@ -769,6 +769,7 @@ namespace BelbeZo
 
             // Settings are persisted before the console and multicast flags are applied.
             Settings.Default.Save();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT) // a Windows console only
             if (Settings.Default.ViewDebugWindow == true)
             {
                 //show debug.

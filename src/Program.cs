@@ -30,6 +30,7 @@ namespace BelbeZo
             {
                 // Removing Close from the console's system menu keeps the console close box from
                 // ending the whole process; the form window keeps its own close button.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT) // the console window calls exist on Windows only
                 DeleteMenu(GetSystemMenu(GetConsoleWindow(), false), SC_CLOSE, MF_BYCOMMAND); //For console disable close button
                 Application.EnableVisualStyles();
                 // Both settings must be applied before the first window is created, so they stay
