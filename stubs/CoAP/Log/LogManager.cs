@@ -1,0 +1,23 @@
+// Stand-in for the CoAP library the program is written against (own code, written from the
+// program's call sites): its logging switch. This stand-in writes no log, so the level is only kept.
+namespace CoAP.Log
+{
+    public enum LogLevel
+    {
+        All,
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Fatal,
+        None
+    }
+
+    /// <summary>
+    /// Holds the library's log level.
+    /// </summary>
+    public static class LogManager
+    {
+        public static LogLevel Level { get; set; }
+    }
+}
