@@ -115,7 +115,7 @@ namespace BelbeZo.Tests
             {
                 Response links = Get("coap://127.0.0.23:56830/.well-known/core");
                 Assert.Equal(MediaType.ApplicationLinkFormat, links.ContentType);
-                Assert.Equal("</a>,</a/b>,</c>", links.PayloadString);
+                Assert.Equal("</a/b>,</c>", links.PayloadString);
 
                 Assert.Equal(StatusCode.NotFound, Get("coap://127.0.0.23:56830/a/x").StatusCode);
                 Assert.Equal(StatusCode.MethodNotAllowed, Get("coap://127.0.0.23:56830/c").StatusCode);

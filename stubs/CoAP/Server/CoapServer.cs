@@ -1,6 +1,7 @@
 // Stand-in for the CoAP library the program is written against (own code, written from the
 // program's call sites): a CoAP server on one UDP endpoint.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -13,8 +14,9 @@ namespace CoAP.Server
     /// <summary>
     /// Serves a tree of resources. Start() binds the endpoint and handles requests one by one on
     /// a background thread: the path segments are walked from the top-level resources, the
-    /// method goes to DoGet/DoPut/DoPost, and /.well-known/core lists every resource in
-    /// link format.
+    /// method goes to DoGet/DoPut/DoPost, and /.well-known/core lists every resource
+    /// without children (the program reads a link under actuators/ or sensors/ as one with a node
+    /// segment after it) in link format.
     /// </summary>
     public class CoapServer
     {
@@ -136,7 +138,8 @@ namespace CoAP.Server
             foreach (Resource child in parent.Children)
             {
                 string childPath = path + "/" + child.Name;
-                links.Add("<" + childPath + ">");
+                if (!child.Children.Any())
+                    links.Add("<" + childPath + ">");
                 AddLinks(child, childPath, links);
             }
         }
