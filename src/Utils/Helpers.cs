@@ -129,7 +129,7 @@ namespace BelbeZo.Utils
         /// Validates four dot-separated tokens, each an octet or an "a-b" range with a &lt;= b.
         /// Message boxes appear only when isShowMsgBox is true.
         /// </summary>
-        public static Boolean IsIPAddressValid(String ipAddress, Boolean isShowMsgBox) // main function to validate format of the IP.Address
+        public static Boolean IsIPAddressValid(String ipAddress, Boolean isShowMsgBox = false) // main function to validate format of the IP.Address
         {
             String[] ParsedIpAddresses;
 
@@ -285,7 +285,7 @@ namespace BelbeZo.Utils
         /// right away and the handler gets the reply. In sync mode it blocks until a reply arrives
         /// or the wait ends, and returns null on timeout or on any error.
         /// </summary>
-        public static Response DoGetRequest(string resourceURL, bool aSynchronous, EventHandler<ResponseEventArgs> handler)
+        public static Response DoGetRequest(string resourceURL, bool aSynchronous = false, EventHandler<ResponseEventArgs> handler = null)
         {
             bool retry = false;
             bool receiveInAsync = aSynchronous;
