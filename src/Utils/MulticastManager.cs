@@ -48,15 +48,15 @@ namespace BelbeZo.Utils
                     // back to a limited broadcast on the local segment.
                     if (Utilities.MulticastControlServerSelfDiscoveryEnabled) // 239.0.0.251
                     {
-                        ddpKinds = "239.0.0.251";
-                        IPAddress multicastipaddress = IPAddress.Parse("239.0.0.251");
+                        ddpKinds = Settings.Default.MulticastTargetAddress;
+                        IPAddress multicastipaddress = IPAddress.Parse(ddpKinds);
                         udpclient.JoinMulticastGroup(multicastipaddress);
                         udpclient.Connect(multicastipaddress, multicastport); // destination to send, group port to send it on.
                     }
                     else
                     {
-                        ddpKinds = "255.255.255.255";
-                        IPAddress multicastipaddress = IPAddress.Parse("255.255.255.255");
+                        ddpKinds = Settings.Default.BroadcastTargetAddress;
+                        IPAddress multicastipaddress = IPAddress.Parse(ddpKinds);
                         udpclient.EnableBroadcast = true;
                         udpclient.Connect(multicastipaddress, multicastport); // destination to send, group port to send it on.
                     }
