@@ -793,6 +793,28 @@ namespace BelbeZo
         }
 
         /// <summary>
+        /// Name of the interface chosen in the local IP chooser; the key into its address list.
+        /// </summary>
+        public string chosenInterfaceName;
+
+        /// <summary>
+        /// Removes the control named popupName from the form and closes the open
+        /// popupNotification windows. The chooser's task calls it from a pool thread, so the
+        /// work runs through Invoke.
+        /// </summary>
+        public void CloseAllOtherPopups(string popupName)
+        {
+            Invoke(new MethodInvoker(delegate
+            {
+                Controls.RemoveByKey(popupName);
+                foreach (popupNotification popup in Application.OpenForms.OfType<popupNotification>().ToList())
+                {
+                    popup.Close();
+                }
+            }));
+        }
+
+        /// <summary>
         /// Returns the stored local IP at once when it belongs to one of the found interfaces.
         /// Otherwise a chooser is shown, and the stored value is returned before the user picks.
         /// The choice is applied later from the background task through setLocalIp.
@@ -953,6 +975,7 @@ namespace BelbeZo
 
 
                         Dictionary<string, string> applyThisipinfodict = localVar.ipinfodict;
+                        bool hasSelectedValues = false;
 
                         // Loop until we have an update
                         while (true)
@@ -962,7 +985,7 @@ namespace BelbeZo
                             var escapeAmountOfTimeTask = Task.Delay(timeToWait);
 
                             // See if the selected IP address is empty:
-                            bool hasSelectedValues = false;
+                            hasSelectedValues = false;
 
                             if (localVar.gc != null)
                             {

@@ -1,6 +1,7 @@
 using JCS;
 using BelbeZo.Devices;
 using BelbeZo.Properties;
+using BelbeZo.Utils;
 using System;
 using System.Collections;
 using System.Drawing;
@@ -559,7 +560,7 @@ namespace BelbeZo
                 g.isForceResetIpConfigBtn = false;
                 g.isNeedTogetIpCOnfiguration = false;
             }
-            if (g.endpointStatus == Constants.GATEWAY_STATUS_OFFLINE)
+            if (g.endpointStatus == GatewayStatus.Offline)
             {
                 // An expanded row is collapsed through the expand button's own click handler, so
                 // the form's collapse logic runs before the offline look is applied.
