@@ -57,7 +57,7 @@ namespace BelbeZo
             pnlHeader.BackColor = Color.FromArgb(223, 201, 138);
 
             lblTitle.AutoSize = true;
-            lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = Color.Black;
             lblTitle.Location = new Point(30, 25);
 
@@ -70,7 +70,7 @@ namespace BelbeZo
             pnlOverlay.Height = this.ClientRectangle.Height;
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
 
-            addressLabel.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+            addressLabel.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
             addressLabel.ForeColor = Color.Black;
             addressLabel.Left = lblTitle.Left + 5;
             addressLabel.Top = lblTitle.Top + 110;
@@ -89,7 +89,7 @@ namespace BelbeZo
             Search.Width = 120;
             Search.Height = 40;
             Search.FlatAppearance.BorderSize = 0;
-            Search.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            Search.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             Search.Location = new Point((pnlContent.Width - Search.Width) / 2, pnlContent.Height - 80);
             Search.FlatAppearance.MouseDownBackColor = Color.Black;
             Search.Cursor = Cursors.Hand;

@@ -46,7 +46,7 @@ namespace BelbeZo
             textBox.SelectionStart = 0;
             this.BackColor = DefaultBorderColor;
             this.GotFocus += BorderedMaskedTextBox_GotFocus;
-            this.Font = new Font(pfcBold.Families[0], 12, System.Drawing.FontStyle.Bold);
+            this.Font = new Font(pfcBold.Family(), 12, System.Drawing.FontStyle.Bold);
             this.Controls.Add(pnlBorder);
 
           

@@ -52,7 +52,7 @@ namespace BelbeZo
             // Focus on the wrapper goes to the inner text box, so tabbing or Focus() lands where
             // typing works.
             this.GotFocus += BorderedTextBox_GotFocus;
-            this.Font = new Font(pfcBold.Families[0], 12, System.Drawing.FontStyle.Bold);
+            this.Font = new Font(pfcBold.Family(), 12, System.Drawing.FontStyle.Bold);
             this.Controls.Add(pnlBorder);
 
 

@@ -52,7 +52,7 @@ namespace BelbeZo
                 TextAlign = ContentAlignment.MiddleLeft,
                 Padding = new Padding(8, 0, 0, 0),
                 ForeColor = Color.Black,
-                Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold),
+                Font = new Font(pfcBold.Family(), 12, FontStyle.Bold),
             };
             pnlText.Dock = DockStyle.Fill;
             pnlText.Controls.Add(lblText);

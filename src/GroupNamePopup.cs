@@ -237,7 +237,7 @@ namespace BelbeZo
             pnlHeader.BackColor = Color.FromArgb(223, 201, 138);
 
             lblTitle.AutoSize = true;
-            lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = Color.Black;
             lblTitle.Location = new System.Drawing.Point(30, 25);
             lblTitle.Text = currentTitle;
@@ -254,7 +254,7 @@ namespace BelbeZo
             this.Cancel.Width = 120;
             this.Cancel.Height = 40;
             this.Cancel.FlatAppearance.BorderSize = 0;
-            this.Cancel.Font = new System.Drawing.Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            this.Cancel.Font = new System.Drawing.Font(pfcBold.Family(), 11, FontStyle.Bold);
             this.Cancel.Location = new Point(140, pnlContent.Height - 100);
             this.Cancel.FlatAppearance.MouseDownBackColor = Color.Black;
             this.Cancel.Cursor = Cursors.Hand;
@@ -267,7 +267,7 @@ namespace BelbeZo
             this.Save.Width = 120;
             this.Save.Height = 40;
             this.Save.FlatAppearance.BorderSize = 0;
-            this.Save.Font = new System.Drawing.Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            this.Save.Font = new System.Drawing.Font(pfcBold.Family(), 11, FontStyle.Bold);
             // Save sits 45 px right of Cancel. With Cancel at 140 and 120 px wide, that is x =
             // 305.
             this.Save.Location = new Point(Cancel.Left+ Cancel.Width + 45, pnlContent.Height - 100);
@@ -281,7 +281,7 @@ namespace BelbeZo
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
 
 
-            nameLabel.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+            nameLabel.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
             nameLabel.ForeColor = Color.FromArgb(0, 0, 0);
             nameLabel.Left = lblTitle.Left + 5;
             nameLabel.Top = lblTitle.Top + 130;
@@ -314,7 +314,7 @@ namespace BelbeZo
             this.labelStatus.Size = new Size(550, 40);
             this.labelStatus.Top = Save.Top + 50;
             this.labelStatus.Left = 0;
-            this.labelStatus.Font = new Font(pfc.Families[0], 12, FontStyle.Bold);
+            this.labelStatus.Font = new Font(pfc.Family(), 12, FontStyle.Bold);
             this.labelStatus.Visible = true;
 
             nameLabel.Focus();

@@ -164,7 +164,7 @@ namespace BelbeZo
 
             pnlSettingsContent.Visible = false;
 
-            // The font files must exist next to the executable; pfcBold.Families[0] is read below
+            // The font files must exist next to the executable; pfcBold.Family() is read below
             // and fails if the bold font did not load.
             pfc.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Regular.ttf"));
             pfcBold.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Bold.ttf"));
@@ -179,7 +179,7 @@ namespace BelbeZo
 
             //the title is application version
             lblAppTitle.Text = "version: " + Application.ProductVersion;
-            lblAppTitle.Font = new Font(pfcBold.Families[0], 10, FontStyle.Bold);
+            lblAppTitle.Font = new Font(pfcBold.Family(), 10, FontStyle.Bold);
             lblAppTitle.ForeColor = Color.FromArgb(137, 150, 164);
             lblAppTitle.BackColor = Color.FromArgb(243, 244, 246);
             lblAppTitle.Location = new System.Drawing.Point(this.Width - 150, 30);
@@ -253,14 +253,14 @@ namespace BelbeZo
             btnDevices.Width = LEFT_MENU_BTN_WIDTH;
             btnDevices.Height = LEFT_MENU_BTN_HEIGHT;
             btnDevices.Text = "Devices";
-            btnDevices.Font = new Font(pfcBold.Families[0], 13, FontStyle.Bold);
+            btnDevices.Font = new Font(pfcBold.Family(), 13, FontStyle.Bold);
             btnDevices.ForeColor = Color.White;
             btnDevices.Location = new System.Drawing.Point((LEFT_MENU_WIDTH - btnDevices.Width) / 2 + pnlLogo.Location.X, pnlLogo.Height + 30);
 
             btnSettings.Width = LEFT_MENU_BTN_WIDTH;
             btnSettings.Height = LEFT_MENU_BTN_HEIGHT;
             btnSettings.Text = "Settings";
-            btnSettings.Font = new Font(pfcBold.Families[0], 13, FontStyle.Bold);
+            btnSettings.Font = new Font(pfcBold.Family(), 13, FontStyle.Bold);
             btnSettings.ForeColor = Color.White;
             // Each menu button is placed 45 px below the bottom of the one above it, so reordering
             // the buttons means changing which button each Location refers to.
@@ -269,14 +269,14 @@ namespace BelbeZo
             btnReports.Width = LEFT_MENU_BTN_WIDTH;
             btnReports.Height = LEFT_MENU_BTN_HEIGHT;
             btnReports.Text = "Reports";
-            btnReports.Font = new Font(pfcBold.Families[0], 13, FontStyle.Bold);
+            btnReports.Font = new Font(pfcBold.Family(), 13, FontStyle.Bold);
             btnReports.ForeColor = Color.White;
             btnReports.Location = new System.Drawing.Point((LEFT_MENU_WIDTH - btnReports.Width) / 2 + pnlLogo.Location.X, btnSettings.Location.Y + btnSettings.Height + 45);
 
             btnHelp.Width = LEFT_MENU_BTN_WIDTH;
             btnHelp.Height = LEFT_MENU_BTN_HEIGHT;
             btnHelp.Text = "Help";
-            btnHelp.Font = new Font(pfcBold.Families[0], 13, FontStyle.Bold);
+            btnHelp.Font = new Font(pfcBold.Family(), 13, FontStyle.Bold);
             btnHelp.ForeColor = Color.White;
             btnHelp.Location = new System.Drawing.Point((LEFT_MENU_WIDTH - btnHelp.Width) / 2 + pnlLogo.Location.X, btnReports.Location.Y + btnReports.Height + 45);
 
@@ -294,7 +294,7 @@ namespace BelbeZo
             currentScreen = SCREEN.Devices;
             showScreenContent(currentScreen);
 
-            btnAdvancedSearch.Font = new Font(pfcItalic.Families[0], 12, FontStyle.Italic);
+            btnAdvancedSearch.Font = new Font(pfcItalic.Family(), 12, FontStyle.Italic);
             btnAdvancedSearch.ForeColor = Color.FromArgb(0, 0, 0);
             btnAdvancedSearch.BackColor = Color.FromArgb(243, 244, 246);
             btnAdvancedSearch.Text = "Advanced Search";

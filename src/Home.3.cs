@@ -258,10 +258,10 @@ namespace BelbeZo
 
                 pnlDeviceSearch.Height = pnlLogo.Height;
 
-                lblHeaderIP.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblHeaderIP.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblHeaderIP.Location = new Point(pnlDeviceListHeader.Location.X + 110, pnlDeviceListHeader.Height / 2 - lblHeaderIP.Height / 2);
 
-                lblHeaderControl.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblHeaderControl.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblHeaderControl.Location = new Point(pnlDeviceListHeader.Location.X + 557, pnlDeviceListHeader.Height / 2 - lblHeaderControl.Height / 2);
 
                 btnHeaderHelp.Location = new Point(pnlDeviceListHeader.Location.X + pnlDeviceListHeader.Width - 82, pnlDeviceListHeader.Height / 2 - btnHeaderHelp.Height / 2);
@@ -282,7 +282,7 @@ namespace BelbeZo
                 lblDeviceCount.Width = 40;
                 lblDeviceCount.Height = 20;
                 lblDeviceCount.Location = new Point(btnSearch.Location.X - 10, (btnSearch.Height + 28));
-                lblDeviceCount.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblDeviceCount.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 pbSearchHighlight.Location = new Point(21, 3);
             }
             else if (screen == SCREEN.Settings)
@@ -300,7 +300,7 @@ namespace BelbeZo
                 pnlSettingsHeader.Width = pnlSettingsContent.Width;
                 lblSettingsHeader.Text = "Settings";
 
-                lblSettingsHeader.Font = new Font(pfcBold.Families[0], 25, FontStyle.Bold);
+                lblSettingsHeader.Font = new Font(pfcBold.Family(), 25, FontStyle.Bold);
                 lblSettingsHeader.ForeColor = Color.FromArgb(137, 150, 164);
                 lblSettingsHeader.Location = new Point((pnlSettingsHeader.Location.X + 13), (pnlSettingsHeader.Height - lblSettingsHeader.Height) / 2);
 
@@ -312,7 +312,7 @@ namespace BelbeZo
 
                 lblSettings_IP.Text = "Manually Change IP Address Range";
                 lblSettings_IP.ForeColor = Color.FromArgb(137, 150, 164);
-                lblSettings_IP.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblSettings_IP.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblSettings_IP.Location = new Point((pnlSettingsHeader.Location.X + 30), (pnlSettingsHeader.Location.Y + 25));
 
                 txtSettings_IP.Top = lblSettings_IP.Top + 25;
@@ -323,7 +323,7 @@ namespace BelbeZo
 
                 lblSettings_LLDP.Text = "LLDP (Watts)";
                 lblSettings_LLDP.ForeColor = Color.FromArgb(137, 150, 164);
-                lblSettings_LLDP.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblSettings_LLDP.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblSettings_LLDP.Top = txtSettings_IP.Top + 55;
                 lblSettings_LLDP.Left = lblSettings_IP.Left;
 
@@ -335,13 +335,13 @@ namespace BelbeZo
 
                 lblSettings_60.Text = "Enable 60 Watt Support";
                 lblSettings_60.ForeColor = Color.FromArgb(137, 150, 164);
-                lblSettings_60.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblSettings_60.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblSettings_60.Top = txtSettings_LLDP.Top + 55;
                 lblSettings_60.Left = lblSettings_IP.Left;
 
                 lblDisable_60.Text = "Disable";
                 lblDisable_60.ForeColor = Color.Black;
-                lblDisable_60.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+                lblDisable_60.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
                 lblDisable_60.Top = lblSettings_60.Top + 25;
                 lblDisable_60.Left = lblSettings_IP.Left;
 
@@ -355,20 +355,20 @@ namespace BelbeZo
 
                 lblEnable_60.Text = "Enable";
                 lblEnable_60.ForeColor = Color.Black;
-                lblEnable_60.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+                lblEnable_60.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
                 lblEnable_60.Top = lblSettings_60.Top + 25;
                 lblEnable_60.Left = btnEnableDisable_60.Left + btnEnableDisable_60.Width + 10;
 
 
                 lblSettings_Multicast.Text = "Multicast Discovery Control";
                 lblSettings_Multicast.ForeColor = Color.FromArgb(137, 150, 164);
-                lblSettings_Multicast.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblSettings_Multicast.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblSettings_Multicast.Top = lblEnable_60.Top + 45;
                 lblSettings_Multicast.Left = lblSettings_IP.Left;
 
                 lblDisable__Multicast.Text = "Disable";
                 lblDisable__Multicast.ForeColor = Color.Black;
-                lblDisable__Multicast.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+                lblDisable__Multicast.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
                 lblDisable__Multicast.Top = lblSettings_Multicast.Top + 25;
                 lblDisable__Multicast.Left = lblSettings_IP.Left;
 
@@ -381,13 +381,13 @@ namespace BelbeZo
 
                 lblEnable__Multicast.Text = "Enable";
                 lblEnable__Multicast.ForeColor = Color.Black;
-                lblEnable__Multicast.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+                lblEnable__Multicast.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
                 lblEnable__Multicast.Top = lblSettings_Multicast.Top + 25;
                 lblEnable__Multicast.Left = btnEnableDisable_60.Left + btnEnableDisable_60.Width + 10;
 
                 lblComputerIP.Text = "Computer's IP Address";
                 lblComputerIP.ForeColor = Color.FromArgb(137, 150, 164);
-                lblComputerIP.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblComputerIP.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblComputerIP.Top = lblDisable__Multicast.Top + 45;
                 lblComputerIP.Left = lblDisable__Multicast.Left;
 
@@ -403,20 +403,20 @@ namespace BelbeZo
                 btnChangeComputeriP.Text = "Available IP's";
 
                 btnChangeComputeriP.FlatAppearance.MouseDownBackColor = Color.Black;
-                btnChangeComputeriP.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                btnChangeComputeriP.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                 btnChangeComputeriP.Cursor = Cursors.Hand;
                 btnChangeComputeriP.Top = txtSettings_MulticastIP.Top;
                 btnChangeComputeriP.Left = txtSettings_MulticastIP.Right + 10;
 
                 lblSettings_DebugWindow.Text = "View Debug Window";
                 lblSettings_DebugWindow.ForeColor = Color.FromArgb(137, 150, 164);
-                lblSettings_DebugWindow.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblSettings_DebugWindow.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 lblSettings_DebugWindow.Top = txtSettings_MulticastIP.Top + 55;
                 lblSettings_DebugWindow.Left = lblSettings_IP.Left;
 
                 lblDisable__DebugWindow.Text = "Disable";
                 lblDisable__DebugWindow.ForeColor = Color.Black;
-                lblDisable__DebugWindow.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+                lblDisable__DebugWindow.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
                 lblDisable__DebugWindow.Top = lblSettings_DebugWindow.Top + 25;
                 lblDisable__DebugWindow.Left = lblSettings_IP.Left;
 
@@ -428,7 +428,7 @@ namespace BelbeZo
 
                 lblEnable__DebugWindow.Text = "Enable";
                 lblEnable__DebugWindow.ForeColor = Color.Black;
-                lblEnable__DebugWindow.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+                lblEnable__DebugWindow.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
                 lblEnable__DebugWindow.Top = lblSettings_DebugWindow.Top + 25;
                 lblEnable__DebugWindow.Left = btnEnableDisable_60.Left + btnEnableDisable_60.Width + 10;
 
@@ -438,7 +438,7 @@ namespace BelbeZo
                 btnSaveSettings.Text = "Save";
 
                 btnSaveSettings.FlatAppearance.MouseDownBackColor = Color.Black;
-                btnSaveSettings.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                btnSaveSettings.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                 btnSaveSettings.Cursor = Cursors.Hand;
                 // The Save button is placed from the multicast IP box. It sits 125 pixels below
                 // that box, which leaves room for the debug row.
@@ -454,7 +454,7 @@ namespace BelbeZo
 
                 lblBatchFirmwareUpdate.Text = "Update Firmware For Multiple Gateways";
                 lblBatchFirmwareUpdate.ForeColor = Color.FromArgb(137, 150, 164);
-                lblBatchFirmwareUpdate.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblBatchFirmwareUpdate.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
                 // The batch firmware heading sits right of the first panel: its X equals the
                 // panel's X plus its width plus 85.
                 lblBatchFirmwareUpdate.Location = new Point((pnlSettings.Location.X + pnlSettings.Width + 35 + 50), (pnlSettings.Location.Y + 25));
@@ -465,7 +465,7 @@ namespace BelbeZo
                 btnBatchFirmwareUpdate.Text = "Batch Firmware Update";
 
                 btnBatchFirmwareUpdate.FlatAppearance.MouseDownBackColor = Color.Black;
-                btnBatchFirmwareUpdate.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                btnBatchFirmwareUpdate.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                 btnBatchFirmwareUpdate.Cursor = Cursors.Hand;
                 btnBatchFirmwareUpdate.Top = pnlSettings.Top + 60;
                 btnBatchFirmwareUpdate.Left = (lblBatchFirmwareUpdate.Left);

@@ -102,7 +102,7 @@ namespace BelbeZo
             Label Title1 = new Label();
             Title1.Text = "Motor Labels";
             Title1.AutoSize = true;
-            Title1.Font = new Font(this.pfc.Families[0], 12, FontStyle.Regular);
+            Title1.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
             Title1.ForeColor = Color.FromArgb(137, 150, 164);
             Title1.Location = new Point(pnlTitle1.Location.X + 82, 10);
             pnlTitle1.Controls.Add(Title1);
@@ -111,7 +111,7 @@ namespace BelbeZo
             Label Title4 = new Label();
             Title4.Text = "Control";
             Title4.AutoSize = true;
-            Title4.Font = new Font(this.pfc.Families[0], 12, FontStyle.Regular);
+            Title4.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
             Title4.ForeColor = Color.FromArgb(137, 150, 164);
             // Heading X offsets are fixed pixels that line up with the control positions in
             // renderMotorsToGateway. For example, "Control" sits at 82 + 430 = 512.
@@ -122,7 +122,7 @@ namespace BelbeZo
             Label Title5 = new Label();
             Title5.Text = "Priority";
             Title5.AutoSize = true;
-            Title5.Font = new Font(this.pfc.Families[0], 12, FontStyle.Regular);
+            Title5.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
             Title5.ForeColor = Color.FromArgb(137, 150, 164);
             Title5.Location = new Point(Title4.Location.X + 225, 10);
             // The priority heading is hidden, and the ID heading takes its X position instead.
@@ -132,7 +132,7 @@ namespace BelbeZo
             Label Title6 = new Label();
             Title6.Text = "ID";
             Title6.AutoSize = true;
-            Title6.Font = new Font(this.pfc.Families[0], 12, FontStyle.Regular);
+            Title6.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
             Title6.ForeColor = Color.FromArgb(137, 150, 164);
             Title6.Location = new Point(Title4.Location.X + 225, 10);
             pnlTitle1.Controls.Add(Title6);
@@ -207,7 +207,7 @@ namespace BelbeZo
             btnNameUpdate.Cursor = Cursors.Hand;
             btnNameUpdate.BringToFront();
             btnNameUpdate.Text = motor.name;
-            btnNameUpdate.Font = new Font(pfc.Families[0], 12, FontStyle.Bold);
+            btnNameUpdate.Font = new Font(pfc.Family(), 12, FontStyle.Bold);
             btnNameUpdate.TabStop = false;
             btnNameUpdate.FlatAppearance.BorderSize = 0;
             btnNameUpdate.TextAlign = ContentAlignment.MiddleLeft;
@@ -230,7 +230,7 @@ namespace BelbeZo
             btnInterPosition.Height = 50;
             btnInterPosition.FlatAppearance.BorderSize = 0;
             btnInterPosition.FlatAppearance.MouseDownBackColor = Color.Black;
-            btnInterPosition.Font = new Font(pfc.Families[0], 11, FontStyle.Bold);
+            btnInterPosition.Font = new Font(pfc.Family(), 11, FontStyle.Bold);
             // The X position uses the text box width of 280, not the 320 passed to the
             // constructor, so the button starts at 35 + 280 = 315.
             btnInterPosition.Location = new Point(txtMotorLabel.Location.X + txtMotorLabel.Width, 6);
@@ -339,7 +339,7 @@ namespace BelbeZo
             lblMotor1ID.TabStop = false;
             lblMotor1ID.Text = motor.NodeAddress;
             lblMotor1ID.AutoSize = true;
-            lblMotor1ID.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+            lblMotor1ID.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
             lblMotor1ID.ForeColor = Color.Black;
             // The ID sits 15 pixels right of the priority dropdown and in the same column as the
             // "ID" heading.

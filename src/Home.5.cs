@@ -95,7 +95,7 @@ namespace BelbeZo
             btnRemove.Location = new Point(27, 32);
             btnRemove.Text = "Remove";
             btnRemove.ForeColor = Color.Black;
-            btnRemove.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            btnRemove.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             btnRemove.TextAlign = ContentAlignment.TopLeft;
             btnRemove.BackColor = Color.White;
             btnRemove.TabStop = false;
@@ -111,7 +111,7 @@ namespace BelbeZo
             btnReset.Location = new Point(27, 73);
             btnReset.Text = "Restart";
             btnReset.ForeColor = Color.Black;
-            btnReset.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            btnReset.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             btnReset.TextAlign = ContentAlignment.TopLeft;
             btnReset.BackColor = Color.White;
             btnReset.TabStop = false;
@@ -127,7 +127,7 @@ namespace BelbeZo
             btnWink.Location = new Point(27, 114);
             btnWink.Text = "Wink";
             btnWink.ForeColor = Color.Black;
-            btnWink.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            btnWink.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             btnWink.TextAlign = ContentAlignment.TopLeft;
             btnWink.BackColor = Color.White;
             btnWink.TabStop = false;
@@ -143,7 +143,7 @@ namespace BelbeZo
             btnControl.Location = new Point(27, 155);
             btnControl.Text = "Control Grouped Motors";
             btnControl.ForeColor = Color.Black;
-            btnControl.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            btnControl.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             btnControl.TextAlign = ContentAlignment.TopLeft;
             btnControl.BackColor = Color.White;
             btnControl.TabStop = false;
@@ -160,7 +160,7 @@ namespace BelbeZo
             btnUpgradeFirmware.Location = new Point(27, 196);
             btnUpgradeFirmware.Text = "Upgrade Firmware";
             btnUpgradeFirmware.ForeColor = Color.Black;
-            btnUpgradeFirmware.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            btnUpgradeFirmware.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             btnUpgradeFirmware.TextAlign = ContentAlignment.TopLeft;
             btnUpgradeFirmware.BackColor = Color.White;
             btnUpgradeFirmware.TabStop = false;
@@ -866,7 +866,7 @@ namespace BelbeZo
                                     lblConflictLocalIp.Location = new Point(20, 10);
                                     lblConflictLocalIp.Size = new Size(360, 30);
                                     lblConflictLocalIp.Text = "Local IP address does not exist as per Settings";
-                                    lblConflictLocalIp.Font = new Font(localVar.gc.pfcBold.Families[0], 14, FontStyle.Regular);
+                                    lblConflictLocalIp.Font = new Font(localVar.gc.pfcBold.Family(), 14, FontStyle.Regular);
                                     pnlTmpIp.Controls.Add(lblConflictLocalIp);
 
                                     Label lblIntroductoryText = new Label();
@@ -874,7 +874,7 @@ namespace BelbeZo
                                     lblIntroductoryText.Location = new Point(20, 50);
                                     lblIntroductoryText.Size = new Size(360, 60);
                                     lblIntroductoryText.Text = "The following addresses exist. Please select one to continue using belbezo:";
-                                    lblIntroductoryText.Font = new Font(localVar.gc.pfcBold.Families[0], 12, FontStyle.Regular);
+                                    lblIntroductoryText.Font = new Font(localVar.gc.pfcBold.Family(), 12, FontStyle.Regular);
                                     pnlTmpIp.Controls.Add(lblIntroductoryText);
 
                                     FlowLayoutPanel flPnlInterface = new FlowLayoutPanel();

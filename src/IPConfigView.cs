@@ -150,7 +150,7 @@ namespace BelbeZo
             lblTitle.AutoSize = true;
             // Families[0] needs the font file loaded in the constructor. AddFontFile throws there
             // if the file is missing.
-            lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = Color.Black;
             lblTitle.Location = new Point(30, 25);
             lblTitle.Text = "Gateway:  " + this.currentIPAddress;
@@ -170,7 +170,7 @@ namespace BelbeZo
             SetButton.FlatAppearance.BorderSize = 0;
             SetButton.FlatAppearance.MouseDownBackColor = Color.Black;
             SetButton.Cursor = Cursors.Hand;
-            SetButton.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            SetButton.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             SetButton.Location = new Point((pnlContent.Width - SetButton.Width) / 2, pnlContent.Height - 100);
 
             // Setup overlay panel
@@ -182,7 +182,7 @@ namespace BelbeZo
             // The overlay scrolls horizontally once it is narrower than 550.
             pnlOverlay.AutoScrollMinSize = new Size(550, 0);
             // Setup labels
-            StaticIPLabel.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+            StaticIPLabel.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
             StaticIPLabel.ForeColor = Color.FromArgb(0, 0, 0);
             StaticIPLabel.Left = lblTitle.Left + 5;
             StaticIPLabel.Top = lblTitle.Top + 130;
@@ -400,7 +400,7 @@ namespace BelbeZo
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
             pnlbatchUpdate.BackColor = Color.FromArgb(185, Color.Black);
             lblTitle.AutoSize = true;
-            lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             // With the 843x494 client this gives an overlay of 846x549, so the label sits at ((846
             // - 300) / 2, (549 - 13) / 2) = (273, 268).
             lblTitle.Location = new Point((pnlOverlay.Size.Width-300) / 2, (pnlOverlay.Size.Height - 13) / 2);

@@ -92,7 +92,7 @@ namespace BelbeZo
             pnlHeader.BackColor = Color.FromArgb(223, 201, 138);
 
             lblTitle.AutoSize = true;
-            lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = Color.Black;
             lblTitle.Location = new Point(30, 25);
             lblTitle.Text = "Motor:  " + motor.name;
@@ -106,12 +106,12 @@ namespace BelbeZo
             pnlOverlay.Height = this.ClientRectangle.Height;
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
 
-            positionLabel.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+            positionLabel.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
             positionLabel.ForeColor = Color.Black;
             positionLabel.Left = lblTitle.Left + 5;
             positionLabel.Top = lblTitle.Top + 110;
 
-            cmbPosition.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+            cmbPosition.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
             cmbPosition.Left = positionLabel.Left + 250;
             cmbPosition.Top = positionLabel.Top - 5;
             cmbPosition.Width = 92;
@@ -126,7 +126,7 @@ namespace BelbeZo
                 buttons[i].Width = 120;
                 buttons[i].Height = 40;
                 buttons[i].FlatAppearance.BorderSize = 0;
-                buttons[i].Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                buttons[i].Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                 buttons[i].Location = new Point(50 + i * 165, pnlContent.Height - 130);
                 buttons[i].FlatAppearance.MouseDownBackColor = Color.Black;
                 buttons[i].Cursor = Cursors.Hand;
@@ -135,7 +135,7 @@ namespace BelbeZo
             labelStatus.Size = new Size(550, 40);
             labelStatus.Top = GoTo.Top + 60;
             labelStatus.Left = 0;
-            labelStatus.Font = new Font(pfc.Families[0], 12, FontStyle.Bold);
+            labelStatus.Font = new Font(pfc.Family(), 12, FontStyle.Bold);
 
             cmbPosition.SelectedIndex = 0;
         }

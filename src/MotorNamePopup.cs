@@ -263,7 +263,7 @@ namespace BelbeZo
             pnlHeader.BackColor = Color.FromArgb(223, 201, 138);
 
             lblTitle.AutoSize = true;
-            lblTitle.Font = new System.Drawing.Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new System.Drawing.Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = Color.Black;
             lblTitle.Location = new Point(30, 25);
             lblTitle.Text = currentTitle;
@@ -281,7 +281,7 @@ namespace BelbeZo
             Cancel.Width = 120;
             Cancel.Height = 40;
             Cancel.FlatAppearance.BorderSize = 0;
-            Cancel.Font = new System.Drawing.Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            Cancel.Font = new System.Drawing.Font(pfcBold.Family(), 11, FontStyle.Bold);
             Cancel.Location = new System.Drawing.Point((140), pnlContent.Height - 100);
             Cancel.FlatAppearance.MouseDownBackColor = Color.Black;
             Cancel.Cursor = Cursors.Hand;
@@ -294,7 +294,7 @@ namespace BelbeZo
             Save.Width = 120;
             Save.Height = 40;
             Save.FlatAppearance.BorderSize = 0;
-            Save.Font = new System.Drawing.Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            Save.Font = new System.Drawing.Font(pfcBold.Family(), 11, FontStyle.Bold);
             // The Save button goes to the right of Cancel with a 45-pixel gap: 140 + 120 + 45 =
             // 305, y = 350 - 100 = 250.
             Save.Location = new System.Drawing.Point((Cancel.Left + Cancel.Width + 45), pnlContent.Height - 100);
@@ -308,7 +308,7 @@ namespace BelbeZo
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
 
             // Name Label
-            nameLabel.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Regular);
+            nameLabel.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Regular);
             nameLabel.ForeColor = Color.FromArgb(0x00, 0x00, 0x00);
             nameLabel.Left = lblTitle.Left + 5;
             nameLabel.Top = lblTitle.Top + 130;
@@ -342,7 +342,7 @@ namespace BelbeZo
             // height ends at 340, inside the 350-pixel panel.
             labelStatus.Top = Save.Top + 50;
             labelStatus.Left = 0;
-            labelStatus.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Bold);
+            labelStatus.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Bold);
             labelStatus.Visible = true;
 
             nameLabel.Focus();

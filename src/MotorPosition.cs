@@ -289,7 +289,7 @@ public class MotorPosition : Form
 		pnlHeader.Width = pnlContent.Width;
 		pnlHeader.BackColor = Color.FromArgb(223, 201, 138);
 		lblTitle.AutoSize = true;
-		lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+		lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
 		lblTitle.ForeColor = Color.Black;
 		lblTitle.Location = new Point(30, 25);
 		lblTitle.Text = currentTitle;
@@ -305,7 +305,7 @@ public class MotorPosition : Form
 		Start.Width = 120;
 		Start.Height = 40;
 		Start.FlatAppearance.BorderSize = 0;
-		Start.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+		Start.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
 		Start.Location = new Point(140, pnlContent.Height - 100);
 		Start.FlatAppearance.MouseDownBackColor = Color.Black;
 		Start.Cursor = Cursors.Hand;
@@ -317,7 +317,7 @@ public class MotorPosition : Form
 		Stop.Width = 120;
 		Stop.Height = 40;
 		Stop.FlatAppearance.BorderSize = 0;
-		Stop.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+		Stop.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
 		Stop.Location = new Point(Start.Left + Start.Width + 45, pnlContent.Height - 100);
 		Stop.FlatAppearance.MouseDownBackColor = Color.Black;
 		Stop.Cursor = Cursors.Hand;
@@ -343,7 +343,7 @@ public class MotorPosition : Form
         pb_percentage_position.Click += new System.EventHandler(this.pb_Click);
         pnlContent.Controls.Add(pb_percentage_position);
 
-        GotoPositionLabel.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+        GotoPositionLabel.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
 		GotoPositionLabel.ForeColor = Color.FromArgb(0, 0, 0);
 		GotoPositionLabel.Left = lblTitle.Left + 80;
 		GotoPositionLabel.Top = lblTitle.Top + 90;
@@ -360,7 +360,7 @@ public class MotorPosition : Form
         pb_intermediate_position.Click += new System.EventHandler(this.pb_Click);
         pnlContent.Controls.Add(pb_intermediate_position);
 
-        GotoIntermediatePositionLabel.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+        GotoIntermediatePositionLabel.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
         GotoIntermediatePositionLabel.ForeColor = Color.FromArgb(0, 0, 0);
         GotoIntermediatePositionLabel.Left = lblTitle.Left + 80;
         GotoIntermediatePositionLabel.Top = lblTitle.Top + 150;

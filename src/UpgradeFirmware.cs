@@ -77,7 +77,7 @@ namespace BelbeZo
             pnlHeader.BackColor = Color.FromArgb(223, 201, 138);
 
             lblTitle.AutoSize = true;
-            lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = Color.Black;
             lblTitle.Location = new Point(30, 25);
             lblTitle.Text = "Gateway:  " + gatewayIp;
@@ -91,13 +91,13 @@ namespace BelbeZo
             pnlOverlay.Height = this.ClientRectangle.Height;
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
 
-            lblVersion.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+            lblVersion.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
             lblVersion.Location = new Point(35, 115);
-            lblVersionValue.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+            lblVersionValue.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
             lblVersionValue.Location = new Point(185, 115);
             lblVersionValue.Text = currentGateway.Version;
 
-            lblFirmwareFileName.Font = new Font(pfc.Families[0], 12, FontStyle.Regular);
+            lblFirmwareFileName.Font = new Font(pfc.Family(), 12, FontStyle.Regular);
             lblFirmwareFileName.Location = new Point(35, 175);
 
             txtFileName = new BorderedTextBox(320, 40, 10);
@@ -117,7 +117,7 @@ namespace BelbeZo
             pgrUpdateProgress.Location = new Point(35, 245);
             pgrUpdateProgress.Size = new Size(pnlContent.Width - 70, 20);
 
-            lblGateWayUpdatedStatusValue.Font = new Font(pfcBold.Families[0], 12, FontStyle.Bold);
+            lblGateWayUpdatedStatusValue.Font = new Font(pfcBold.Family(), 12, FontStyle.Bold);
             lblGateWayUpdatedStatusValue.Location = new Point(0, 285);
             lblGateWayUpdatedStatusValue.Size = new Size(pnlContent.Width, 40);
         }

@@ -123,7 +123,7 @@ namespace BelbeZo
 
 
             lblTitle.AutoSize = true;
-            lblTitle.Font = new System.Drawing.Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new System.Drawing.Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = System.Drawing.Color.Black;
             lblTitle.Location = new Point(30, 25);
 
@@ -142,7 +142,7 @@ namespace BelbeZo
             lblLabel.Height = 30;
             lblLabel.Top = 33;
             lblLabel.Left = 100;
-            lblLabel.Font = new Font(pfc.Families[0], 14, System.Drawing.FontStyle.Regular);
+            lblLabel.Font = new Font(pfc.Family(), 14, System.Drawing.FontStyle.Regular);
 
             pnlFirmwareSelector.Controls.Add(lblLabel);
 
@@ -169,7 +169,7 @@ namespace BelbeZo
             txtFileName.BringToFront();
             txtFileName.textBox.Focus();
 
-            lblFirmwareFileName.Font = new Font(pfc.Families[0], 14F, FontStyle.Regular);
+            lblFirmwareFileName.Font = new Font(pfc.Family(), 14F, FontStyle.Regular);
 
             OpenFileBrowserButton.Top = txtFileName.Top + 7;
             OpenFileBrowserButton.Left = txtFileName.Left + txtFileName.Width + 10;

@@ -110,7 +110,7 @@ namespace BelbeZo
 
 
             lblTitle.AutoSize = true;
-            lblTitle.Font = new Font(pfc.Families[0], 20, FontStyle.Regular);
+            lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = System.Drawing.Color.Black;
             lblTitle.Location = new Point(30, 25);
             
@@ -188,7 +188,7 @@ namespace BelbeZo
                 Label lblMotorsTitle = new Label();
                 lblMotorsTitle.Text = "Motors";
                 lblMotorsTitle.AutoSize = true;
-                lblMotorsTitle.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Bold);
+                lblMotorsTitle.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Bold);
                 lblMotorsTitle.ForeColor = System.Drawing.Color.FromArgb(0, 0, 0);
                 lblMotorsTitle.Location = new System.Drawing.Point(500, 9);
                 groupBody.Controls.Add(lblMotorsTitle);
@@ -208,7 +208,7 @@ namespace BelbeZo
                 Label lblGroup = new Label();
                 lblGroup.Text = "Groups";
                 lblGroup.AutoSize = true;
-                lblGroup.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblGroup.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Regular);
                 lblGroup.ForeColor = System.Drawing.Color.FromArgb(0, 0, 0);
                 lblGroup.Location = new System.Drawing.Point(38, 48);
                 groupBody.Controls.Add(lblGroup);
@@ -237,7 +237,7 @@ namespace BelbeZo
                 // about 136 px apart.
                 lblMotor1Title.MaximumSize = new Size(125, 42);
                 lblMotor1Title.MinimumSize = new Size(10, 42);
-                lblMotor1Title.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblMotor1Title.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Regular);
                 lblMotor1Title.ForeColor = System.Drawing.Color.FromArgb(0, 0, 0);
                 // Title X values 282, 418, 555 and 693 sit just left of the dropdowns at 284, 420,
                 // 557 and 696 in each row.
@@ -261,7 +261,7 @@ namespace BelbeZo
                 lblMotor2Title.AutoSize = true;
                 lblMotor2Title.MaximumSize = new Size(125, 42);
                 lblMotor2Title.MinimumSize = new Size(10, 42);
-                lblMotor2Title.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblMotor2Title.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Regular);
                 lblMotor2Title.ForeColor = System.Drawing.Color.FromArgb(0, 0, 0);
                 lblMotor2Title.Location = new System.Drawing.Point(418, 38);
                 lblMotor2Title.TextAlign = ContentAlignment.MiddleLeft;
@@ -283,7 +283,7 @@ namespace BelbeZo
                 lblMotor3Title.AutoSize = true;
                 lblMotor3Title.MaximumSize = new Size(125, 42);
                 lblMotor3Title.MinimumSize = new Size(10, 42);
-                lblMotor3Title.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblMotor3Title.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Regular);
                 lblMotor3Title.ForeColor = System.Drawing.Color.FromArgb(0, 0, 0);
                 lblMotor3Title.Location = new System.Drawing.Point(555, 38);
                 lblMotor3Title.TextAlign = ContentAlignment.MiddleLeft;
@@ -305,7 +305,7 @@ namespace BelbeZo
                 lblMotor4Title.AutoSize = true;
                 lblMotor4Title.MaximumSize = new Size(125, 42);
                 lblMotor4Title.MinimumSize = new Size(10, 42);
-                lblMotor4Title.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Regular);
+                lblMotor4Title.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Regular);
                 lblMotor4Title.ForeColor = System.Drawing.Color.FromArgb(0, 0, 0);
                 lblMotor4Title.Location = new System.Drawing.Point(693, 38);
                 lblMotor4Title.TextAlign = ContentAlignment.MiddleLeft;
@@ -333,7 +333,7 @@ namespace BelbeZo
                     btnModifyGroups.Width = 185;
                     btnModifyGroups.Height = 40;
                     btnModifyGroups.FlatAppearance.BorderSize = 0;
-                    btnModifyGroups.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                    btnModifyGroups.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                     btnModifyGroups.Location = new Point(groupBody.Location.X + 40, 450);
                     btnModifyGroups.Click += new EventHandler(this.btnModifyGroupsClicked);
                     groupBody.Controls.Add(btnModifyGroups);
@@ -442,7 +442,7 @@ namespace BelbeZo
                     btnControlGroupedMotors.Width = 220;
                     btnControlGroupedMotors.Height = 40;
                     btnControlGroupedMotors.FlatAppearance.BorderSize = 0;
-                    btnControlGroupedMotors.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                    btnControlGroupedMotors.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                     btnControlGroupedMotors.Location = new Point(groupBody.Location.X + 40, 450);
                     btnControlGroupedMotors.Click += new System.EventHandler(this.btnControlGroupedMotorClicked);
                     groupBody.Controls.Add(btnControlGroupedMotors);
@@ -458,7 +458,7 @@ namespace BelbeZo
                     btnGroupsPrioritySave.Width = 185;
                     btnGroupsPrioritySave.Height = 40;
                     btnGroupsPrioritySave.FlatAppearance.BorderSize = 0;
-                    btnGroupsPrioritySave.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                    btnGroupsPrioritySave.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                     btnGroupsPrioritySave.Location = new Point(595, 450);
                     btnGroupsPrioritySave.Click += new EventHandler(btnGroupsPrioritySaveClicked);
                     groupBody.Controls.Add(btnGroupsPrioritySave);
@@ -619,7 +619,7 @@ namespace BelbeZo
                     // so it must stay numeric.
                     btnGroupNo.Text = (groupIndex + 1) + "";
                     btnGroupNo.AutoSize = true;
-                    btnGroupNo.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Bold);
+                    btnGroupNo.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Bold);
                     btnGroupNo.Location = new System.Drawing.Point(30, 5);
                     btnGroupNo.FlatStyle = FlatStyle.Flat;
                     btnGroupNo.Height = 15;
@@ -644,7 +644,7 @@ namespace BelbeZo
                     txtGroupName.AutoSize = true;
                     txtGroupName.Width = 240;
                     txtGroupName.Height = 18;
-                    txtGroupName.Font = new System.Drawing.Font(pfc.Families[0], 11, FontStyle.Bold);
+                    txtGroupName.Font = new System.Drawing.Font(pfc.Family(), 11, FontStyle.Bold);
                     txtGroupName.Location = new System.Drawing.Point(btnGroupNo.Location.X + 7, btnGroupNo.Location.Y + btnGroupNo.Height);
                     pnlGropRow.Controls.Add(txtGroupName);
 
@@ -682,7 +682,7 @@ namespace BelbeZo
                     System.Windows.Forms.Label lblGroupNo = new System.Windows.Forms.Label();
                     lblGroupNo.Text = (groupIndex + 1) + "";
                     lblGroupNo.AutoSize = true;
-                    lblGroupNo.Font = new System.Drawing.Font(pfc.Families[0], 12, FontStyle.Bold);
+                    lblGroupNo.Font = new System.Drawing.Font(pfc.Family(), 12, FontStyle.Bold);
                     lblGroupNo.ForeColor = System.Drawing.Color.Black;
                     lblGroupNo.Location = new System.Drawing.Point(35, 10);
                     pnlGropRow.Controls.Add(lblGroupNo);
@@ -702,7 +702,7 @@ namespace BelbeZo
                     // The 1-based group ID. refreshGroupNames subtracts one to index
                     // arrGroupNameLabel, and the rename dialog receives it as groupid.
                     txtGroupName.Tag = (groupIndex + 1);
-                    txtGroupName.Font = new System.Drawing.Font(pfc.Families[0], 11, FontStyle.Bold);
+                    txtGroupName.Font = new System.Drawing.Font(pfc.Family(), 11, FontStyle.Bold);
                     txtGroupName.Location = new System.Drawing.Point(lblGroupNo.Location.X + 3, lblGroupNo.Location.Y + lblGroupNo.Height + 1);
                     // The box is read-only; a click opens the rename dialog instead of editing in
                     // place.

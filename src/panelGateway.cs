@@ -89,7 +89,7 @@ public class panelGateway : Panel
         lblGateWayIpAddress.Left = 100;
 		// Families[0] throws if the font file failed to load, so the font files must sit beside
 		// the executable.
-		lblGateWayIpAddress.Font = new Font(pfc.Families[0], 18, System.Drawing.FontStyle.Regular);
+		lblGateWayIpAddress.Font = new Font(pfc.Family(), 18, System.Drawing.FontStyle.Regular);
 		this.Controls.Add(lblGateWayIpAddress);
         lblGateWayFirmwareFilename = new Label();
         lblGateWayFirmwareFilename.Text = g.Version;
@@ -100,7 +100,7 @@ public class panelGateway : Panel
         // Columns are placed from the right edge of the label before them, so changing a width
         // shifts every column after it.
         lblGateWayFirmwareFilename.Left = (lblGateWayIpAddress.Right + 40);
-        lblGateWayFirmwareFilename.Font = new Font(pfc.Families[0], 18, System.Drawing.FontStyle.Regular);
+        lblGateWayFirmwareFilename.Font = new Font(pfc.Family(), 18, System.Drawing.FontStyle.Regular);
         this.Controls.Add(lblGateWayFirmwareFilename);
 
 
@@ -112,7 +112,7 @@ public class panelGateway : Panel
         lblGateWayStatus.Height = 30;
         lblGateWayStatus.Top = lblGateWayIpAddress.Bottom + 10;
         lblGateWayStatus.Left = lblGateWayIpAddress.Left;
-        lblGateWayStatus.Font = new Font(pfc.Families[0], 12, System.Drawing.FontStyle.Regular);
+        lblGateWayStatus.Font = new Font(pfc.Family(), 12, System.Drawing.FontStyle.Regular);
         this.Controls.Add(lblGateWayStatus);
         lblGateWayStatusValue = new Label();
         lblGateWayStatusValue.Text = g.getStatusOfEndpoint().ToString();
@@ -121,7 +121,7 @@ public class panelGateway : Panel
         lblGateWayStatusValue.Height = 30;
         lblGateWayStatusValue.Top = lblGateWayIpAddress.Bottom + 10;
         lblGateWayStatusValue.Left = lblGateWayStatus.Right;
-        lblGateWayStatusValue.Font = new Font(pfcBold.Families[0], 12, System.Drawing.FontStyle.Bold);
+        lblGateWayStatusValue.Font = new Font(pfcBold.Family(), 12, System.Drawing.FontStyle.Bold);
         this.Controls.Add(lblGateWayStatusValue);
 
         lblFirmwareStatus = new Label();
@@ -131,7 +131,7 @@ public class panelGateway : Panel
         lblFirmwareStatus.Height = 30;
         lblFirmwareStatus.Top = lblGateWayIpAddress.Bottom + 10;
         lblFirmwareStatus.Left = lblGateWayFirmwareFilename.Left;
-        lblFirmwareStatus.Font = new Font(pfc.Families[0], 12, System.Drawing.FontStyle.Regular);
+        lblFirmwareStatus.Font = new Font(pfc.Family(), 12, System.Drawing.FontStyle.Regular);
         lblFirmwareStatus.Visible = false;
         this.Controls.Add(lblFirmwareStatus);
 
@@ -155,7 +155,7 @@ public class panelGateway : Panel
         lblGateWayUpdatedStatusValue.Height = 30;
         lblGateWayUpdatedStatusValue.Top = lblFirmwareStatus.Top;
         lblGateWayUpdatedStatusValue.Left = pgrUpdateProgress.Right + 10;
-        lblGateWayUpdatedStatusValue.Font = new Font(pfcBold.Families[0], 12, System.Drawing.FontStyle.Bold);
+        lblGateWayUpdatedStatusValue.Font = new Font(pfcBold.Family(), 12, System.Drawing.FontStyle.Bold);
         this.Controls.Add(lblGateWayUpdatedStatusValue);
 
         Label lblSep = new Label();

@@ -74,7 +74,7 @@ namespace BelbeZo
             item.BackColor = Color.White;
             item.ForeColor = Color.Black;
             item.TextAlign = ContentAlignment.MiddleLeft;
-            item.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            item.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             item.Location = new Point(1, 1 + index * ITEM_HEIGHT);
             item.Size = new Size(itemWidth, ITEM_HEIGHT);
             item.Cursor = Cursors.Hand;
@@ -153,7 +153,7 @@ namespace BelbeZo
             item.BackColor = Color.White;
             item.ForeColor = Color.Black;
             item.TextAlign = ContentAlignment.MiddleLeft;
-            item.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+            item.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
             item.Location = new Point(1, 1 + index * ITEM_HEIGHT);
             item.Size = new Size(Width - 2, ITEM_HEIGHT);
             item.Cursor = Cursors.Hand;

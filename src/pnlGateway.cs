@@ -98,7 +98,7 @@ namespace BelbeZo
             lblIPAddress.Text = g.IPv4Address;
             lblIPAddress.AutoSize = false;
             lblIPAddress.Width = 150;
-            lblIPAddress.Font = new Font(parentForm.pfcBold.Families[0], 13, FontStyle.Bold);
+            lblIPAddress.Font = new Font(parentForm.pfcBold.Family(), 13, FontStyle.Bold);
             lblIPAddress.Location = new Point(btnExpand.Location.X + btnExpand.Width + 23, pnlGatewayHeader.Height / 2 - lblIPAddress.Height / 2);
             pnlGatewayHeader.Controls.Add(lblIPAddress);
             txtMACAddress = new TextBox();
@@ -109,7 +109,7 @@ namespace BelbeZo
             txtMACAddress.Text = "MAC: " + g.MACAddress;
             txtMACAddress.AutoSize = false;
             txtMACAddress.Width = 190;
-            txtMACAddress.Font = new Font(parentForm.pfcBold.Families[0], 13, FontStyle.Bold);
+            txtMACAddress.Font = new Font(parentForm.pfcBold.Family(), 13, FontStyle.Bold);
             txtMACAddress.Location = new Point(btnExpand.Location.X + btnExpand.Width + 23, pnlGatewayHeader.Height / 2 - txtMACAddress.Height / 2 + 25);
             pnlGatewayHeader.Controls.Add(txtMACAddress);
             txtGatewayname = new TextBox();
@@ -120,7 +120,7 @@ namespace BelbeZo
             txtGatewayname.Width = 300;
             txtGatewayname.Text = g.GatewayLabel;
             txtGatewayname.BackColor = Color.FromArgb(246, 246, 246);
-            txtGatewayname.Font = new Font(parentForm.pfcBold.Families[0], 13, FontStyle.Bold);
+            txtGatewayname.Font = new Font(parentForm.pfcBold.Family(), 13, FontStyle.Bold);
             txtGatewayname.Location = new Point(btnExpand.Location.X + btnExpand.Width + 23, 7);
             pnlGatewayHeader.Controls.Add(txtGatewayname);
             txtGatewayname.Click += txtGatewayname_Click;
@@ -130,7 +130,7 @@ namespace BelbeZo
             lblStatic = new Label();
             lblStatic.Text = "Static";
             lblStatic.AutoSize = true;
-            lblStatic.Font = new Font(parentForm.pfcBold.Families[0], 12, FontStyle.Bold);
+            lblStatic.Font = new Font(parentForm.pfcBold.Family(), 12, FontStyle.Bold);
             lblStatic.ForeColor = Color.FromArgb(137, 150, 164);
             lblStatic.Location = new Point(lblIPAddress.Location.X + lblIPAddress.Width + 65, pnlGatewayHeader.Height / 2 - lblStatic.Height / 2);
             pnlGatewayHeader.Controls.Add(lblStatic);
@@ -150,7 +150,7 @@ namespace BelbeZo
             lblDynamic = new System.Windows.Forms.Label();
             lblDynamic.Text = "Dynamic";
             lblDynamic.AutoSize = true;
-            lblDynamic.Font = new System.Drawing.Font(parentForm.pfcBold.Families[0], 12, System.Drawing.FontStyle.Bold);
+            lblDynamic.Font = new System.Drawing.Font(parentForm.pfcBold.Family(), 12, System.Drawing.FontStyle.Bold);
             lblDynamic.ForeColor = System.Drawing.Color.FromArgb(0, 0, 0);
             lblDynamic.Location = new System.Drawing.Point(btnToggle.Location.X + btnToggle.Width + 14, pnlGatewayHeader.Height / 2 - lblDynamic.Height / 2);
             pnlGatewayHeader.Controls.Add(lblDynamic);
@@ -258,7 +258,7 @@ namespace BelbeZo
             btnGroups.Height = 31;
             btnGroups.FlatAppearance.BorderSize = 0;
             btnGroups.FlatAppearance.MouseDownBackColor = Color.Black;
-            btnGroups.Font = new Font(parentForm.pfcBold.Families[0], 11, FontStyle.Bold);
+            btnGroups.Font = new Font(parentForm.pfcBold.Family(), 11, FontStyle.Bold);
             btnGroups.Location = new Point(btnCtrlPercentage.Location.X + btnCtrlPercentage.Width + 20, pnlGatewayHeader.Height / 2 - btnGroups.Height / 2);
             pnlGatewayHeader.Controls.Add(btnGroups);
             btnGroups.Click += new System.EventHandler(parentForm.btnGroupsClicked);
@@ -269,7 +269,7 @@ namespace BelbeZo
             lblFirmwareVersion = new Label();
             lblFirmwareVersion.Text = g.Version;
             lblFirmwareVersion.AutoSize = false;
-            lblFirmwareVersion.Font = new Font(parentForm.pfcBold.Families[0], 12, FontStyle.Bold);
+            lblFirmwareVersion.Font = new Font(parentForm.pfcBold.Family(), 12, FontStyle.Bold);
             lblFirmwareVersion.ForeColor = Color.FromArgb(0, 0, 0);
             lblFirmwareVersion.Anchor = AnchorStyles.Left;
             lblFirmwareVersion.Width = 150;

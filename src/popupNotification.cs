@@ -60,7 +60,7 @@ namespace BelbeZo
                 button.Size = new Size(120, 40);
                 button.FlatAppearance.BorderSize = 0;
                 button.FlatAppearance.MouseDownBackColor = Color.Black;
-                button.Font = new Font(pfcBold.Families[0], 11, FontStyle.Bold);
+                button.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
                 button.Cursor = Cursors.Hand;
                 button.Top = height + (buttonAreaHeight - button.Height) / 2;
                 this.Controls.Add(button);
