@@ -153,10 +153,10 @@ namespace CoAP
                     }
 
                     response = new Response(reply, (IPEndPoint)source);
-                    done.Set();
                     EventHandler<ResponseEventArgs> handler = Respond;
                     if (handler != null)
                         handler(this, new ResponseEventArgs(response));
+                    done.Set();
                     break;
                 }
             }

@@ -22,6 +22,7 @@ namespace BelbeZo.Tests
         [Fact]
         public void PickInPriorityListSendsMotorToGroup()
         {
+            WindowFonts.Install();
             Properties.Settings.Default.MulticastControlServerSelfDiscoveryEnabled = false;
             Properties.Settings.Default.ControlServerMulticastIPAddress = "127.0.0.1";
             using (UdpClient gatewayPort = new UdpClient(new IPEndPoint(IPAddress.Parse(GatewayIp), 9760)))
