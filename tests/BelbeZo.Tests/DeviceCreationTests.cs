@@ -18,6 +18,7 @@ namespace BelbeZo.Tests
     /// Helpers' actuator and sensor creation fed with a gateway's discovery reply, served over
     /// CoAP by a gateway played on 127.0.0.42.
     /// </summary>
+    [Collection("Program")]
     public class DeviceCreationTests
     {
         private const string GatewayIp = "127.0.0.42";

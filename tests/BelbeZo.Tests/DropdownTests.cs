@@ -12,6 +12,7 @@ namespace BelbeZo.Tests
     /// A pick in Home's shared list reaches Home's own TextChanged handler for a motor's priority
     /// dropdown. That handler ignores text changes unless the list marked the dropdown first.
     /// </summary>
+    [Collection("Program")]
     public class DropdownTests
     {
         /// <summary>
@@ -19,39 +20,43 @@ namespace BelbeZo.Tests
         /// </summary>
         private const string GatewayIp = "127.0.9.1";
 
+        private readonly ProgramFixture program;
+
+        public DropdownTests(ProgramFixture program)
+        {
+            this.program = program;
+        }
+
         [Fact]
         public void PickInPriorityListSendsMotorToGroup()
         {
-            WindowFonts.Install();
-            Properties.Settings.Default.MulticastControlServerSelfDiscoveryEnabled = false;
-            Properties.Settings.Default.ControlServerMulticastIPAddress = "127.0.0.1";
             using (UdpClient gatewayPort = new UdpClient(new IPEndPoint(IPAddress.Parse(GatewayIp), 9760)))
             {
                 gatewayPort.Client.ReceiveTimeout = 5000;
-                Home home = new Home();
-                home.Show();
-                Application.DoEvents();
+                Home home = program.Home;
+                CustomDropdown priority = program.Ui(() =>
+                {
+                    // One gateway row with one motor, node 1A (26), built and expanded by Home's code.
+                    gateway gw = new gateway(GatewayIp, new MessageProcessor(home, home.GwManager));
+                    gw.CoapMotors.Add(new CoapMotor("Motor 1", "motor", "uuid-1", GatewayIp, gw, "/prirotec/actuators/1A"));
+                    pnlGateway row = new pnlGateway(gw, home);
+                    home.pnlDeviceList.Controls.Add(row);
+                    home.ExpandGateway(row);
+                    return row.pnlGatewayBody.Controls.OfType<PnlMotor>().First().btnMotorPriority;
+                });
 
-                // One gateway row with one motor, node 1A (26), built and expanded by Home's code.
-                gateway gw = new gateway(GatewayIp, new MessageProcessor(home, home.GwManager));
-                gw.CoapMotors.Add(new CoapMotor("Motor 1", "motor", "uuid-1", GatewayIp, gw, "/prirotec/actuators/1A"));
-                pnlGateway row = new pnlGateway(gw, home);
-                home.pnlDeviceList.Controls.Add(row);
-                home.ExpandGateway(row);
-                CustomDropdown priority = row.pnlGatewayBody.Controls.OfType<PnlMotor>().First().btnMotorPriority;
-
-                priority.Controls.OfType<CustomDropdownArrow>().First().PerformClick();
-                pnDropDownlList list = home.Controls.OfType<pnDropDownlList>().First();
-                list.Controls.OfType<Button>().First(item => item.Text == "2").PerformClick();
+                program.Ui(() =>
+                {
+                    priority.Controls.OfType<CustomDropdownArrow>().First().PerformClick();
+                    pnDropDownlList list = home.Controls.OfType<pnDropDownlList>().First();
+                    list.Controls.OfType<Button>().First(item => item.Text == "2").PerformClick();
+                });
 
                 // Home's handler clears the mark when it acts, and its command goes to the gateway.
                 Assert.False(priority.isManualSet);
                 IPEndPoint from = null;
                 string command = Encoding.ASCII.GetString(gatewayPort.Receive(ref from));
                 Assert.Equal("motorgroup/add/26/0/2", command.Trim());
-
-                // Closing Home ends the process (Home_FormClosed), so the window is only hidden.
-                home.Hide();
             }
         }
     }

@@ -22,6 +22,7 @@ namespace BelbeZo.Tests
     /// gateway and the dispatchers against peers on this helper's loopback addresses:
     /// 127.0.0.31 plays a gateway's UDP/TCP side, 127.0.0.32 a gateway's CoAP side.
     /// </summary>
+    [Collection("Program")]
     public class GatewayTests
     {
         private const string GatewayIp = "127.0.0.31";

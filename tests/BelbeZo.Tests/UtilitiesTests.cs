@@ -20,6 +20,7 @@ namespace BelbeZo.Tests
     /// Utilities' device list and firmware commands. The gateway of the firmware test is played
     /// on 127.0.0.41.
     /// </summary>
+    [Collection("Program")]
     public class UtilitiesTests
     {
         private const string GatewayIp = "127.0.0.41";
