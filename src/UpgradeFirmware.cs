@@ -149,7 +149,7 @@ namespace BelbeZo
                 txtFileName.Text = fileName;
                 try
                 {
-                    string destPath = "C:\\ProgramData\\Sydera\\";
+                    string destPath = "C:/ProgramData/Sydera/";
                     if (File.Exists(destPath + fileName) == false)
                     {
                         File.Copy(openFileDialogProject.FileName, destPath + fileName);

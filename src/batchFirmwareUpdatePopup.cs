@@ -401,7 +401,7 @@ namespace BelbeZo
                 txtFileName.Text = fileName;
                 try
                 {
-                    string destPath = "C:\\ProgramData\\Sydera\\";
+                    string destPath = "C:/ProgramData/Sydera/";
                     // An existing file of the same name in the served folder is kept, not
                     // overwritten. The gateways then load the copy already there.
                     if (File.Exists(destPath + fileName) == false)
