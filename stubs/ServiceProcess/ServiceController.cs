@@ -109,7 +109,9 @@ namespace System.ServiceProcess
                     throw new InvalidOperationException("An instance of the service is already running.");
                 }
 
-                string exe = Path.Combine(Path.GetDirectoryName(typeof(ServiceController).Assembly.Location), "TftpServer.exe");
+                // CodeBase, not Location: a shadow-copying host (the test runner) copies this
+                // assembly alone elsewhere.
+                string exe = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ServiceController).Assembly.CodeBase).LocalPath), "TftpServer.exe");
                 string arguments = "--root " + Quote(RootFolder) + " --log " + Quote(LogFolder)
                     + " --address 127.0.0.1 --parent " + Process.GetCurrentProcess().Id;
 
