@@ -45,7 +45,8 @@ namespace GatewaySim
         const int RestartMilliseconds = 5000;
 
         static readonly string[] labels = { "Lobby", "Hallway", "Office", "Kitchen", "Atrium", "Library" };
-        static readonly int[] motorCounts = { 3, 4, 2 };
+        // The fourth gateway has no motors (a sensor-only gateway), which the Motors sort sets apart.
+        static readonly int[] motorCounts = { 3, 4, 2, 0 };
         static readonly string[] nodes = { "1A", "2B", "3C", "4D" };
         static readonly string[] motorNames = { "East Window", "West Window", "Skylight", "Door Shade" };
         static readonly int[] positions = { 0, 50, 100, 25 };
@@ -84,8 +85,11 @@ namespace GatewaySim
             random = new Random(b[3]);
             for (int i = 0; i < motorCounts[index % motorCounts.Length]; i++)
                 Motors.Add(new SimMotor { Node = nodes[i], Name = motorNames[i], Uuid = Uuid + "-" + nodes[i], Percent = positions[i] });
-            Motors[0].Groups[1] = 1;
-            Motors[1].Groups[1] = 2;
+            if (Motors.Count > 0)
+            {
+                Motors[0].Groups[1] = 1;
+                Motors[1].Groups[1] = 2;
+            }
             if (Motors.Count > 2)
                 Motors[2].Groups[2] = 1;
         }
