@@ -75,7 +75,7 @@ namespace BelbeZo.Tests
                 gateway lobby = fixture.Ui(() => fixture.Home.GwManager.getGatewayList().First(g => g.IPv4Address == "127.0.0.2"));
                 Assert.Equal("1.4.2", lobby.Version);
                 Assert.Equal("East Window 1A 0, West Window 2B 50, Skylight 3C 100",
-                    string.Join(", ", lobby.CoapMotors.Select(m => m.name + " " + m.NodeAddress + " " + m.intensity)));
+                    string.Join(", ", lobby.CoapMotors.OrderBy(m => m.NodeAddress).Select(m => m.name + " " + m.NodeAddress + " " + m.intensity)));
 
                 fixture.Ui(() => fixture.Home.btnGatewaySort.Text = "Gateway Name");
                 Assert.Equal(new[] { "127.0.0.3", "127.0.0.2", "127.0.0.4" }, RowOrder());
