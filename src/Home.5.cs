@@ -981,8 +981,8 @@ namespace BelbeZo
                         // Loop until we have an update
                         while (true)
                         {
-                            // Each pass waits ndelay milliseconds while the UI thread is checked
-                            // for a selected row.
+                            // Each pass waits ndelay milliseconds while the popup is checked for
+                            // a row selected and submitted.
                             var escapeAmountOfTimeTask = Task.Delay(timeToWait);
 
                             // See if the selected IP address is empty:
@@ -994,7 +994,7 @@ namespace BelbeZo
                                 {
                                     try
                                     {
-                                        foreach (Control pnlItem in localVar.gc.Controls)
+                                        foreach (Control pnlItem in Application.OpenForms["afterUpdate"].Controls)
                                         {
                                             if (pnlItem is PnlRemIp tempPnlremip)
                                             {
@@ -1008,14 +1008,14 @@ namespace BelbeZo
                                                             {
                                                                 foreach (Control motorControl in pnlDeviceControl.Controls)
                                                                 {
-                                                                    if (motorControl is Label lbl)
+                                                                    if (motorControl is PanelDoubleBuffered pnlRow && pnlRow.Tag.ToString() == localVar.gc.chosenInterfaceName)
                                                                     {
-                                                                        if (pnlDeviceControl.selected)
+                                                                        if (pnlRow.selected)
                                                                         {
-                                                                            // The selected row's tag gives the interface name,
-                                                                            // and its address must be non-empty for the choice
-                                                                            // to count.
-                                                                            string selectedIPAOctet = localVar.ipinfodict[pnlDeviceControl.Tag.ToString()];
+                                                                            // The row selected and submitted gives the interface
+                                                                            // name, and its address must be non-empty for the
+                                                                            // choice to count.
+                                                                            string selectedIPAOctet = localVar.ipinfodict[pnlRow.Tag.ToString()];
                                                                             if (selectedIPAOctet != null && selectedIPAOctet.ToString() != "")
                                                                             {
                                                                                 hasSelectedValues = true;
@@ -1047,12 +1047,9 @@ namespace BelbeZo
                                 }));
                             }
 
-                            // The delay is awaited before the check below, so IsCompleted is
-                            // always true there and the loop ends after one pass.
                             await escapeAmountOfTimeTask;
 
-                            // break on both.
-                            if (escapeAmountOfTimeTask.IsCompleted == true || hasSelectedValues == true)
+                            if (hasSelectedValues == true)
                             {
                                 break;
                             }
@@ -1061,8 +1058,7 @@ namespace BelbeZo
                         // If we have a selected value, update :
                         if (hasSelectedValues == true)
                         {
-                            // The address is looked up by the form's chosenInterfaceName, not by
-                            // the tag of the selected row.
+                            // Submit wrote the selected row's tag to chosenInterfaceName.
                             string newlocalip = applyThisipinfodict[localVar.gc.chosenInterfaceName] as string;
                             setLocalIp(newlocalip);
                         }

@@ -50,7 +50,6 @@ namespace BelbeZo.Utils
                     {
                         ddpKinds = Settings.Default.MulticastTargetAddress;
                         IPAddress multicastipaddress = IPAddress.Parse(ddpKinds);
-                        udpclient.JoinMulticastGroup(multicastipaddress);
                         udpclient.Connect(multicastipaddress, multicastport); // destination to send, group port to send it on.
                     }
                     else
