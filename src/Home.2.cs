@@ -761,8 +761,16 @@ namespace BelbeZo
         {
             closeGatewaySettingsPopup();
             // Process.Start opens the PDF with the system's default handler and throws if the file
-            // is missing or no handler is registered.
-            Process.Start(System.IO.Path.Combine(Application.StartupPath, "PoEGateway.pdf"));
+            // is missing or no handler is registered. Mono does not hand a document to a handler
+            // (it throws "Access denied"), so off Windows the desktop's opener is started with it.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                Process.Start(System.IO.Path.Combine(Application.StartupPath, "PoEGateway.pdf"));
+            }
+            else
+            {
+                Process.Start("xdg-open", System.IO.Path.Combine(Application.StartupPath, "PoEGateway.pdf"));
+            }
         }
 
         #endregion
