@@ -860,6 +860,8 @@ namespace BelbeZo
                                 {
                                     Label lblConflictLocalIp = new Label();
                                     PnlRemIp pnlTmpIp = new PnlRemIp();
+                                    // The rows are sized from this width, the popup's 500.
+                                    pnlTmpIp.Width = 500;
 
 
                                     lblConflictLocalIp.Name = "Title label";
@@ -881,7 +883,8 @@ namespace BelbeZo
                                     flPnlInterface.Controls.Clear();
                                     flPnlInterface.AutoSize = true;
                                     flPnlInterface.AutoScroll = true;
-                                    flPnlInterface.Dock = DockStyle.Fill;
+                                    // Below the two labels, which would otherwise cover the rows.
+                                    flPnlInterface.Location = new Point(0, 100);
                                     flPnlInterface.FlowDirection = FlowDirection.TopDown;
                                     flPnlInterface.ClientSize = new Size(flPnlInterface.ClientSize.Width, 100);
 

@@ -15,7 +15,8 @@ namespace BelbeZo.Properties
         /// <summary>
         /// Runs before Save. Mono's settings provider writes an empty value for every setting still
         /// at its default, so the next start reads "" or an empty colour instead of the default.
-        /// Giving each such setting its own value first makes Save write the default.
+        /// Giving each setting its own value first makes Save write the default. A setting never
+        /// read yet does not count as using its default under Mono, so every setting is given.
         /// </summary>
         /// <param name="sender">the settings being saved.</param>
         /// <param name="e">lets a handler cancel the save; not used.</param>
@@ -23,10 +24,7 @@ namespace BelbeZo.Properties
         {
             foreach (SettingsPropertyValue value in this.PropertyValues)
             {
-                if (value.UsingDefaultValue)
-                {
-                    value.PropertyValue = value.PropertyValue;
-                }
+                value.PropertyValue = value.PropertyValue;
             }
         }
     }
