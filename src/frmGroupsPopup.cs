@@ -872,7 +872,8 @@ namespace BelbeZo
                 pnlGateway = pnlgateway,
                 gatewayNameToUpdate = pnlgateway.gateWay,
                 groupid = (int)(txtGroupName.Tag),
-                parentGroupForm = this
+                parentGroupForm = this,
+                homeClass = parentHome
             };
             objPopup.ShowDialog();
         }

@@ -337,6 +337,11 @@ namespace GatewaySim
             int labelAt = Array.FindIndex(lower, x => x.Contains("label"));
             string action = lower.Skip(1).FirstOrDefault(x => x != "all" && x != "motors" && x != "group" && !int.TryParse(x, out number));
             int target = action == "up" || action == "open" ? 100 : action == "down" || action == "close" ? 0 : -1;
+            if (lower.Any(x => x.Contains("reset") || x.Contains("restart") || x.Contains("reboot")))
+            {
+                Restart(null);
+                return true;
+            }
             if (lower[0] == "fw" || lower[0] == "lldp" || lower[0] == "leds")
                 return true;
             if (lower.Contains("get"))
@@ -349,11 +354,6 @@ namespace GatewaySim
                 else
                     Label = string.Join("/", rest);
                 Log("  named: " + string.Join("/", rest));
-                return true;
-            }
-            if (lower.Any(x => x.Contains("reset") || x.Contains("restart") || x.Contains("reboot")))
-            {
-                Restart(null);
                 return true;
             }
             if (!(lower[0].Contains("motor") || lower[0].Contains("group") || lower[0] == "all") || action == null)
