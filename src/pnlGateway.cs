@@ -512,8 +512,14 @@ namespace BelbeZo
         /// </summary>
         public void updatepnlGateway(gateway g, Home parentForm)
         {
-            // isHideGateway 1 collapses the row to zero height; 2 restores the header height once
-            // and is then cleared to 0 so the next call leaves the height alone.
+            // isHideGateway 1 collapses the row to zero height; once the gateway is back after
+            // its power recycle it becomes 2, which restores the header height once and is then
+            // cleared to 0 so the next call leaves the height alone.
+            if (g.isHideGateway == 1 && g.isPowerRecycled)
+            {
+                g.isPowerRecycled = false;
+                g.isHideGateway = 2;
+            }
             if (g.isHideGateway == 1)
             {
                 this.Height = 0;
