@@ -37,7 +37,12 @@ namespace JCS
             Size = new Size(50, 19);
         }
 
-        /// <summary>Gets or sets the state; a change raises CheckedChanged.</summary>
+        /// <summary>
+        /// Gets or sets the state; a change raises CheckedChanged. Like the control it stands in for,
+        /// which slides to the new state before it reports it, a switch on screen reports the change
+        /// once its UI thread gets to it, after the setter has returned (the gateway rows detach their
+        /// handler around a change made by code and mark it to be swallowed when it arrives).
+        /// </summary>
         public bool Checked
         {
             get
@@ -50,7 +55,10 @@ namespace JCS
                 {
                     _checked = value;
                     Invalidate();
-                    CheckedChanged?.Invoke(this, EventArgs.Empty);
+                    if (IsHandleCreated)
+                        BeginInvoke(new Action(() => CheckedChanged?.Invoke(this, EventArgs.Empty)));
+                    else
+                        CheckedChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }
