@@ -42,26 +42,43 @@ namespace BelbeZo
         /// afterwards, to the same value.
         /// </summary>
         public pnDropDownlList(bool isIntermediatePositonDropDown)
+            : this(numberedItems(isIntermediatePositonDropDown ? INTERMEDIATE_POSITION_COUNT : PRIORITY_COUNT), 92)
         {
             this.isIntermediatePositonDropDown = isIntermediatePositonDropDown;
+        }
+
+        /// <summary>
+        /// One button per item, top down. A list of more than MAX_VISIBLE_ITEMS scrolls: the 17
+        /// intermediate-position items show 6 at a time in 146 px, beside a scroll bar.
+        /// </summary>
+        protected pnDropDownlList(string[] items, int width)
+        {
             pfcBold.AddFontFile(Path.Combine(Application.StartupPath
                , "Karla_Bold.ttf"));
             BackColor = Color.White;
-            Width = 92;
-
-            int count = isIntermediatePositonDropDown ? INTERMEDIATE_POSITION_COUNT : PRIORITY_COUNT;
-            int itemsCount = count + 1;
-            // "-" comes first. Example: the priorities give 5 items and 122 px; the 17
-            // intermediate-position items show 6 at a time in 146 px, beside a scroll bar.
-            Height = Math.Min(itemsCount, MAX_VISIBLE_ITEMS) * ITEM_HEIGHT + 2;
-            bool isScrolling = itemsCount > MAX_VISIBLE_ITEMS;
+            Width = width;
+            Height = Math.Min(items.Length, MAX_VISIBLE_ITEMS) * ITEM_HEIGHT + 2;
+            bool isScrolling = items.Length > MAX_VISIBLE_ITEMS;
             int itemWidth = isScrolling ? Width - 2 - SystemInformation.VerticalScrollBarWidth : Width - 2;
-            addItem("-", 0, itemWidth);
-            for (int i = 1; i <= count; i++)
+            for (int i = 0; i < items.Length; i++)
             {
-                addItem(i.ToString(), i, itemWidth);
+                addItem(items[i], i, itemWidth);
             }
             AutoScroll = isScrolling;
+        }
+
+        /// <summary>
+        /// "-" first, then 1 to count.
+        /// </summary>
+        private static string[] numberedItems(int count)
+        {
+            string[] items = new string[count + 1];
+            items[0] = "-";
+            for (int i = 1; i <= count; i++)
+            {
+                items[i] = i.ToString();
+            }
+            return items;
         }
 
         private void addItem(string text, int index, int itemWidth)
@@ -113,78 +130,14 @@ namespace BelbeZo
 
     /// <summary>
     /// Home's sort list, opened by btnSortArrow_Click under the sort dropdown. A pick writes the
-    /// sort name into lblText, whose TextChanged makes Home sort the gateway rows.
+    /// sort name into lblText, whose TextChanged makes Home sort the gateway rows. The names are
+    /// the captions SortGateways and GetGatewayPostion compare against.
     /// </summary>
-    public class pnSortDropDownlList : Panel
+    public class pnSortDropDownlList : pnDropDownlList
     {
-        /// <summary>
-        /// Label of the sort dropdown.
-        /// </summary>
-        public Label lblText;
-
-        private const int ITEM_HEIGHT = 24;
-
-        PrivateFontCollection pfcBold = new PrivateFontCollection();
-
-        /// <summary>
-        /// The names are the captions SortGateways and GetGatewayPostion compare against.
-        /// </summary>
         public pnSortDropDownlList()
+            : base(new string[] { "IP Address", "Gateway Name", "Motors" }, 180)
         {
-            pfcBold.AddFontFile(Path.Combine(Application.StartupPath
-               , "Karla_Bold.ttf"));
-            BackColor = Color.White;
-            Width = 180;
-            string[] items = { "IP Address", "Gateway Name", "Motors" };
-            Height = items.Length * ITEM_HEIGHT + 2;
-            for (int i = 0; i < items.Length; i++)
-            {
-                addItem(items[i], i);
-            }
-        }
-
-        private void addItem(string text, int index)
-        {
-            Button item = new Button();
-            item.Text = text;
-            item.FlatStyle = FlatStyle.Flat;
-            item.FlatAppearance.BorderSize = 0;
-            item.FlatAppearance.MouseOverBackColor = Color.FromArgb(236, 237, 239);
-            item.BackColor = Color.White;
-            item.ForeColor = Color.Black;
-            item.TextAlign = ContentAlignment.MiddleLeft;
-            item.Font = new Font(pfcBold.Family(), 11, FontStyle.Bold);
-            item.Location = new Point(1, 1 + index * ITEM_HEIGHT);
-            item.Size = new Size(Width - 2, ITEM_HEIGHT);
-            item.Cursor = Cursors.Hand;
-            item.Click += new EventHandler(item_Click);
-            Controls.Add(item);
-        }
-
-        /// <summary>
-        /// Same order as pnDropDownlList: the flag on the owning dropdown first, then the text.
-        /// </summary>
-        private void item_Click(object sender, EventArgs e)
-        {
-            Button item = sender as Button;
-            if (lblText.Text != item.Text)
-            {
-                ((CustomDropdown)lblText.Parent.Parent).isManualSet = true;
-                lblText.Text = item.Text;
-            }
-            Visible = false;
-        }
-
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            base.OnPaint(e);
-            Rectangle rc = this.ClientRectangle;
-            rc.Width -= 1;
-            rc.Height -= 1;
-            using (Pen p = new Pen(Color.FromArgb(210, 210, 210), 1))
-            {
-                e.Graphics.DrawRectangle(p, rc);
-            }
         }
     }
 }

@@ -48,7 +48,7 @@ namespace BelbeZo.Tests
                 program.Ui(() =>
                 {
                     priority.Controls.OfType<CustomDropdownArrow>().First().PerformClick();
-                    pnDropDownlList list = home.Controls.OfType<pnDropDownlList>().First();
+                    pnDropDownlList list = home.Controls.OfType<pnDropDownlList>().First(l => !(l is pnSortDropDownlList));
                     list.Controls.OfType<Button>().First(item => item.Text == "2").PerformClick();
                 });
 
