@@ -148,7 +148,7 @@ namespace BelbeZo
             pnlHeader.BackColor = Color.FromArgb(223, 201, 138);
 
             lblTitle.AutoSize = true;
-            // Families[0] needs the font file loaded in the constructor. AddFontFile throws there
+            // Family() needs the font file loaded in the constructor. AddFontFile throws there
             // if the file is missing.
             lblTitle.Font = new Font(pfc.Family(), 20, FontStyle.Regular);
             lblTitle.ForeColor = Color.Black;

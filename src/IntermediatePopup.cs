@@ -26,7 +26,7 @@ namespace BelbeZo
         {
             InitializeComponent();
 
-            // Load reads Families[0] from both collections; AddFontFile throws when a file is
+            // Load reads Family() from both collections; AddFontFile throws when a file is
             // missing from the startup folder.
             pfc.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Regular.ttf"));
             pfcBold.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Bold.ttf"));

@@ -44,7 +44,7 @@ namespace BelbeZo
             currentTitle = TitleText;
 
             // AddFontFile throws if the font file is missing from the startup folder. Load later
-            // reads Families[0] of both collections.
+            // reads Family() of both collections.
             pfc.AddFontFile(Path.Combine(System.Windows.Forms.Application.StartupPath, "Karla_Regular.ttf"));
             pfcBold.AddFontFile(Path.Combine(System.Windows.Forms.Application.StartupPath, "Karla_Bold.ttf"));
             FormBorderStyle = FormBorderStyle.None;

@@ -56,7 +56,7 @@ public class MotorPosition : Form
         this.ImplementStop += StopGateway;
 		this.currentTitle = TitleText;
 
-		// Load reads Families[0] from both collections, so both font files must exist in the
+		// Load reads Family() from both collections, so both font files must exist in the
 		// startup folder; AddFontFile throws when a file is missing.
 		pfc.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Regular.ttf"));
 		pfcBold.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Bold.ttf"));

@@ -148,8 +148,8 @@ namespace BelbeZo
         }
         /// <summary>
         /// The zone set is iterated without a lock. A change from another thread throws
-        /// InvalidOperationException, which is logged, and the loop carries on. When there are no
-        /// zones the loop spins without sleeping.
+        /// InvalidOperationException, which is logged, and the loop carries on. Every pass, with
+        /// or without zones, ends with a 20 ms pause.
         /// </summary>
         private void zoneManagerTask() {
             while (threadStarted)
@@ -166,8 +166,8 @@ namespace BelbeZo
                     {
                         Utils.Helpers.ERROR_MESSAGE("ZoneSet modified mid-flight: " + e.ToString());
                     }
-                    System.Threading.Thread.Sleep(20);
                 }
+                System.Threading.Thread.Sleep(20);
             }
         }
         #endregion

@@ -55,7 +55,7 @@ namespace BelbeZo
 
             InitializeComponent();
 
-            // AddFontFile fails if the font file is missing next to the executable. Families[0] is
+            // AddFontFile fails if the font file is missing next to the executable. Family() is
             // used throughout Load.
             pfc.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Regular.ttf"));
             pfcBold.AddFontFile(Path.Combine(Application.StartupPath, "Karla_Bold.ttf"));

@@ -56,7 +56,7 @@ namespace BelbeZo
             isShowLoadinglbl = true;
             panelgateway.gateWay.insertCommand("motorgroup/list", null);
             Thread.Sleep(200);
-            // The Karla font files must be in the startup folder. Every label reads Families[0],
+            // The Karla font files must be in the startup folder. Every label reads Family(),
             // and AddFontFile throws when the file is missing.
             pfc.AddFontFile(System.IO.Path.Combine(Application.StartupPath, "Karla_Regular.ttf"));
             pfcBold.AddFontFile(System.IO.Path.Combine(Application.StartupPath, "Karla_Bold.ttf"));

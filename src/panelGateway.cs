@@ -87,7 +87,7 @@ public class panelGateway : Panel
         lblGateWayIpAddress.Height = 30;
         lblGateWayIpAddress.Top = 25;
         lblGateWayIpAddress.Left = 100;
-		// Families[0] throws if the font file failed to load, so the font files must sit beside
+		// Family() throws if the font file failed to load, so the font files must sit beside
 		// the executable.
 		lblGateWayIpAddress.Font = new Font(pfc.Family(), 18, System.Drawing.FontStyle.Regular);
 		this.Controls.Add(lblGateWayIpAddress);

@@ -44,9 +44,9 @@ namespace BelbeZo.Utils
                     // A new client is created on every tick, once per send.
                     UdpClient udpclient = new UdpClient();  // our client to send
                     string ddpKinds = string.Empty;
-                    // Self-discovery mode sends to the fixed multicast group; otherwise it falls
-                    // back to a limited broadcast on the local segment.
-                    if (Utilities.MulticastControlServerSelfDiscoveryEnabled) // 239.0.0.251
+                    // Self-discovery mode sends to the multicast target of the settings
+                    // (MulticastTargetAddress); otherwise to their broadcast target (BroadcastTargetAddress).
+                    if (Utilities.MulticastControlServerSelfDiscoveryEnabled)
                     {
                         ddpKinds = Settings.Default.MulticastTargetAddress;
                         IPAddress multicastipaddress = IPAddress.Parse(ddpKinds);
