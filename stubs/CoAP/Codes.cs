@@ -8,9 +8,7 @@ namespace CoAP
     public enum Method
     {
         GET = 1,
-        POST = 2,
-        PUT = 3,
-        DELETE = 4
+        PUT = 3
     }
 
     /// <summary>
@@ -18,9 +16,6 @@ namespace CoAP
     /// </summary>
     public enum StatusCode
     {
-        Created = 65,
-        Deleted = 66,
-        Valid = 67,
         Changed = 68,
         Content = 69,
         BadRequest = 128,

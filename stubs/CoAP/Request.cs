@@ -45,11 +45,6 @@ namespace CoAP
 
         public byte[] Payload { get; set; }
 
-        public string PayloadString
-        {
-            get { return Payload == null ? null : Encoding.UTF8.GetString(Payload); }
-        }
-
         /// <summary>Content-Format of the payload; -1 (the default) sends no such option.</summary>
         public int ContentType { get; set; }
 

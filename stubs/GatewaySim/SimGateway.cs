@@ -50,6 +50,7 @@ namespace GatewaySim
         static readonly string[] nodes = { "1A", "2B", "3C", "4D" };
         static readonly string[] motorNames = { "East Window", "West Window", "Skylight", "Door Shade" };
         static readonly int[] positions = { 0, 50, 100, 25 };
+        static readonly string[] motorActions = { "up", "down", "stop", "stopalign" };
 
         public readonly IPAddress Ip;
         public readonly string Uuid;
@@ -60,6 +61,8 @@ namespace GatewaySim
         public volatile string Firmware = "1.4.2";
         public volatile string ServerAddress = "0.0.0.0";
         public int LightLevel = 50;
+        int lldpWatts;
+        string logLevel = "error";
 
         readonly Dictionary<int, string> groupNames = new Dictionary<int, string>();
         readonly Random random;
@@ -191,7 +194,7 @@ namespace GatewaySim
                 try
                 {
                     if (!Handle(cmd, remote.Address))
-                        Log("  (not understood; echoed only)");
+                        Log("  unknown command (echoed only)");
                 }
                 catch (Exception ex)
                 {
@@ -261,7 +264,7 @@ namespace GatewaySim
             else if (head == "motor" && p.Length >= 3 && (p[1] == "wink" || p[2] == "label" || p[2] == "ip") && MotorById(p[p[1] == "wink" ? 2 : 3]) != null)
                 HandleMotor(p, from);
             else
-                return HandleGuessed(p);
+                return HandleGateway(c, p);
             return true;
         }
 
@@ -314,8 +317,6 @@ namespace GatewaySim
                 case "ct": value = (4000 + random.Next(200)).ToString(); break;
                 case "pr": value = random.Next(2).ToString(); break;
                 case "pw": value = (12 + random.Next(3)).ToString(); break;
-                case "temp": value = (21 + random.Next(3)).ToString(); break;
-                case "hum": value = (40 + random.Next(10)).ToString(); break;
                 case "aq": value = (400 + random.Next(50)) + "#" + (10 + random.Next(5)); break;
                 default: return false;
             }
@@ -324,58 +325,46 @@ namespace GatewaySim
         }
 
         /// <summary>
-        /// Gateway-wide commands whose strings are chosen by the program's gateway class; taken
-        /// generously: anything with a "label" segment names the gateway (or, for motorgroup
-        /// commands, a group), reset/restart/reboot restarts, and motor/motorgroup commands with
-        /// up/open, down/close, stop[andalign], goto/to/position move the motors of a group
-        /// (group 0, "all" or none = every motor).
+        /// The gateway-wide commands that the program's gateway class and Settings send:
+        /// /fw/reset[/force], /fw/ping, /lldp/set/&lt;watts&gt;, /fw/log/level/&lt;level&gt;,
+        /// gateway/set/label/&lt;name&gt;, motorgroup/set/label/&lt;g&gt;/&lt;name&gt;, motor/goto/all/&lt;percent&gt;,
+        /// and motor/&lt;action&gt;/all or motorgroup/&lt;action&gt;/&lt;g&gt; with action up, down, stop or
+        /// stopalign. False for any other command.
         /// </summary>
-        bool HandleGuessed(string[] p)
+        bool HandleGateway(string c, string[] p)
         {
-            string[] lower = p.Select(x => x.ToLowerInvariant()).ToArray();
-            List<int> numbers = new List<int>();
-            int number;
-            foreach (string x in p)
-                if (int.TryParse(x, out number))
-                    numbers.Add(number);
-            int labelAt = Array.FindIndex(lower, x => x.Contains("label"));
-            string action = lower.Skip(1).FirstOrDefault(x => x != "all" && x != "motors" && x != "group" && !int.TryParse(x, out number));
-            int target = action == "up" || action == "open" ? 100 : action == "down" || action == "close" ? 0 : -1;
-            if (lower.Any(x => x.Contains("reset") || x.Contains("restart") || x.Contains("reboot")))
-            {
+            int n = 0;
+            if (c == "fw/reset" || c == "fw/reset/force")
                 Restart(null);
-                return true;
-            }
-            if (lower[0] == "fw" || lower[0] == "lldp" || lower[0] == "leds")
-                return true;
-            if (lower.Contains("get"))
+            else if (c == "fw/ping")
+                Log("  ping");
+            else if (c.StartsWith("lldp/set/") && p.Length == 3 && int.TryParse(p[2], out n))
+                Log("  LLDP power " + (lldpWatts = n) + " W");
+            else if (c.StartsWith("fw/log/level/") && p.Length == 4)
+                Log("  log level " + (logLevel = p[3]));
+            else if (c.StartsWith("gateway/set/label/") && p.Length > 3)
+                Label = string.Join("/", p.Skip(3));
+            else if (c.StartsWith("motorgroup/set/label/") && p.Length > 4 && int.TryParse(p[3], out n))
+                groupNames[n] = string.Join("/", p.Skip(4));
+            else if (c.StartsWith("motor/goto/all/") && p.Length == 4 && int.TryParse(p[3], out n))
+                MoveMotors(0, "goto", Math.Max(0, Math.Min(100, n)));
+            else if (p.Length == 3 && motorActions.Contains(p[1])
+                && ((p[0] == "motor" && p[2] == "all") || (p[0] == "motorgroup" && int.TryParse(p[2], out n))))
+                MoveMotors(n, p[1], p[1] == "up" ? 100 : p[1] == "down" ? 0 : -1);
+            else
                 return false;
-            if (labelAt >= 0 && labelAt < p.Length - 1)
-            {
-                List<string> rest = p.Skip(labelAt + 1).Where(x => x.ToLowerInvariant() != "set").ToList();
-                if (lower[0].Contains("group") && int.TryParse(rest[0], out number))
-                    groupNames[number] = string.Join("/", rest.Skip(1));
-                else
-                    Label = string.Join("/", rest);
-                Log("  named: " + string.Join("/", rest));
-                return true;
-            }
-            if (!(lower[0].Contains("motor") || lower[0].Contains("group") || lower[0] == "all") || action == null)
-                return false;
-            if (action == "wink")
-                return numbers.Count == 0;
-            if ((action == "goto" || action == "to" || action == "position" || action == "moveto") && numbers.Count > 0)
-            {
-                target = Math.Max(0, Math.Min(100, numbers[numbers.Count - 1]));
-                numbers.RemoveAt(numbers.Count - 1);
-            }
-            else if (target < 0 && !action.Contains("stop") && !action.Contains("align"))
-                return false;
-            int group = numbers.Count > 0 ? numbers[0] : 0;
+            return true;
+        }
+
+        /// <summary>
+        /// Moves the motors of group (0 = every motor) to target percent; -1 leaves them where
+        /// they are (stop, stopalign).
+        /// </summary>
+        void MoveMotors(int group, string action, int target)
+        {
             foreach (SimMotor m in GroupMotors(group))
                 m.Percent = target >= 0 ? target : m.Percent;
             Log("  " + (group == 0 ? "all motors" : "group " + group) + " " + action + (target >= 0 ? " -> " + target + "%" : ""));
-            return true;
         }
 
         /// <summary>

@@ -18,8 +18,9 @@ namespace System.ServiceProcess
     public class ServiceController
     {
         /// <summary>
-        /// The folder batchFirmwareUpdatePopup copies the firmware file into. Off Windows, with
-        /// MONO_IOMAP=all, that path names the folder C:/ProgramData/Sydera under the working directory.
+        /// The folder batchFirmwareUpdatePopup copies the firmware file into. RootFolder turns its
+        /// backslashes into the platform's separator, so off Windows it names the folder
+        /// C:/ProgramData/Sydera under the working directory.
         /// </summary>
         private const string FirmwareFolder = "C:\\ProgramData\\Sydera\\";
 
@@ -97,7 +98,8 @@ namespace System.ServiceProcess
         }
 
         /// <summary>
-        /// Runs the server on 127.0.0.1, serving the firmware folder and logging beside the program.
+        /// Runs the server on all local addresses, as the Windows service listens, serving the firmware
+        /// folder and logging beside the program.
         /// The server is told this process's id and ends when this process is gone.
         /// </summary>
         public void Start()
@@ -113,7 +115,7 @@ namespace System.ServiceProcess
                 // assembly alone elsewhere.
                 string exe = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ServiceController).Assembly.CodeBase).LocalPath), "TftpServer.exe");
                 string arguments = "--root " + Quote(RootFolder) + " --log " + Quote(LogFolder)
-                    + " --address 127.0.0.1 --parent " + Process.GetCurrentProcess().Id;
+                    + " --address 0.0.0.0 --parent " + Process.GetCurrentProcess().Id;
 
                 ProcessStartInfo info = new ProcessStartInfo();
                 if (Environment.OSVersion.Platform == PlatformID.Win32NT)

@@ -4,12 +4,6 @@ namespace CoAP.Log
 {
     public enum LogLevel
     {
-        All,
-        Debug,
-        Info,
-        Warning,
-        Error,
-        Fatal,
         None
     }
 

@@ -14,7 +14,7 @@ namespace CoAP.Server
     /// <summary>
     /// Serves a tree of resources. Start() binds the endpoint and handles requests one by one on
     /// a background thread: the path segments are walked from the top-level resources, the
-    /// method goes to DoGet/DoPut/DoPost, and /.well-known/core lists every resource
+    /// method goes to DoGet/DoPut, and /.well-known/core lists every resource
     /// without children (the program reads a link under actuators/ or sensors/ as one with a node
     /// segment after it) in link format.
     /// </summary>

@@ -47,19 +47,12 @@ namespace CoAP.Server.Resources
             exchange.Respond(StatusCode.MethodNotAllowed);
         }
 
-        protected virtual void DoPost(CoapExchange exchange)
-        {
-            exchange.Respond(StatusCode.MethodNotAllowed);
-        }
-
         internal void HandleRequest(CoapExchange exchange)
         {
             if (exchange.Request.Method == Method.GET)
                 DoGet(exchange);
             else if (exchange.Request.Method == Method.PUT)
                 DoPut(exchange);
-            else if (exchange.Request.Method == Method.POST)
-                DoPost(exchange);
             else
                 exchange.Respond(StatusCode.MethodNotAllowed);
         }
