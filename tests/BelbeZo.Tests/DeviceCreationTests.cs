@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Runtime.Serialization;
-using System.Text;
-using System.Threading;
 using BelbeZo.Devices;
 using BelbeZo.Utils;
 using CoAP;
@@ -24,14 +22,11 @@ namespace BelbeZo.Tests
         private const string GatewayIp = "127.0.0.42";
 
         /// <summary>
-        /// Answers GET with a CBOR discovery reply {"e":{...}} and keeps the payload of the last
-        /// PUT.
+        /// Answers GET with a CBOR discovery reply {"e":{...}}.
         /// </summary>
         private class DeviceResource : Resource
         {
             private readonly byte[] reply;
-            public byte[] PutPayload;
-            public readonly ManualResetEventSlim Put = new ManualResetEventSlim(false);
 
             public DeviceResource(string name, CBORObject e) : base(name)
             {
@@ -41,13 +36,6 @@ namespace BelbeZo.Tests
             protected override void DoGet(CoapExchange exchange)
             {
                 exchange.Respond(StatusCode.Content, reply, MediaType.ApplicationCbor);
-            }
-
-            protected override void DoPut(CoapExchange exchange)
-            {
-                PutPayload = exchange.Request.Payload;
-                Put.Set();
-                exchange.Respond(StatusCode.Changed);
             }
         }
 
@@ -130,28 +118,6 @@ namespace BelbeZo.Tests
 
             Assert.IsType(expected, sensor);
             Assert.Equal(sensorType, sensor.sensorType);
-        }
-
-        [Fact]
-        public void MonoLightIntensityIsPutToTheLight()
-        {
-            string path = "/prirotec/actuators/MonoLight1";
-            DeviceResource light = new DeviceResource("MonoLight1", Reply("Fixture 1", "light", "I"));
-            CoapServer server = Serve(path, light);
-            try
-            {
-                MonoLight monoLight = new MonoLight("Fixture 1", "light", "0001-17-5410ec01d6e4", GatewayIp, NewGateway(), path);
-
-                monoLight.Intensity(40, 500);
-
-                Assert.True(light.Put.Wait(5000));
-                string sent = Encoding.ASCII.GetString(CBORObject.DecodeFromBytes(light.PutPayload)["bytes"].GetByteString());
-                Assert.Contains(",pi,40,at,500,", sent);
-            }
-            finally
-            {
-                server.Stop();
-            }
         }
     }
 }

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.ServiceProcess;
 using System.Threading;
+using System.Windows.Forms;
 using BelbeZo.Dispatcher;
 using BelbeZo.Models;
 using BelbeZo.Utils;
@@ -14,8 +15,9 @@ using Xunit;
 namespace BelbeZo.Tests
 {
     /// <summary>
-    /// The batch firmware run's steps against the stand-ins: the TFTP service (stubs/ServiceProcess
-    /// starting stubs/TftpServer on 127.0.0.1:69) and a gateway played by GatewaySim on 127.0.0.131.
+    /// Firmware upgrades against the stand-ins: the TFTP service (stubs/ServiceProcess starting
+    /// stubs/TftpServer on port 69) and gateways played by GatewaySim, for the batch run's steps on
+    /// 127.0.0.131 and for the one-gateway window on a searched 127.0.0.2.
     /// </summary>
     [Collection("Program")]
     public class FirmwareTests
@@ -35,32 +37,50 @@ namespace BelbeZo.Tests
             return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
         }
 
+        /// <summary>
+        /// Waits for a shown window of the type named, acts on it on the UI thread and waits until
+        /// it has closed.
+        /// </summary>
+        private T Answer<T>(string typeName, int seconds, Func<Form, T> act)
+        {
+            Form window = null;
+            Assert.True(fixture.WaitFor(() => (window = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.GetType().Name == typeName && f.Visible)) != null, seconds), typeName + " did not open");
+            T result = fixture.Ui(() => act(window));
+            Assert.True(fixture.WaitFor(() => !window.Visible, 10));
+            return result;
+        }
+
+        /// <summary>Answers Mono's message box (a MessageBoxForm) and returns its text.</summary>
+        private string AnswerMessageBox(DialogResult answer, int seconds = 20)
+        {
+            return Answer("MessageBoxForm", seconds, box =>
+            {
+                string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                box.DialogResult = answer;
+                return text;
+            });
+        }
+
+        /// <summary>Picks the file in Mono's file dialog (a DialogForm): its name typed in, then Open.</summary>
+        private void PickFile(string path)
+        {
+            Answer("DialogForm", 20, dialog =>
+            {
+                ProgramFixture.Find<ComboBox>(dialog, c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ProgramFixture.Find<Button>(dialog, b => b.Text == "Open").PerformClick();
+                return path;
+            });
+        }
+
         private static void Set(object target, string name, object value)
         {
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
-        private static bool Printed(List<string> printed, string text)
-        {
-            lock (printed)
-            {
-                return printed.Exists(l => l.Contains(text));
-            }
-        }
-
         [Fact]
         public void BatchRunServesTheFileReadsTheLogAndInstallsTheNewVersion()
         {
-            string sim = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                "../../../../../stubs/GatewaySim/bin/Debug/net48/GatewaySim.exe"));
-            Process gw = Process.Start(new ProcessStartInfo("mono", "\"" + sim + "\" " + GatewayIp)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            });
-            List<string> printed = new List<string>();
-            gw.OutputDataReceived += (s, e) => { if (e.Data != null) lock (printed) printed.Add(e.Data); };
-            gw.BeginOutputReadLine();
+            GatewaySimProcess sim = new GatewaySimProcess(GatewayIp);
             batchFirmwareUpdatePopup popup = null;
             try
             {
@@ -105,14 +125,10 @@ namespace BelbeZo.Tests
                 Assert.Equal("Firmware File Transferred", status);
 
                 Utilities.installFirmwareNew(updateGateways, 1);
-                for (int i = 0; i < 80 && !Printed(printed, "back up, firmware 2.1.0"); i++)
-                {
-                    Thread.Sleep(250);
-                }
-                Assert.True(Printed(printed, "udp: /tftp/127.0.0.1"));
-                Assert.True(Printed(printed, "udp: /fw/file/set/" + FileName));
-                Assert.True(Printed(printed, "udp: /fw/file/install/1"));
-                Assert.True(Printed(printed, "back up, firmware 2.1.0"));
+                Assert.True(sim.Printed("back up, firmware 2.1.0", 20));
+                Assert.True(sim.Printed("udp: /tftp/127.0.0.1"));
+                Assert.True(sim.Printed("udp: /fw/file/set/" + FileName));
+                Assert.True(sim.Printed("udp: /fw/file/install/1"));
             }
             finally
             {
@@ -120,8 +136,47 @@ namespace BelbeZo.Tests
                 {
                     fixture.Ui(() => Call(popup, "picClose_Click", null, EventArgs.Empty));
                 }
-                gw.Kill();
-                gw.WaitForExit();
+                sim.Dispose();
+            }
+        }
+
+        [Fact]
+        public void UpgradeWindowRefusesAnotherFileTypeAndInstallsABinFile()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "belbezo-firmware")).FullName;
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not firmware");
+            File.WriteAllBytes(Path.Combine(folder, "fw-2.2.0.bin"), new byte[1500]);
+            using (GatewaySimProcess sim = new GatewaySimProcess("1"))
+            {
+                fixture.Search("127.0.0.2-3");
+                Assert.True(fixture.WaitFor(() => fixture.Row("127.0.0.2") != null));
+                // The gear popup's Upgrade Firmware opens the window modally.
+                Button upgrade = fixture.Ui(() =>
+                {
+                    fixture.Row("127.0.0.2").btnGWSettings.PerformClick();
+                    return ProgramFixture.Find<Button>(fixture.Home, b => b.Name == "btnUpgradeFirmware" && b.Visible);
+                });
+                fixture.Home.BeginInvoke(new Action(() => upgrade.PerformClick()));
+                UpgradeFirmware window = null;
+                Assert.True(fixture.WaitFor(() => (window = Application.OpenForms.OfType<UpgradeFirmware>().FirstOrDefault()) != null, 10));
+                Button browse = fixture.Ui(() => ProgramFixture.Find<Button>(window, b => b.Name == "OpenFileBrowserButton"));
+                try
+                {
+                    fixture.Home.BeginInvoke(new Action(() => browse.PerformClick()));
+                    PickFile(Path.Combine(folder, "notes.txt"));
+                    Assert.Equal("Please select the correct firmware file.", AnswerMessageBox(DialogResult.OK));
+
+                    fixture.Home.BeginInvoke(new Action(() => browse.PerformClick()));
+                    PickFile(Path.Combine(folder, "fw-2.2.0.bin"));
+                    Assert.Equal("Are you sure you want to continue with firmware loading?", AnswerMessageBox(DialogResult.Yes));
+                    Assert.Equal("Gateway 127.0.0.2 was successfully updated.", AnswerMessageBox(DialogResult.OK, 90));
+                    Assert.True(sim.Printed("[127.0.0.2]   load: fw-2.2.0.bin"));
+                    Assert.True(sim.Printed("[127.0.0.2] back up, firmware 2.2.0"));
+                }
+                finally
+                {
+                    fixture.Ui(() => Call(window, "picClose_Click", null, EventArgs.Empty));
+                }
             }
         }
     }

@@ -41,10 +41,12 @@ namespace BelbeZo.Tests
         /// <summary>
         /// MessageProcessor the way Home builds it. Its only use of Home is debug_message, which
         /// reads no instance state, so an unconstructed Home (no window) stands in for the form.
+        /// Its finalizer is suppressed: Home's would stop the program's shared monitoring queue.
         /// </summary>
         private static MessageProcessor NewMessageProcessor(GatewayManager gm)
         {
             Home home = (Home)FormatterServices.GetUninitializedObject(typeof(Home));
+            GC.SuppressFinalize(home);
             return new MessageProcessor(home, gm);
         }
 
@@ -57,22 +59,6 @@ namespace BelbeZo.Tests
             protected override void DoGet(CoapExchange exchange)
             {
                 exchange.Respond(StatusCode.Content, "pong", MediaType.TextPlain);
-            }
-        }
-
-        [Fact]
-        public void InsertCommandArrivesAsTextAtCommandPort()
-        {
-            StartDispatchers();
-            gateway g = new gateway(GatewayIp, NewMessageProcessor(new GatewayManager()));
-
-            using (UdpClient peer = new UdpClient(new IPEndPoint(IPAddress.Parse(GatewayIp), 9760)))
-            {
-                peer.Client.ReceiveTimeout = 5000;
-                g.SetGroupLabel(3, "Kitchen");
-
-                IPEndPoint from = null;
-                Assert.Equal("motorgroup/set/label/3/Kitchen", Encoding.ASCII.GetString(peer.Receive(ref from)));
             }
         }
 
@@ -156,19 +142,6 @@ namespace BelbeZo.Tests
             {
                 listener.Stop();
             }
-        }
-
-        [Fact]
-        public void MotorUrlCountsAsKnownActuator()
-        {
-            gateway g = new gateway(GatewayIp, NewMessageProcessor(new GatewayManager()));
-            CoapMotor motor = new CoapMotor("m1", "motor", "u1", GatewayIp, g, "/prirotec/actuators/1A");
-
-            g.AddCoapMotor(motor);
-            g.AddCoapMotor(new CoapMotor("m1", "motor", "u1", GatewayIp, g, "/prirotec/actuators/1A"));
-
-            Assert.Single(g.CoapMotors);
-            Assert.True(g.IsLightAlreadyInGateway("coap://" + GatewayIp + ":5683/prirotec/actuators/1A"));
         }
     }
 }

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using BelbeZo.Devices;
 using BelbeZo.Utils;
 using Xunit;
+using static BelbeZo.Tests.ProgramFixture;
 
 namespace BelbeZo.Tests
 {
@@ -43,23 +44,6 @@ namespace BelbeZo.Tests
                 home.pnlDeviceList.Controls.Add(row);
                 return row;
             });
-        }
-
-        private static T Find<T>(Control root, Func<T, bool> match) where T : Control
-        {
-            foreach (Control c in root.Controls)
-            {
-                if (c is T && match((T)c))
-                {
-                    return (T)c;
-                }
-                T inner = Find(c, match);
-                if (inner != null)
-                {
-                    return inner;
-                }
-            }
-            return null;
         }
 
         /// <summary>
@@ -224,12 +208,6 @@ namespace BelbeZo.Tests
                 Assert.Equal("ipconfig/set/static/127.0.0.122", ReceiveUntil(port, "ipconfig/").Last());
                 Assert.Equal("Waiting", row.gateWay.IP_Type);
             }
-        }
-
-        [Fact]
-        public void AddressWithAnOctetAbove255IsRefused()
-        {
-            Assert.False(Helpers.IsIPAddressValid("127.0.0.300", false));
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -45,6 +47,58 @@ namespace BelbeZo.Tests
         public void Ui(Action action)
         {
             Home.Invoke(action);
+        }
+
+        /// <summary>Checks the condition on the UI thread four times a second until it holds or the time runs out.</summary>
+        public bool WaitFor(Func<bool> condition, int seconds = 40)
+        {
+            for (int i = 0; i < seconds * 4; i++)
+            {
+                if (Ui(condition))
+                {
+                    return true;
+                }
+                Thread.Sleep(250);
+            }
+            return false;
+        }
+
+        /// <summary>Searches the range as the Search button does with that range saved in Settings.</summary>
+        public void Search(string range)
+        {
+            Properties.Settings.Default.SettingsDefaultIPAddress = range;
+            Ui(() => Home.btnSearch_Click(null, EventArgs.Empty));
+        }
+
+        /// <summary>The device list's row of the gateway at ip, or null; on the UI thread.</summary>
+        public pnlGateway Row(string ip)
+        {
+            return Home.pnlDeviceList.Controls.OfType<pnlGateway>().FirstOrDefault(r => r.gateWay.IPv4Address == ip);
+        }
+
+        /// <summary>The motor rows shown under the gateway's row; on the UI thread.</summary>
+        public List<PnlMotor> MotorRows(string ip)
+        {
+            pnlGateway row = Row(ip);
+            return row == null ? new List<PnlMotor>() : row.pnlGatewayBody.Controls.OfType<PnlMotor>().ToList();
+        }
+
+        /// <summary>The first control under root, at any depth, of type T that matches.</summary>
+        public static T Find<T>(Control root, Func<T, bool> match) where T : Control
+        {
+            foreach (Control c in root.Controls)
+            {
+                if (c is T && match((T)c))
+                {
+                    return (T)c;
+                }
+                T inner = Find(c, match);
+                if (inner != null)
+                {
+                    return inner;
+                }
+            }
+            return null;
         }
     }
 

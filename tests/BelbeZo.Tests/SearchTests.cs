@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -24,23 +22,6 @@ namespace BelbeZo.Tests
             this.fixture = fixture;
         }
 
-        private static Process StartGatewaySim()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "stubs")))
-            {
-                dir = Path.GetDirectoryName(dir.TrimEnd('/', '\\'));
-            }
-            string exe = Path.Combine(dir, "stubs", "GatewaySim", "bin", "Debug", "net48", "GatewaySim.exe");
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            ProcessStartInfo psi = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + "3");
-            psi.UseShellExecute = false;
-            psi.RedirectStandardOutput = true;
-            Process p = Process.Start(psi);
-            Assert.Contains("up:", p.StandardOutput.ReadLine());
-            return p;
-        }
-
         /// <summary>Gateway IPs in the order the rows show, top to bottom (docked rows: last child on top).</summary>
         private string[] RowOrder()
         {
@@ -51,11 +32,9 @@ namespace BelbeZo.Tests
         [Fact]
         public void SearchShowsTheGatewaysOnlineWithTheirMotorsAndSortReordersThem()
         {
-            Process sim = StartGatewaySim();
-            try
+            using (new GatewaySimProcess("3"))
             {
-                Properties.Settings.Default.SettingsDefaultIPAddress = "127.0.0.2-5";
-                fixture.Ui(() => fixture.Home.btnSearch_Click(null, EventArgs.Empty));
+                fixture.Search("127.0.0.2-5");
 
                 string[] want = { "127.0.0.2 Lobby 3", "127.0.0.3 Hallway 4", "127.0.0.4 Office 2" };
                 string[] seen = null;
@@ -81,11 +60,6 @@ namespace BelbeZo.Tests
                 Assert.Equal(new[] { "127.0.0.3", "127.0.0.2", "127.0.0.4" }, RowOrder());
                 fixture.Ui(() => fixture.Home.btnGatewaySort.Text = "IP Address");
                 Assert.Equal(new[] { "127.0.0.2", "127.0.0.3", "127.0.0.4" }, RowOrder());
-            }
-            finally
-            {
-                sim.Kill();
-                sim.WaitForExit(5000);
             }
         }
     }

@@ -184,5 +184,30 @@ namespace BelbeZo.Tests
             Assert.StartsWith("127.0.0.145,Lab,", rows[1]);
             Assert.StartsWith(",Blind,motor,", rows[2]);
         }
+
+        [Fact]
+        public void RowSubmittedInTheIpChooserBecomesTheComputerIp()
+        {
+            try
+            {
+                fixture.Ui(() => fixture.Home.showAvailableiPAddress(new Dictionary<string, string> { { "lan0", "127.0.0.150" }, { "lan1", "127.0.0.151" } }, true));
+                popupNotification chooser = null;
+                Assert.True(fixture.WaitFor(() => (chooser = Application.OpenForms.OfType<popupNotification>().FirstOrDefault()) != null, 10));
+                fixture.Ui(() =>
+                {
+                    // A click on the lan1 row, then Submit.
+                    PanelDoubleBuffered row = ProgramFixture.Find<PanelDoubleBuffered>(chooser, p => "lan1".Equals(p.Tag));
+                    typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(row, new object[] { EventArgs.Empty });
+                    chooser.btnYes.PerformClick();
+                });
+
+                Assert.True(fixture.WaitFor(() => chooser.IsDisposed && Field<BorderedTextBox>("txtSettings_MulticastIP").Text == "127.0.0.151", 10));
+                Assert.Equal("127.0.0.151", Properties.Settings.Default.ControlServerMulticastIPAddress);
+            }
+            finally
+            {
+                Properties.Settings.Default.ControlServerMulticastIPAddress = "127.0.0.1";
+            }
+        }
     }
 }

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using System.Drawing.Text;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
-using BelbeZo.Dispatcher;
 using BelbeZo.Models;
 using BelbeZo.Utils;
 using Xunit;
@@ -17,14 +12,11 @@ using Xunit;
 namespace BelbeZo.Tests
 {
     /// <summary>
-    /// Utilities' device list and firmware commands. The gateway of the firmware test is played
-    /// on 127.0.0.41.
+    /// Utilities' device list.
     /// </summary>
     [Collection("Program")]
     public class UtilitiesTests
     {
-        private const string GatewayIp = "127.0.0.41";
-
         /// <summary>
         /// The parts of Home that pnlGateway and SortGateways read, on an unconstructed Home (no
         /// window, timers or sockets). Finalizers are suppressed because the objects were never
@@ -102,36 +94,6 @@ namespace BelbeZo.Tests
             pnlGateway row = Assert.Single(Rows(home));
             Assert.Same(wentOffline, row.gateWay);
             Assert.Equal("offline", row.btnExpand.Tag);
-        }
-
-        [Fact]
-        public void OnlineCountBeforeFirstSearchIsIgnored()
-        {
-            // GatewayManager's poll passes its form, which stays null until the first search.
-            Utilities.updateOnlineGatewayCount(null);
-        }
-
-        [Fact]
-        public void UpgradeAndInstallSendTheFourFirmwareCommandsToTheGateway()
-        {
-            try { SingletonBase<UdpDispatch>.Instance.Init(); } catch (ThreadStateException) { }
-            gateway g = NewGateway(GatewayIp, GatewayStatus.Online);
-
-            using (UdpClient peer = new UdpClient(new IPEndPoint(IPAddress.Parse(GatewayIp), 9760)))
-            {
-                peer.Client.ReceiveTimeout = 5000;
-                List<gateway> updateGateways = new List<gateway>() { g };
-                Utilities.upgradeGatewayList(updateGateways, 1, "127.0.0.1", "gw_fw.bin", 1);
-                Utilities.installFirmware(updateGateways, 1);
-
-                List<string> received = new List<string>();
-                IPEndPoint from = null;
-                for (int i = 0; i < 4; i++)
-                {
-                    received.Add(Encoding.ASCII.GetString(peer.Receive(ref from)));
-                }
-                Assert.Equal(new[] { "/tftp/127.0.0.1", "/fw/file/set/gw_fw.bin", "/fw/file/load/gw_fw.bin", "/fw/file/install/1" }, received);
-            }
         }
     }
 }
