@@ -28,10 +28,9 @@ namespace System.ServiceProcess
         private static Process serverProcess;
 
         /// <summary>
-        /// The last server process that wrote its ready line. Set without the lock, from the output
-        /// reader, which Stop waits for.
+        /// The last server process that wrote its ready line.
         /// </summary>
-        private static volatile Process readyProcess;
+        private static Process readyProcess;
 
         static ServiceController()
         {
@@ -132,19 +131,15 @@ namespace System.ServiceProcess
                 info.CreateNoWindow = true;
                 info.RedirectStandardOutput = true;
 
-                Process process = new Process();
-                process.StartInfo = info;
-                process.OutputDataReceived += (sender, e) =>
-                {
-                    if (e.Data != null)
-                    {
-                        readyProcess = (Process)sender;
-                    }
-                };
-
-                process.Start();
+                Process process = Process.Start(info);
                 serverProcess = process;
-                process.BeginOutputReadLine();
+                // Read here, not by a thread-pool callback: the program waits for Running on its UI
+                // thread, and pool threads may be waiting for that thread. The line ends the server's
+                // output; a server that cannot listen exits without it.
+                if (process.StandardOutput.ReadLine() != null)
+                {
+                    readyProcess = process;
+                }
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Runtime.Serialization;
 using BelbeZo.Devices;
 using BelbeZo.Utils;
 using CoAP;
@@ -20,6 +19,13 @@ namespace BelbeZo.Tests
     public class DeviceCreationTests
     {
         private const string GatewayIp = "127.0.0.42";
+
+        private readonly ProgramFixture fixture;
+
+        public DeviceCreationTests(ProgramFixture fixture)
+        {
+            this.fixture = fixture;
+        }
 
         /// <summary>
         /// Answers GET with a CBOR discovery reply {"e":{...}}.
@@ -79,11 +85,9 @@ namespace BelbeZo.Tests
             }
         }
 
-        private static gateway NewGateway()
+        private gateway NewGateway()
         {
-            Home home = (Home)FormatterServices.GetUninitializedObject(typeof(Home));
-            GC.SuppressFinalize(home);
-            return new gateway(GatewayIp, new MessageProcessor(home, null));
+            return new gateway(GatewayIp, fixture.Processor);
         }
 
         private static CBORObject Reply(string name, string cls, string unit)

@@ -37,7 +37,7 @@ namespace BelbeZo.Tests
                 CustomDropdown priority = program.Ui(() =>
                 {
                     // One gateway row with one motor, node 1A (26), built and expanded by Home's code.
-                    gateway gw = new gateway(GatewayIp, new MessageProcessor(home, home.GwManager));
+                    gateway gw = new gateway(GatewayIp, program.Processor);
                     gw.CoapMotors.Add(new CoapMotor("Motor 1", "motor", "uuid-1", GatewayIp, gw, "/prirotec/actuators/1A"));
                     pnlGateway row = new pnlGateway(gw, home);
                     home.pnlDeviceList.Controls.Add(row);

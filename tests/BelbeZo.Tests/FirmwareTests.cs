@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using System.ServiceProcess;
 using System.Threading;
 using System.Windows.Forms;
-using BelbeZo.Dispatcher;
-using BelbeZo.Models;
 using BelbeZo.Utils;
 using Xunit;
 
@@ -61,13 +58,16 @@ namespace BelbeZo.Tests
             });
         }
 
-        /// <summary>Picks the file in Mono's file dialog (a DialogForm): its name typed in, then Open.</summary>
+        /// <summary>
+        /// Picks the file in Mono's file dialog (a DialogForm): its name typed in, then Open, clicked
+        /// once this call has returned, so that what Open starts does not run inside the test's call.
+        /// </summary>
         private void PickFile(string path)
         {
             Answer("DialogForm", 20, dialog =>
             {
                 ProgramFixture.Find<ComboBox>(dialog, c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                ProgramFixture.Find<Button>(dialog, b => b.Text == "Open").PerformClick();
+                dialog.BeginInvoke(new Action(ProgramFixture.Find<Button>(dialog, b => b.Text == "Open").PerformClick));
                 return path;
             });
         }
@@ -84,10 +84,7 @@ namespace BelbeZo.Tests
             batchFirmwareUpdatePopup popup = null;
             try
             {
-                try { SingletonBase<UdpDispatch>.Instance.Init(); } catch (ThreadStateException) { }
-                Home home = (Home)FormatterServices.GetUninitializedObject(typeof(Home));
-                GC.SuppressFinalize(home);
-                gateway g = new gateway(GatewayIp, new MessageProcessor(home, null));
+                gateway g = new gateway(GatewayIp, fixture.Processor);
                 g.setStatusOfEndpoint(GatewayStatus.Online);
                 List<gateway> updateGateways = new List<gateway>() { g };
 
@@ -149,7 +146,8 @@ namespace BelbeZo.Tests
             using (GatewaySimProcess sim = new GatewaySimProcess("1"))
             {
                 fixture.Search("127.0.0.2-3");
-                Assert.True(fixture.WaitFor(() => fixture.Row("127.0.0.2") != null));
+                // The window takes the version it shows as the one to replace.
+                Assert.True(fixture.WaitFor(() => fixture.Row("127.0.0.2") != null && fixture.Row("127.0.0.2").gateWay.Version != ""));
                 // The gear popup's Upgrade Firmware opens the window modally.
                 Button upgrade = fixture.Ui(() =>
                 {
@@ -160,6 +158,9 @@ namespace BelbeZo.Tests
                 UpgradeFirmware window = null;
                 Assert.True(fixture.WaitFor(() => (window = Application.OpenForms.OfType<UpgradeFirmware>().FirstOrDefault()) != null, 10));
                 Button browse = fixture.Ui(() => ProgramFixture.Find<Button>(window, b => b.Name == "OpenFileBrowserButton"));
+                // The dialog opens on this folder, not on the last one Mono remembers: Mono's dialog
+                // deadlocks when Open is clicked while it still makes thumbnails of images there.
+                ((OpenFileDialog)typeof(UpgradeFirmware).GetField("openFileDialogProject", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).InitialDirectory = folder;
                 try
                 {
                     fixture.Home.BeginInvoke(new Action(() => browse.PerformClick()));
@@ -175,6 +176,14 @@ namespace BelbeZo.Tests
                 }
                 finally
                 {
+                    // A box or dialog left by a failed step closes first: the window waits under it.
+                    fixture.Ui(() =>
+                    {
+                        foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" || f.GetType().Name == "DialogForm").ToList())
+                        {
+                            open.Close();
+                        }
+                    });
                     fixture.Ui(() => Call(window, "picClose_Click", null, EventArgs.Empty));
                 }
             }

@@ -27,7 +27,13 @@ namespace BelbeZo.Tests
             });
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (printed) printed.Add(e.Data); };
             process.BeginOutputReadLine();
-            Assert.True(Printed("GatewaySim running"), "the gateway stand-in did not start");
+            bool running = Printed("GatewaySim running");
+            if (!running)
+            {
+                // Not handed to the test's using, so stopped here: its addresses stay free.
+                Dispose();
+            }
+            Assert.True(running, "the gateway stand-in did not start");
         }
 
         /// <summary>Waits up to the seconds given for a printed line that contains the text.</summary>

@@ -2,13 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using BelbeZo.Devices;
-using BelbeZo.Dispatcher;
-using BelbeZo.Models;
 using BelbeZo.Utils;
 using CoAP;
 using CoAP.Server;
@@ -28,26 +25,12 @@ namespace BelbeZo.Tests
         private const string GatewayIp = "127.0.0.31";
         private const string CoapGatewayIp = "127.0.0.32";
 
-        /// <summary>
-        /// Home.InitializeModules starts both dispatchers once per process; a test run may have
-        /// started them already.
-        /// </summary>
-        private static void StartDispatchers()
-        {
-            try { SingletonBase<CoapDispatch>.Instance.Init(); } catch (ThreadStateException) { }
-            try { SingletonBase<UdpDispatch>.Instance.Init(); } catch (ThreadStateException) { }
-        }
+        /// <summary>The running program: its dispatchers, GatewayManager and MessageProcessor.</summary>
+        private readonly ProgramFixture fixture;
 
-        /// <summary>
-        /// MessageProcessor the way Home builds it. Its only use of Home is debug_message, which
-        /// reads no instance state, so an unconstructed Home (no window) stands in for the form.
-        /// Its finalizer is suppressed: Home's would stop the program's shared monitoring queue.
-        /// </summary>
-        private static MessageProcessor NewMessageProcessor(GatewayManager gm)
+        public GatewayTests(ProgramFixture fixture)
         {
-            Home home = (Home)FormatterServices.GetUninitializedObject(typeof(Home));
-            GC.SuppressFinalize(home);
-            return new MessageProcessor(home, gm);
+            this.fixture = fixture;
         }
 
         private class PingResource : Resource
@@ -65,7 +48,6 @@ namespace BelbeZo.Tests
         [Fact]
         public void GetThroughCoapDispatchIsAnsweredToItsHandler()
         {
-            StartDispatchers();
             CoapServer server = new CoapServer(new IPEndPoint(IPAddress.Parse(CoapGatewayIp), 5683));
             server.Add(new PingResource());
             server.Start();
@@ -87,22 +69,16 @@ namespace BelbeZo.Tests
         [Fact]
         public void TftpEchoSetsTheGatewaysFlag()
         {
-            GatewayManager gm = new GatewayManager();
-            MessageProcessor mp = NewMessageProcessor(gm);
-            gateway g = Helpers.AddNewGatewayDevice(GatewayIp, mp, null, gm);
-            mp.Start();
+            GatewayManager gm = fixture.Home.GwManager;
+            gateway g = fixture.Ui(() => Helpers.AddNewGatewayDevice(GatewayIp, fixture.Processor, null, gm));
             try
             {
                 using (UdpClient peer = new UdpClient(new IPEndPoint(IPAddress.Parse(GatewayIp), 0)))
                 {
                     byte[] echo = Encoding.ASCII.GetBytes("GW got /tftp/127.0.0.1");
+                    peer.Send(echo, echo.Length, new IPEndPoint(IPAddress.Loopback, 9761));
                     for (int i = 0; i < 50 && !g.isTFTP_ip_command_sent; i++)
                     {
-                        // Resent until seen: the receiver starts on a pool thread after Start returns.
-                        if (i % 10 == 0)
-                        {
-                            peer.Send(echo, echo.Length, new IPEndPoint(IPAddress.Loopback, 9761));
-                        }
                         Thread.Sleep(100);
                     }
                 }
@@ -111,8 +87,7 @@ namespace BelbeZo.Tests
             }
             finally
             {
-                gm.removeGateway(g);
-                mp.Terminate();
+                fixture.Ui(() => gm.removeGateway(g));
             }
         }
 
@@ -123,12 +98,15 @@ namespace BelbeZo.Tests
             listener.Start();
             try
             {
-                gateway g = new gateway(GatewayIp, NewMessageProcessor(new GatewayManager()));
+                gateway g = new gateway(GatewayIp, fixture.Processor);
                 TaskCompletionSource<string> replied = new TaskCompletionSource<string>();
                 g.group_tcp_command(JObject.Parse("{\"id\":\"1\",\"method\":\"sdn.group.move.stop\"}"), (ok, reply) => replied.TrySetResult(ok + " " + reply));
 
-                using (TcpClient client = listener.AcceptTcpClient())
+                Task<TcpClient> accepted = listener.AcceptTcpClientAsync();
+                Assert.True(accepted.Wait(5000));
+                using (TcpClient client = accepted.Result)
                 {
+                    client.ReceiveTimeout = 5000;
                     StreamReader reader = new StreamReader(client.GetStream(), Encoding.ASCII);
                     Assert.Equal("sdn.group.move.stop", (string)JObject.Parse(reader.ReadLine())["method"]);
                     byte[] reply = Encoding.ASCII.GetBytes("{\"result\":\"ok\"}\n");

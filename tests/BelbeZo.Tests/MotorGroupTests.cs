@@ -36,7 +36,7 @@ namespace BelbeZo.Tests
             Home home = program.Home;
             return program.Ui(() =>
             {
-                gateway gw = new gateway(GatewayIp, new MessageProcessor(home, home.GwManager));
+                gateway gw = new gateway(GatewayIp, program.Processor);
                 CoapMotor motor = new CoapMotor("Motor 1", "motor", "uuid-1", GatewayIp, gw, "/prirotec/actuators/1A");
                 motor.Groups[1] = 1;
                 gw.CoapMotors.Add(motor);
@@ -47,17 +47,19 @@ namespace BelbeZo.Tests
         }
 
         /// <summary>
-        /// Reads commands until one starts with prefix (or the 5 s receive timeout throws).
+        /// Reads commands until one starts with prefix, for 10 s at most (or the 5 s receive timeout
+        /// throws).
         /// </summary>
         private static List<string> ReceiveUntil(UdpClient port, string prefix)
         {
             List<string> seen = new List<string>();
+            DateTime end = DateTime.Now.AddSeconds(10);
             IPEndPoint from = null;
             do
             {
                 seen.Add(Encoding.ASCII.GetString(port.Receive(ref from)));
             }
-            while (!seen.Last().StartsWith(prefix));
+            while (!seen.Last().StartsWith(prefix) && DateTime.Now < end);
             return seen;
         }
 
@@ -121,8 +123,8 @@ namespace BelbeZo.Tests
             {
                 pnlGateway row = NewRow();
                 // The name popup looks the gateway up in the groups popup's manager.
-                GatewayManager manager = new GatewayManager();
-                manager.addGateway(row.gateWay);
+                GatewayManager manager = program.Home.GwManager;
+                program.Ui(() => manager.addGateway(row.gateWay));
                 frmGroupsPopup groups = program.Ui(() =>
                 {
                     frmGroupsPopup p = new frmGroupsPopup(row, GatewayIp) { parentHome = program.Home, gwmanager = manager };
@@ -165,6 +167,7 @@ namespace BelbeZo.Tests
                             open.Close();
                         }
                         groups.Close();
+                        manager.removeGateway(row.gateWay);
                     });
                 }
             }

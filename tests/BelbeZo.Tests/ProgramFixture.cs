@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -38,15 +39,32 @@ namespace BelbeZo.Tests
             Assert.True(shown.WaitOne(30000), "Home was not shown");
         }
 
-        /// <summary>Runs an action on Home's UI thread.</summary>
+        /// <summary>
+        /// Home's MessageProcessor, the one receiving on UDP 9761: gateways a test builds take it, so
+        /// no other processor runs beside the program's.
+        /// </summary>
+        public MessageProcessor Processor
+        {
+            get { return (MessageProcessor)typeof(Home).GetField("msgProcessor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Home); }
+        }
+
+        /// <summary>
+        /// Runs an action on Home's UI thread; throws if the thread has not run it within a minute,
+        /// so a blocked UI thread fails the test instead of hanging the run.
+        /// </summary>
         public T Ui<T>(Func<T> action)
         {
-            return (T)Home.Invoke(action);
+            IAsyncResult call = Home.BeginInvoke(action);
+            if (!call.AsyncWaitHandle.WaitOne(60000))
+            {
+                throw new TimeoutException("the UI thread did not run the call within a minute");
+            }
+            return (T)Home.EndInvoke(call);
         }
 
         public void Ui(Action action)
         {
-            Home.Invoke(action);
+            Ui<object>(() => { action(); return null; });
         }
 
         /// <summary>Checks the condition on the UI thread four times a second until it holds or the time runs out.</summary>

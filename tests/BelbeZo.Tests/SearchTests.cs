@@ -50,7 +50,8 @@ namespace BelbeZo.Tests
                 }
                 Assert.Equal(want, seen);
                 Assert.Equal(3, rows);
-                Assert.Equal("3", fixture.Ui(() => fixture.Home.lblDeviceCount.Text));
+                // GatewayManager's 2 s poll sets the count after the rows may already show.
+                Assert.True(fixture.WaitFor(() => fixture.Home.lblDeviceCount.Text == "3", 20));
                 gateway lobby = fixture.Ui(() => fixture.Home.GwManager.getGatewayList().First(g => g.IPv4Address == "127.0.0.2"));
                 Assert.Equal("1.4.2", lobby.Version);
                 Assert.Equal("East Window 1A 0, West Window 2B 50, Skylight 3C 100",

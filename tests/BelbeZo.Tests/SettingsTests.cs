@@ -35,7 +35,7 @@ namespace BelbeZo.Tests
 
         private gateway NewGateway(string ip)
         {
-            return new gateway(ip, Field<MessageProcessor>("msgProcessor"));
+            return new gateway(ip, fixture.Processor);
         }
 
         /// <summary>Datagrams received within the time given, as text.</summary>

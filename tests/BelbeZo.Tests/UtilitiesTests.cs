@@ -17,6 +17,13 @@ namespace BelbeZo.Tests
     [Collection("Program")]
     public class UtilitiesTests
     {
+        private readonly ProgramFixture fixture;
+
+        public UtilitiesTests(ProgramFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         /// <summary>
         /// The parts of Home that pnlGateway and SortGateways read, on an unconstructed Home (no
         /// window, timers or sockets). Finalizers are suppressed because the objects were never
@@ -44,11 +51,9 @@ namespace BelbeZo.Tests
             return home;
         }
 
-        private static gateway NewGateway(string ip, GatewayStatus status)
+        private gateway NewGateway(string ip, GatewayStatus status)
         {
-            Home home = (Home)FormatterServices.GetUninitializedObject(typeof(Home));
-            GC.SuppressFinalize(home);
-            gateway g = new gateway(ip, new MessageProcessor(home, null));
+            gateway g = new gateway(ip, fixture.Processor);
             g.setStatusOfEndpoint(status);
             return g;
         }
