@@ -484,20 +484,21 @@ namespace BelbeZo
  
         /// <summary>
         /// Timer callback on a thread-pool thread. The timer is stopped first so a slow refresh
-        /// cannot overlap the next tick. It is only restarted after a successful view update. When
-        /// a refresh is already in progress, or either caught exception fires, the method returns
-        /// with the timer still stopped, so periodic updates cease until something else calls
-        /// Start.
+        /// cannot overlap the next tick. When a refresh is already in progress, this tick is
+        /// skipped and the timer started again. Otherwise it is only restarted after a successful
+        /// view update: when either caught exception fires, the method returns with the timer
+        /// still stopped, so periodic updates cease until something else calls Start.
         /// </summary>
         private void DetailedUserInterfaceTimerTask(object sender, ElapsedEventArgs e)
         {
             //If the previous iteration is still in progress, return
             updateGatewayViewTimer.Stop();
             
-            // Early return leaves updateGatewayViewTimer stopped; the 2000 ms cycle does not
-            // resume from this path.
+            // A refresh running elsewhere (the Remove handler's, or another panel's) only skips
+            // this tick; the 2000 ms cycle goes on.
             if ( Utilities.IsInRefresh() == true)
             {
+                updateGatewayViewTimer.Start();
                 return;
             }
             try

@@ -36,6 +36,8 @@ namespace BelbeZo
                 // Both settings must be applied before the first window is created, so they stay
                 // ahead of constructing Home.
                 Application.SetCompatibleTextRenderingDefault(false);
+                // An exception on the window's thread is reported and the window stays open.
+                Application.ThreadException += Application_ThreadException;
                 Application.Run(new Home());
             }
             catch (Exception ex)

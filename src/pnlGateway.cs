@@ -651,15 +651,6 @@ namespace BelbeZo
                 isIntiallyNotLoad = true;
                 this.parentForm.SortGateways();
             }
-            // Motors discovered after the row was opened get their tiles too: the open row's
-            // tiles are built again from the gateway's current motors.
-            if (pnlmotortileLabels != null && pnlGatewayBody.Controls.Count - 1 < gateWay.CoapMotors.Count)
-            {
-                pnlGatewayBody.Controls.Clear();
-                pnlmotortileLabels = null;
-                this.parentForm.ExpandGateway(this);
-                this.Height = pnlGatewayHeader.gateWayPanelTotalHeight;
-            }
             // Starts at 1 so the first child of the body panel is skipped; the motor tiles are
             // expected from index 1 on, and a child there that is not a PnlMotor makes the cast
             // give null.

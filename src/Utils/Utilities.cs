@@ -149,6 +149,15 @@ namespace BelbeZo.Utils
                         lv.Controls.Add(row);
                         rows.Add(row);
                     }
+                    else if (row.pnlmotortileLabels != null && row.pnlGatewayBody.Controls.Count - 1 < g.CoapMotors.Count)
+                    {
+                        // Motors discovered after the row was opened get their tiles too: the open
+                        // row's tiles are built again from the gateway's current motors.
+                        row.pnlGatewayBody.Controls.Clear();
+                        row.pnlmotortileLabels = null;
+                        frm.ExpandGateway(row);
+                        row.Height = row.pnlGatewayHeader.gateWayPanelTotalHeight;
+                    }
 
                     row.updatepnlGateway(g, frm);
                 }

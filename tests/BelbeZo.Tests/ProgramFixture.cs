@@ -27,6 +27,9 @@ namespace BelbeZo.Tests
             Properties.Settings.Default.MulticastTargetAddress = "127.0.0.1";
             Properties.Settings.Default.BroadcastTargetAddress = "127.0.0.1";
             ManualResetEvent shown = new ManualResetEvent(false);
+            // Program.Main's handler of exceptions on the window's thread.
+            Application.ThreadException += (ThreadExceptionEventHandler)Delegate.CreateDelegate(typeof(ThreadExceptionEventHandler),
+                typeof(Home).Assembly.GetType("BelbeZo.Program").GetMethod("Application_ThreadException", BindingFlags.Static | BindingFlags.NonPublic));
             Thread ui = new Thread(() =>
             {
                 Home = new Home();
