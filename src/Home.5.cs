@@ -272,6 +272,13 @@ namespace BelbeZo
         /// </summary>
         public void refreshMotorGroupPriority(gateway gtway)
         {
+            // MessageProcessor calls this from its timer thread; the panels are redrawn on the
+            // window's thread, where the list refresh and the gear popup change them too.
+            if (pnlDeviceList.InvokeRequired)
+            {
+                pnlDeviceList.Invoke(new Action(() => refreshMotorGroupPriority(gtway)));
+                return;
+            }
             foreach (var control in pnlDeviceList.Controls)
             {
                 if (control is pnlGateway)

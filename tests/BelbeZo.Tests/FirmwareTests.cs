@@ -146,8 +146,9 @@ namespace BelbeZo.Tests
             using (GatewaySimProcess sim = new GatewaySimProcess("1"))
             {
                 fixture.Search("127.0.0.2-3");
-                // The window takes the version it shows as the one to replace.
-                Assert.True(fixture.WaitFor(() => fixture.Row("127.0.0.2") != null && fixture.Row("127.0.0.2").gateWay.Version != ""));
+                // The row shows its three motors (its first opening closes a gear popup), and the
+                // window takes the version it shows as the one to replace.
+                Assert.True(fixture.WaitFor(() => fixture.MotorRows("127.0.0.2").Count == 3 && fixture.Row("127.0.0.2").gateWay.Version != ""));
                 // The gear popup's Upgrade Firmware opens the window modally.
                 Button upgrade = fixture.Ui(() =>
                 {
