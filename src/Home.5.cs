@@ -276,7 +276,7 @@ namespace BelbeZo
             // window's thread, where the list refresh and the gear popup change them too.
             if (pnlDeviceList.InvokeRequired)
             {
-                pnlDeviceList.Invoke(new Action(() => refreshMotorGroupPriority(gtway)));
+                ThreadSafeFormControlHelper.ControlInvoke(pnlDeviceList, new Action(() => refreshMotorGroupPriority(gtway)));
                 return;
             }
             foreach (var control in pnlDeviceList.Controls)
