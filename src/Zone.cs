@@ -109,11 +109,13 @@ namespace BelbeZo
             CoapMotors = new List<CoapMotor>();
             
             // The timer is created stopped. pirTriggered starts it on each occupancy reading.
-            // AutoReset is left at its default, so it keeps firing each period after that.
+            // AutoReset is off, so it fires once per start, a timeout after the last reading.
             zLightTimeoutTimer = new System.Timers.Timer(zLightTimeout);
+            zLightTimeoutTimer.AutoReset = false;
             zLightTimeoutTimer.Elapsed += lightTimeoutElapsed;
             
             zBeaconTimeoutTimer = new System.Timers.Timer(zBeaconTimeout);
+            zBeaconTimeoutTimer.AutoReset = false;
             zBeaconTimeoutTimer.Elapsed += beaconTimeoutElapsed;
             
             zSensorsAveragesTimer = new System.Timers.Timer(2000);
@@ -207,9 +209,11 @@ namespace BelbeZo
             zBeaconTimeoutTimer.Close();
 
             zLightTimeoutTimer = new System.Timers.Timer(zLightTimeout);
+            zLightTimeoutTimer.AutoReset = false;
             zLightTimeoutTimer.Elapsed += lightTimeoutElapsed;
 
             zBeaconTimeoutTimer = new System.Timers.Timer(zBeaconTimeout);
+            zBeaconTimeoutTimer.AutoReset = false;
             zBeaconTimeoutTimer.Elapsed += beaconTimeoutElapsed;
         }
 
@@ -743,6 +747,7 @@ namespace BelbeZo
 
             foreach(gateway g in zoneGateways)
             {
+                g.gwNewSensorValueReceivedFromMsgProcessor -= zoneSensorValuesReceivedEventHandler;
                 gatewayManager.removeGateway(g);
             }
 
@@ -789,7 +794,7 @@ namespace BelbeZo
 
         // set beacon intensities (0 to 255), last four color temperature for white.
         public void setZoneBeacons(int r, int g, int b, int w, int fadeTimeMs) {
-            setBeacons(r, g, b, w, 255, 0);
+            setBeacons(r, g, b, w, 255, fadeTimeMs);
         }
 
         // intensity, cool and fade time.
@@ -992,8 +997,7 @@ namespace BelbeZo
         }
 
         /// <summary>
-        /// Aborts zoneThread, which throws if the thread was never started. Timers are stopped and
-        /// closed, but zSensorsAveragesTimer keeps running.
+        /// Aborts zoneThread and stops and closes the timers, the sensor averaging one included.
         /// </summary>
         public void Terminate()
         {
@@ -1005,6 +1009,8 @@ namespace BelbeZo
 
             zLightTimeoutTimer.Close();
             zBeaconTimeoutTimer.Close();
+            zSensorsAveragesTimer.Stop();
+            zSensorsAveragesTimer.Close();
         }
 
         public void SetBlindsPosition(int pecentPosition)

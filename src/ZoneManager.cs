@@ -144,7 +144,10 @@ namespace BelbeZo
         {
             removeAll();
             threadStarted = false;
-            zoneManagerThread.Abort();
+            if (zoneManagerThread != null)
+            {
+                zoneManagerThread.Abort();
+            }
         }
         /// <summary>
         /// The zone set is iterated without a lock. A change from another thread throws

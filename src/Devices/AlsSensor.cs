@@ -135,7 +135,7 @@ namespace BelbeZo.Devices
             String result;
             PeterO.Cbor.CBORObject cbor = null;
             string presentValue = "";
-            string multiplierValue = "";
+            string multiplierValue = "0";
             if (msg.ContentType == (int)CoAP.MediaType.ApplicationCbor)
             {
                 cbor = PeterO.Cbor.CBORObject.DecodeFromBytes(msg.Payload);
@@ -164,10 +164,11 @@ namespace BelbeZo.Devices
             else if (msg.ContentType == (int)CoAP.MediaType.TextPlain)
             {
                 result = msg.PayloadString;
-                // Plain-text replies are a flat comma list of key,value pairs. Each key is matched
-                // and the entry after it is read as its value.
+                // Plain-text replies are a flat comma list of key,value pairs. Keys are read at
+                // every other entry, each with the entry after it as its value, so a value is never
+                // taken for a key. A reply without m keeps the multiplier at 0.
                 string[] decode = result.Split(',');
-                for (int i = 0; i < decode.Length; i++)
+                for (int i = 0; i + 1 < decode.Length; i += 2)
                 {
                     if (decode[i] == "n")
                     {

@@ -179,12 +179,12 @@ namespace BelbeZo.Devices
         }
 
         /// <summary>
-        /// The payload is fixed. c, lw, wd and ft are not used, so every call sends the same 4000 K
-        /// command.
+        /// Sends c as the intensity of a 4000 K command; the rest of the payload is fixed, and lw,
+        /// wd and ft are not used.
         /// </summary>
         public void setCool(int c, double lw, double wd, double ft)
         {
-            string value = ",10,uuid,2001-17-5410ec01d6e4,n,d0.1_TrofferLight,u,K,cl,color,m,0,a,100,ca,10,pi,100,vi,4000,at,500,";
+            string value = ",10,uuid,2001-17-5410ec01d6e4,n,d0.1_TrofferLight,u,K,cl,color,m,0,a,100,ca,10,pi," + c + ",vi,4000,at,500,";
 
             ASCIIEncoding ascii = new ASCIIEncoding();
             byte[] payload = ascii.GetBytes(value);

@@ -76,14 +76,14 @@ namespace BelbeZo.Devices
         internal void Open()
         {
             name.ToUpper();
-            // Open and Close both reset intensity to 0, even though Open moves to 100 percent.
+            // Intensity records the position moved to: 100 percent on Open, 0 on Close.
             string value = ",10,uuid," + uuid + ",vs,sdn.move.up,vi,100,type,percent,n," + name + ",u,NA,cl," + _class +
                 ",m,0,a,100,ca,10,limit,12758,percent,100,pulse,2000,";
 
             ASCIIEncoding ascii = new ASCIIEncoding();
             byte[] payload = ascii.GetBytes(value);
             Helpers.DoPutRequest(payload, url, 0);
-            intensity = 0;
+            intensity = 100;
         }
 
         internal void Close()
@@ -126,9 +126,8 @@ namespace BelbeZo.Devices
                 val = 100;
             }
 
-            // Passes 3700 as the position, so both toggle states send the same position. Only the
-            // recorded intensity alternates between 100 and 0.
-            Ki(3700, val, 0);
+            // The position and the recorded intensity alternate between 100 (open) and 0 (closed).
+            Ki(val, val, 0);
         }
 
 

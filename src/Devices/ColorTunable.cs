@@ -49,6 +49,7 @@ namespace BelbeZo.Devices
             ASCIIEncoding ascii = new ASCIIEncoding();
             byte[] payload = ascii.GetBytes(value);
             Helpers.DoPutRequest(payload, url, 0);
+            intensity = val;
         }
 
         public override void Ki(int k, int i, int at)
