@@ -89,8 +89,8 @@ namespace BelbeZo
             rc.Width -= 1;
             rc.Height -= 1;
             
-            Pen p = new Pen(Color.FromArgb(236, 237, 239), 1);
-            e.Graphics.DrawRectangle(p, rc);
+            using (Pen p = new Pen(Color.FromArgb(236, 237, 239), 1))
+                e.Graphics.DrawRectangle(p, rc);
 
 
         }

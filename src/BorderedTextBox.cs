@@ -84,8 +84,8 @@ namespace BelbeZo
             rc.Height -= 1;
 
             
-            Pen p = new Pen(Color.FromArgb(210, 210, 210), 1);
-            e.Graphics.DrawRectangle(p, rc);
+            using (Pen p = new Pen(Color.FromArgb(210, 210, 210), 1))
+                e.Graphics.DrawRectangle(p, rc);
 
 
 

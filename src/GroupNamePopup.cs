@@ -68,7 +68,7 @@ namespace BelbeZo
             {
                 gateway gateway = this.parentGroupForm.gwmanager.getGatewayByAddress(this.gatewayNameToUpdate.IPv4Address.ToString());
                 // The popup is stored on the gateway that gwmanager returns for this address.
-                // closePopup clears it again.
+                // closePopup and a saved name clear it again.
                 gateway.groupNamePopupObj = this;
                 retry = 0;
                 labelStatus.Visible = true;
@@ -108,7 +108,8 @@ namespace BelbeZo
             if(this.gatewayNameToUpdate != null)
             {
                 gateway gateway = this.gatewayNameToUpdate;
-                gateway.SetGroupLabel(this.groupid, txtGroupname.Text);
+                gateway.SetGroupLabel(this.groupid, txtGroupname.Text.Trim());
+                isNameReceivedFrimGateway = false;
 
                 // The continuation runs on a thread-pool thread, so it must go through
                 // waitandgetGropLabels, which marshals back to the UI thread. The 1000 ms pause
@@ -120,11 +121,11 @@ namespace BelbeZo
 
         private void waitandgetGropLabels()
         {
-            // Invoke is needed because the delay continuations run off the UI thread, and the
-            // polling code reads controls and form state.
-            this.Invoke(new Action(() => {
+            // The delay continuations run off the UI thread, and the polling code reads controls
+            // and form state; a disposed form is skipped.
+            ThreadSafeFormControlHelper.ControlInvoke(this, () => {
                 this.getUpdatedName_fromGateway();
-            }));
+            });
         }
 
         private void getUpdatedName_fromGateway()
@@ -137,7 +138,8 @@ namespace BelbeZo
                     this.parentGroupForm.gwmanager.FetchGroupLabels(gateway);
 
                     // Polling repeats every 5 s. It stops only once updatedNameReceived has set
-                    // isNameReceivedFrimGateway, or when gatewayNameToUpdate is null.
+                    // isNameReceivedFrimGateway, when gatewayNameToUpdate is null, or once the form
+                    // is disposed.
                     Task.Delay(5000).ContinueWith(t => this.waitandgetGropLabels());
                 }
             }
@@ -174,6 +176,7 @@ namespace BelbeZo
             if (txtGroupname.Text.Trim() == currentNameinGateway)
             {
                 labelStatus.Visible = false;
+                this.parentGroupForm.gwmanager.getGatewayByAddress(this.gatewayNameToUpdate.IPv4Address.ToString()).groupNamePopupObj = null;
                 this.parentGroupForm.refreshGroupNames();
 
                 // Close on a modal dialog returns control to ShowDialog's caller after this

@@ -40,6 +40,7 @@ namespace BelbeZo
         public MotorNamePopup(List<gateway> gateways, string TitleText = "")
         {
             Gateways = gateways;
+            ListOfMotorToModify = new List<CoapMotor>();
             InitializeComponent();
             currentTitle = TitleText;
 
@@ -110,7 +111,7 @@ namespace BelbeZo
                 labelStatus.Text = "Please enter name to save.";
                 return;
             }
-            Regex rgx = new Regex("[a-zA-Z0-9@#$%&*+\\-_(),+':;?.,![\\]\\s\\\\/]+$");
+            Regex rgx = new Regex("^[a-zA-Z0-9@#$%&*+\\-_(),+':;?.,![\\]\\s\\\\/]+$");
             System.Text.RegularExpressions.Match matcher = rgx.Match(txtmotoroname.Text);
             if (!matcher.Success)
             {
@@ -126,7 +127,7 @@ namespace BelbeZo
                 // Registers this dialog with the gateway manager before the read-back request is
                 // issued.
                 homeClass.GwManager.gatewaynamePopup = this;
-                gw.AssignLabel(txtmotoroname.Text);
+                gw.AssignLabel(txtmotoroname.Text.Trim());
                 // This fixed one-second pause between sending and reading back runs on the UI
                 // thread, so the dialog does not repaint during it.
                 Thread.Sleep(1000);
@@ -174,7 +175,7 @@ namespace BelbeZo
                 labelStatus.Text = "Please enter name to save.";
                 return;
             }
-            Regex rgx = new Regex("[a-zA-Z0-9@#$%&*+\\-_(),+':;?.,![\\]\\s\\\\/]+$");
+            Regex rgx = new Regex("^[a-zA-Z0-9@#$%&*+\\-_(),+':;?.,![\\]\\s\\\\/]+$");
             System.Text.RegularExpressions.Match matcher = rgx.Match(txtmotoroname.Text);
             if (!matcher.Success)
             {

@@ -150,9 +150,9 @@ namespace BelbeZo
                 try
                 {
                     string destPath = "C:/ProgramData/Sydera/";
-                    if (File.Exists(destPath + fileName) == false)
+                    if (Path.GetFullPath(openFileDialogProject.FileName) != Path.GetFullPath(destPath + fileName))
                     {
-                        File.Copy(openFileDialogProject.FileName, destPath + fileName);
+                        File.Copy(openFileDialogProject.FileName, destPath + fileName, true);
                     }
                     gatewayFirmwareUpgrade(fileName, Home.getLocalIp(null, 10));
                 }

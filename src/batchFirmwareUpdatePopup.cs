@@ -323,12 +323,12 @@ namespace BelbeZo
             
             if (selectCheckBox.Checked)
             {
-                // Every control in pnlGatewaysSelector is cast to panelGateway. Each panel box is
-                // flagged before it is toggled, and this loop keeps selectedPanelGateways up to
-                // date itself.
+                // Every control in pnlGatewaysSelector is cast to panelGateway. Each panel box that
+                // changes is flagged before it is toggled, and this loop keeps
+                // selectedPanelGateways up to date itself.
                 foreach (var unselectedPanel in pnlGatewaysSelector.Controls)
                 {
-                    ((panelGateway)unselectedPanel).gatewaySelectBox.isNeedToIgnoreClickEvent = true;
+                    ((panelGateway)unselectedPanel).gatewaySelectBox.isNeedToIgnoreClickEvent = !((panelGateway)unselectedPanel).gatewaySelectBox.Checked;
                     ((panelGateway)unselectedPanel).gatewaySelectBox.Checked = true;
                     // The Contains check keeps a panel from being listed twice.
                     if (!selectedPanelGateways.Contains(((panelGateway)unselectedPanel)))
@@ -341,7 +341,7 @@ namespace BelbeZo
             {
                 foreach (var selectedpanel in pnlGatewaysSelector.Controls)
                 {
-                    ((panelGateway)selectedpanel).gatewaySelectBox.isNeedToIgnoreClickEvent = true;
+                    ((panelGateway)selectedpanel).gatewaySelectBox.isNeedToIgnoreClickEvent = ((panelGateway)selectedpanel).gatewaySelectBox.Checked;
                     ((panelGateway)selectedpanel).gatewaySelectBox.Checked = false;
                     if (selectedPanelGateways.Contains(((panelGateway)selectedpanel)))
                     {
@@ -402,11 +402,11 @@ namespace BelbeZo
                 try
                 {
                     string destPath = "C:/ProgramData/Sydera/";
-                    // An existing file of the same name in the served folder is kept, not
-                    // overwritten. The gateways then load the copy already there.
-                    if (File.Exists(destPath + fileName) == false)
+                    // An older file of the same name in the served folder is overwritten, unless
+                    // the picked file is that file itself.
+                    if (Path.GetFullPath(openFileDialogProject.FileName) != Path.GetFullPath(destPath + fileName))
                     {
-                        File.Copy(openFileDialogProject.FileName, destPath + fileName);
+                        File.Copy(openFileDialogProject.FileName, destPath + fileName, true);
                     }                                        
                     gatewayFirmwareUpgrade_Click(fileName, Home.getLocalIp(null, 10), selectedPanelGateways);
                 }
@@ -694,7 +694,7 @@ namespace BelbeZo
                 }
                 else
                 {
-                    LogManager.Log.Instance.Logger.Info("TFTP - Service Status - " + TptpService.Status);
+                    LogManager.Log.Instance.Logger.Info("TFTP - Service not installed");
                     rtnVal = 2;
                 }
             }
@@ -754,7 +754,7 @@ namespace BelbeZo
                 }
                 else
                 {
-                    LogManager.Log.Instance.Logger.Info("TFTP - Service Status - " + TptpService.Status);
+                    LogManager.Log.Instance.Logger.Info("TFTP - Service not installed");
                     rtnVal = 2;
                 }
             }
@@ -1094,13 +1094,13 @@ namespace BelbeZo
                                             }
                                             // Reached when isNewFirmwareLoaded is true or
                                             // retryLoad has reached 3. The log line records which
-                                            // of the two it was.
+                                            // of the two it was; the latter fails as a timeout.
                                             LogManager.Log.Instance.Logger.Info("----- FIRMWARE UPGRADED FOR GATEWAY:" + item.lblGateWayIpAddress.Text + " isNewFirmwareLoaded= " + foundGateway.isNewFirmwareLoaded + " -----");
                                             item.pgrUpdateProgress.Value = 100;
                                             item.pgrUpdateProgress.Refresh();
                                             item.pgrUpdateProgress.Update();
-                                            showTxt(item.lblGateWayUpdatedStatusValue, item.pgrUpdateProgress, "Firmware Updated.", 1);
-                                            installedGatewayIp.Add(item.lblGateWayIpAddress.Text);
+                                            showTxt(item.lblGateWayUpdatedStatusValue, item.pgrUpdateProgress, foundGateway.isNewFirmwareLoaded ? "Firmware Updated." : "Install failed. Please try again.", foundGateway.isNewFirmwareLoaded ? 1 : 2);
+                                            (foundGateway.isNewFirmwareLoaded ? installedGatewayIp : timoutGatewayIp).Add(item.lblGateWayIpAddress.Text);
 
                                             item.gatewaySelectBox.isCalledAfterUpdateComplete = true;
                                             item.gatewaySelectBox.Checked = false;

@@ -5,6 +5,7 @@ using BelbeZo.Utils;
 using System;
 using System.Collections;
 using System.Drawing;
+using System.Linq;
 using System.Media;
 using System.Timers;
 using System.Windows.Forms;
@@ -54,7 +55,7 @@ namespace BelbeZo
             BackColor = Color.Empty;
             Height = parentForm.GATEWAY_HEADER_HEIGHT;
             Name = g.IPv4Address;
-            gatewayIPInNumber = Convert.ToInt64(g.IPv4Address.Replace(".", ""));
+            gatewayIPInNumber = g.IPv4Address.Split('.').Aggregate(0L, (n, octet) => n * 256 + Convert.ToInt64(octet));
             gatewayName = g.GatewayLabel;
             pnlGatewayHeader = new PnlGatewayHeader();
             pnlGatewayHeader.Height = parentForm.GATEWAY_HEADER_HEIGHT;
@@ -393,7 +394,7 @@ namespace BelbeZo
         /// form's sort button. A label text matching none of the four known captions, and "Sort By"
         /// itself, fall back to the motor-count order.
         /// </summary>
-        public int GetGatewayPostion(Home frm, Panel gatewayListPanel, int currentIP, string currentName = "", bool isinitialRender = false)
+        public int GetGatewayPostion(Home frm, Panel gatewayListPanel, long currentIP, string currentName = "", bool isinitialRender = false)
         {
             int sortIndex = 3;
             if (frm.btnGatewaySort.lblText.Text == "Sort By")
@@ -439,9 +440,6 @@ namespace BelbeZo
                         if (pnlGatewaytile.gateWay.CoapMotors.Count > 0)
                         {
                             arrOffline.Add(pnlGatewaytile.gatewayIPInNumber);
-                            // currentIP is an int while gatewayIPInNumber is a long, so this
-                            // comparison widens currentIP; addresses whose joined digits exceed
-                            // int range can never match.
                             if (currentIP == pnlGatewaytile.gatewayIPInNumber)
                             {
                                 isCurrentSortOrderOnlyFortheMotors = true;
@@ -468,9 +466,6 @@ namespace BelbeZo
 
             if (sortIndex == 1)
             {
-                // IndexOf on a list of boxed longs searches with a boxed int, and Equals between
-                // different boxed types is false, so this can return -1 even when the address is
-                // present.
                 positionIndex = arrOnline.IndexOf(currentIP);
             }
             else if (sortIndex == 2)

@@ -77,6 +77,100 @@ namespace BelbeZo.Tests
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
+        /// <summary>A gateway in the shared manager's list, reported Online.</summary>
+        private gateway Listed(string ip)
+        {
+            gateway g = new gateway(ip, fixture.Processor);
+            g.setStatusOfEndpoint(GatewayStatus.Online);
+            fixture.Ui(() => fixture.Home.GwManager.addGateway(g));
+            return g;
+        }
+
+        [Fact]
+        public void BatchSelectAllOverAPickedRowThenAFileOfAServedName()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "belbezo-firmware")).FullName;
+            File.WriteAllBytes(Path.Combine(folder, "fw-2.3.0.bin"), new byte[1500]);
+            // An older file of that name, served by an earlier run.
+            File.WriteAllBytes(Directory.CreateDirectory("C:/ProgramData/Sydera").FullName + "/fw-2.3.0.bin", new byte[10]);
+            gateway a = Listed("127.0.0.132"), b = Listed("127.0.0.133");
+            batchFirmwareUpdatePopup popup = null;
+            try
+            {
+                Button browse = fixture.Ui(() =>
+                {
+                    popup = new batchFirmwareUpdatePopup(fixture.Home);
+                    popup.Show();
+                    panelGateway rowA = ProgramFixture.Find<panelGateway>(popup, p => p.gateway == a);
+                    // Row A picked, then Select All, then row A taken out again.
+                    rowA.gatewaySelectBox.Checked = true;
+                    ProgramFixture.Find<CustomCheckBox>(popup, c => !(c.Parent is panelGateway)).Checked = true;
+                    rowA.gatewaySelectBox.Checked = false;
+                    Assert.DoesNotContain(rowA, popup.selectedPanelGateways);
+                    Assert.Contains(ProgramFixture.Find<panelGateway>(popup, p => p.gateway == b), popup.selectedPanelGateways);
+                    ((OpenFileDialog)typeof(batchFirmwareUpdatePopup).GetField("openFileDialogProject", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup)).InitialDirectory = folder;
+                    return ProgramFixture.Find<Button>(popup, x => x.Name == "OpenFileBrowserButton");
+                });
+                fixture.Home.BeginInvoke(new Action(() => browse.PerformClick()));
+                PickFile(Path.Combine(folder, "fw-2.3.0.bin"));
+                Assert.Equal("Are you sure you want to continue with firmware loading?", AnswerMessageBox(DialogResult.No));
+                Assert.Equal(1500, new FileInfo("C:/ProgramData/Sydera/fw-2.3.0.bin").Length);
+            }
+            finally
+            {
+                fixture.Ui(() =>
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" || f.GetType().Name == "DialogForm").ToList())
+                    {
+                        open.Close();
+                    }
+                    if (popup != null)
+                    {
+                        Call(popup, "picClose_Click", null, EventArgs.Empty);
+                    }
+                    fixture.Home.GwManager.removeGateway(a);
+                    fixture.Home.GwManager.removeGateway(b);
+                });
+            }
+        }
+
+        [Fact]
+        public void InstallNeverTakenAfterThreeRetriesEndsAsATimeout()
+        {
+            gateway g = Listed(GatewayIp);
+            g.isTFTP_install_command_sent = true;
+            batchFirmwareUpdatePopup popup = null;
+            try
+            {
+                string status = fixture.Ui(() =>
+                {
+                    popup = new batchFirmwareUpdatePopup(fixture.Home);
+                    // The run's last check: the file served, the install sent three times and the
+                    // gateway back Online without reporting new firmware.
+                    panelGateway item = new panelGateway(g) { isLoadCommandSent = true, isLoadedStatus = true, isFirmwareTransferedStatus = true, isInstallCommandCalled = true, StatusTimeout = 40, retryLoad = 3 };
+                    popup.isFirmwareUpgradeClick = true;
+                    popup.selectedPanelGateways.Add(item);
+                    Set(popup, "tempselectedPanelGateways", new List<panelGateway> { item });
+                    Set(popup, "servedGatewayIp", new List<string> { GatewayIp });
+                    foreach (string list in new[] { "installedGatewayIp", "timoutGatewayIp", "notLoadedGatewayIp" })
+                    {
+                        Set(popup, list, new List<string>());
+                    }
+                    Call(popup, "tmr_GatewayStatus_Tick", null, EventArgs.Empty);
+                    return item.lblGateWayUpdatedStatusValue.Text;
+                });
+                Assert.Equal("Install failed. Please try again.", status);
+            }
+            finally
+            {
+                fixture.Ui(() =>
+                {
+                    popup?.Dispose();
+                    fixture.Home.GwManager.removeGateway(g);
+                });
+            }
+        }
+
         [Fact]
         public void BatchRunServesTheFileReadsTheLogAndInstallsTheNewVersion()
         {
@@ -143,6 +237,7 @@ namespace BelbeZo.Tests
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "belbezo-firmware")).FullName;
             File.WriteAllText(Path.Combine(folder, "notes.txt"), "not firmware");
             File.WriteAllBytes(Path.Combine(folder, "fw-2.2.0.bin"), new byte[1500]);
+            File.WriteAllBytes(Directory.CreateDirectory("C:/ProgramData/Sydera").FullName + "/fw-2.2.0.bin", new byte[10]);
             using (GatewaySimProcess sim = new GatewaySimProcess("1"))
             {
                 fixture.Search("127.0.0.2-3");
@@ -171,6 +266,7 @@ namespace BelbeZo.Tests
                     fixture.Home.BeginInvoke(new Action(() => browse.PerformClick()));
                     PickFile(Path.Combine(folder, "fw-2.2.0.bin"));
                     Assert.Equal("Are you sure you want to continue with firmware loading?", AnswerMessageBox(DialogResult.Yes));
+                    Assert.Equal(1500, new FileInfo("C:/ProgramData/Sydera/fw-2.2.0.bin").Length);
                     Assert.Equal("Gateway 127.0.0.2 was successfully updated.", AnswerMessageBox(DialogResult.OK, 90));
                     Assert.True(sim.Printed("[127.0.0.2]   load: fw-2.2.0.bin"));
                     Assert.True(sim.Printed("[127.0.0.2] back up, firmware 2.2.0"));

@@ -150,6 +150,11 @@ namespace BelbeZo.Tests
                     });
                     Assert.Equal("motorgroup/set/label/2/Skylights", ReceiveUntil(port, "motorgroup/set/").Last());
 
+                    // A first reply with the old name: the name is sent again and read back again.
+                    program.Ui(() => popup.updatedNameReceived(row.gateWay, "Group 2"));
+                    Assert.Equal("motorgroup/set/label/2/Skylights", ReceiveUntil(port, "motorgroup/set/").Last());
+                    Assert.StartsWith("motorgroup/get/label/", ReceiveUntil(port, "motorgroup/get/").Last());
+
                     // The gateway's "Group ID 2 is named as Skylights" reply, as MessageProcessor passes it on.
                     program.Ui(() =>
                     {
@@ -193,6 +198,27 @@ namespace BelbeZo.Tests
                 program.Ui(() => popup.checkGatewayNameSaved("Front Lobby"));
                 Assert.True(program.Ui(() => popup.IsDisposed || !popup.Visible));
             }
+        }
+
+        [Fact]
+        public void NamePopupsOpenFromEachListAndRefuseBarredCharacters()
+        {
+            pnlGateway row = NewRow();
+            program.Ui(() =>
+            {
+                MotorNamePopup fromGateways = new MotorNamePopup(new List<gateway> { row.gateWay }, "Lobby");
+                fromGateways.Show();
+                Find<Button>(fromGateways, b => b.Text == "Cancel").PerformClick();
+                foreach (MotorNamePopup p in new[] { new MotorNamePopup(row.gateWay, "Lobby"), new MotorNamePopup(row.gateWay.CoapMotors, "Motor 1") })
+                {
+                    p.homeClass = program.Home;
+                    p.Show();
+                    Find<BorderedTextBox>(p, t => true).Text = "Lobby <1> A";
+                    Find<Button>(p, b => b.Text == "Save").PerformClick();
+                    Assert.NotNull(Find<Label>(p, l => l.Text == "Please enter valid characters."));
+                    p.Close();
+                }
+            });
         }
 
         [Fact]

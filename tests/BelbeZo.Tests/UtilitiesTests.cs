@@ -100,5 +100,19 @@ namespace BelbeZo.Tests
             Assert.Same(wentOffline, row.gateWay);
             Assert.Equal("offline", row.btnExpand.Tag);
         }
+
+        [Fact]
+        public void IpAddressOrderFollowsTheAddressesNumbers()
+        {
+            Home home = NewListHome();
+            List<gateway> gateways = new[] { "127.0.1.12", "127.0.11.2", "127.0.0.100" }.Select(ip => NewGateway(ip, GatewayStatus.Online)).ToList();
+            Utilities.updateGatewayListView(home.pnlDeviceList, gateways, home);
+            home.btnGatewaySort.lblText.Text = "IP Address";
+
+            home.SortGateways();
+            Assert.Equal(new[] { "127.0.11.2", "127.0.1.12", "127.0.0.100" }, Rows(home).Select(r => r.gateWay.IPv4Address));
+            // 127.0.1.12 as a number, second in the rising order.
+            Assert.Equal(1, Rows(home)[0].GetGatewayPostion(home, home.pnlDeviceList, 2130706700));
+        }
     }
 }
