@@ -369,8 +369,10 @@ namespace BelbeZo
 
             try
             {
-                StreamReader streamReader = new StreamReader(fileName);
-                strJsonProject = streamReader.ReadToEnd();
+                using (StreamReader streamReader = new StreamReader(fileName))
+                {
+                    strJsonProject = streamReader.ReadToEnd();
+                }
             }
             catch (Exception eX)
             {
@@ -750,9 +752,11 @@ namespace BelbeZo
                 catch (Exception)
                 {
                     System.Windows.Forms.MessageBox.Show("Unable to save the report in the path. Please make sure the file is not opened already and try again. ", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    fd.Dispose();
                     return;
                 }
             }
+            fd.Dispose();
 
             closeGatewaySettingsPopup();
         }
@@ -848,6 +852,7 @@ namespace BelbeZo
             advancedSearch.Left = this.Left;
 
             advancedSearch.ShowDialog();
+            advancedSearch.Dispose();
         }
 
         private void btnGatewaySortChanged(object sender, EventArgs e)

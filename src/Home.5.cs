@@ -496,6 +496,7 @@ namespace BelbeZo
             rect.Height -= 1;
             Pen pn = new Pen(Color.FromArgb(236, 237, 239), 5);
             e.Graphics.DrawRectangle(pn, rect);
+            pn.Dispose();
 
         }
 
@@ -506,6 +507,7 @@ namespace BelbeZo
             rect.Height -= 1;
             Pen pn = new Pen(Color.FromArgb(236, 237, 239), 5);
             e.Graphics.DrawRectangle(pn, rect);
+            pn.Dispose();
 
         }
 
@@ -1070,7 +1072,8 @@ namespace BelbeZo
                         {
                             // Submit wrote the selected row's tag to chosenInterfaceName.
                             string newlocalip = applyThisipinfodict[localVar.gc.chosenInterfaceName] as string;
-                            setLocalIp(newlocalip);
+                            // The settings text boxes belong to the window's thread.
+                            localVar.gc.Invoke(new MethodInvoker(() => setLocalIp(newlocalip)));
                         }
                         // The chooser is closed whether or not a choice was applied.
                         localVar.gc.CloseAllOtherPopups("pnlRemIp");

@@ -58,14 +58,13 @@ namespace BelbeZo
             var completedCount = 0;
             List<gateway> GatewayList = GwManager.getGatewayList();
 
-            // The loop stops at the first unfinished gateway, so the count covers only the leading
-            // run of finished ones.
+            // Every finished gateway is counted, wherever it stands in the list.
             foreach (var gw in GatewayList)
             {
                 if (gw.isRestCommandSend != 1)
                 {
                     allCompleted = false;
-                    break;
+                    continue;
                 }
 
                 completedCount++;

@@ -141,8 +141,10 @@ namespace BelbeZo
 
         private void GUIAliveMessageHandler(object source, StatusEventArgs e)
         {
-            //Asynchronously call the RunWorkerAsync method of GwListViewBackgroundWorker
-            GwListViewBackgroundWorker.RunWorkerAsync(e);
+            //Asynchronously call the RunWorkerAsync method of GwListViewBackgroundWorker, unless
+            //the previous run's completion is still pending
+            if (!GwListViewBackgroundWorker.IsBusy)
+                GwListViewBackgroundWorker.RunWorkerAsync(e);
         }
 
 
@@ -345,6 +347,7 @@ namespace BelbeZo
                     content = p.StandardOutput.ReadLine();
                     Models.SingletonBase<BelbeZo.LogManager.Log>.Instance.Logger.Info(content);
                 }
+                p.Dispose();
 
                 return;
             });
@@ -485,9 +488,8 @@ namespace BelbeZo
         /// <summary>
         /// Timer callback on a thread-pool thread. The timer is stopped first so a slow refresh
         /// cannot overlap the next tick. When a refresh is already in progress, this tick is
-        /// skipped and the timer started again. Otherwise it is only restarted after a successful
-        /// view update: when either caught exception fires, the method returns with the timer
-        /// still stopped, so periodic updates cease until something else calls Start.
+        /// skipped and the timer started again. Otherwise it is restarted once the view update
+        /// ends, whether it returned normally or threw one of the caught exceptions.
         /// </summary>
         private void DetailedUserInterfaceTimerTask(object sender, ElapsedEventArgs e)
         {
@@ -504,11 +506,6 @@ namespace BelbeZo
             try
             {
                 this.updateGatewaysTabView(pnlDeviceList);
-                
-                // Restart happens only here, after updateGatewaysTabView returns normally, so at
-                // most one refresh runs at a time.
-                updateGatewayViewTimer.Start();
-                
             }
             catch (System.InvalidOperationException ex)
             {
@@ -520,7 +517,12 @@ namespace BelbeZo
                 Utilities.DEBUG_MSG(BelbeZo.Utils.LogLevel.None, MethodBase.GetCurrentMethod().Name + " Null reference exception thrown" + ex.ToString(), true);
                 Models.SingletonBase<BelbeZo.LogManager.Log>.Instance.Logger.Error(ex.Message, ex);
             }
-           
+            finally
+            {
+                // Restart happens only here, after updateGatewaysTabView ends, so at most one
+                // refresh runs at a time.
+                updateGatewayViewTimer.Start();
+            }
         }
 
         private void GatewayConnected(object sender, EventArgs e)

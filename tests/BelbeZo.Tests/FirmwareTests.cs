@@ -78,6 +78,16 @@ namespace BelbeZo.Tests
         }
 
         [Fact]
+        public void FirmwareStatesInQuickSuccessionReachTheWindowWithoutError()
+        {
+            // Two states handed on before the window's worker has completed its first run.
+            StatusUpdateReceivedEventHandler raise = (StatusUpdateReceivedEventHandler)typeof(MessageProcessor)
+                .GetField("OnStatusMessage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fixture.Processor);
+            raise(fixture.Processor, new StatusEventArgs(GatewayIp, GatewayStatus.Loading));
+            raise(fixture.Processor, new StatusEventArgs(GatewayIp, GatewayStatus.LoadingCompleted));
+        }
+
+        [Fact]
         public void BatchRunServesTheFileReadsTheLogAndInstallsTheNewVersion()
         {
             GatewaySimProcess sim = new GatewaySimProcess(GatewayIp);

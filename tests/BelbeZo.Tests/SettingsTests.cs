@@ -188,6 +188,11 @@ namespace BelbeZo.Tests
         [Fact]
         public void RowSubmittedInTheIpChooserBecomesTheComputerIp()
         {
+            BorderedTextBox shown = Field<BorderedTextBox>("txtSettings_MulticastIP");
+            Thread ui = fixture.Ui(() => { shown.Text = "127.0.0.1"; return Thread.CurrentThread; });
+            bool offThread = false;
+            EventHandler watch = (s, e) => offThread |= Thread.CurrentThread != ui;
+            shown.textBox.TextChanged += watch;
             try
             {
                 fixture.Ui(() => fixture.Home.showAvailableiPAddress(new Dictionary<string, string> { { "lan0", "127.0.0.150" }, { "lan1", "127.0.0.151" } }, true));
@@ -203,9 +208,11 @@ namespace BelbeZo.Tests
 
                 Assert.True(fixture.WaitFor(() => chooser.IsDisposed && Field<BorderedTextBox>("txtSettings_MulticastIP").Text == "127.0.0.151", 10));
                 Assert.Equal("127.0.0.151", Properties.Settings.Default.ControlServerMulticastIPAddress);
+                Assert.False(offThread, "the chosen address was written from a pool thread");
             }
             finally
             {
+                shown.textBox.TextChanged -= watch;
                 Properties.Settings.Default.ControlServerMulticastIPAddress = "127.0.0.1";
             }
         }
