@@ -34,7 +34,7 @@ namespace BelbeZo
         private CoapServer coapServer;
 
         /// <summary>
-        /// Created in the constructor, but none of the list operations shown here take this lock.
+        /// Taken by the changes to gatewaysList, which replace the list instead of changing it.
         /// </summary>
         private object gwListLock;
         public int WiredGatewaysCount { get; set; }
@@ -86,7 +86,8 @@ namespace BelbeZo
 
         /// <summary>
         /// Static list of gateways, kept unique by IPv4Address in addGateway. The timer callback,
-        /// the message handler and the UI all read or change it.
+        /// the message handler and the UI all read or change it: a change puts a new list in its
+        /// place, so a loop on another thread goes on over the list it started with.
         /// </summary>
         private static List<gateway> gatewaysList = new List<gateway>();
         /// <summary>
@@ -102,12 +103,15 @@ namespace BelbeZo
             CommandTaskSleepDelay = 100;
             // If a gateway with the same IPv4Address is already listed, the call returns without
             // adding, so the first instance stays.
-            foreach(gateway g in gatewaysList)
+            lock (gwListLock)
             {
-                if(g.IPv4Address == gw.IPv4Address)
-                    return;
+                foreach(gateway g in gatewaysList)
+                {
+                    if(g.IPv4Address == gw.IPv4Address)
+                        return;
+                }
+                gatewaysList = new List<gateway>(gatewaysList) { gw };
             }
-            gatewaysList.Add(gw);
         }
 
         public void removeGateway(gateway g)
@@ -115,7 +119,8 @@ namespace BelbeZo
             // Marks the gateway Offline before removing it, so anything still holding a reference
             // sees that it has gone.
             g.setStatusOfEndpoint(GatewayStatus.Offline);
-            gatewaysList.Remove(g);
+            lock (gwListLock)
+                gatewaysList = gatewaysList.Where(x => x != g).ToList();
             // The command loop goes back to the 5000 ms idle sleep once the last gateway has been
             // removed.
             if (gatewaysList.Count == 0)
@@ -136,12 +141,13 @@ namespace BelbeZo
                 {         
                     g.setStatusOfEndpoint(GatewayStatus.Offline);
                 }
-                gatewaysList.Clear();
+                lock (gwListLock)
+                    gatewaysList = new List<gateway>();
             }
 
             if (gatewaysList_to_getImmediate_ipconfig.Count > 0)
             {
-                gatewaysList_to_getImmediate_ipconfig.Clear();
+                gatewaysList_to_getImmediate_ipconfig = new List<gateway>();
             }            
         }
 
@@ -869,7 +875,7 @@ namespace BelbeZo
                     {
                         g.getIpConfig();
                         if (gatewaysList_to_getImmediate_ipconfig.Contains(g) == false)
-                            gatewaysList_to_getImmediate_ipconfig.Add(g);
+                            gatewaysList_to_getImmediate_ipconfig = new List<gateway>(gatewaysList_to_getImmediate_ipconfig) { g };
                     }                    
                 }
 

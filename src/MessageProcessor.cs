@@ -79,6 +79,11 @@ namespace BelbeZo
         /// </summary>
         private Queue messageQueue = null;
 
+        /// <summary>
+        /// The receiver's socket, closed by Terminate so that the waiting receive ends and the port is freed
+        /// </summary>
+        private UdpClient receiverClient = null;
+
         private string msgText = "";
 
         public event StatusUpdateReceivedEventHandler OnStatusMessage;
@@ -90,7 +95,7 @@ namespace BelbeZo
         /// </summary>
         private void InitializeMessageProcessor()
         {
-            messageQueue = new Queue(2000, 2.0f);
+            messageQueue = Queue.Synchronized(new Queue(2000, 2.0f));
             receiverThreadStarted = true;
             receiverThread = new Thread(receiverTask);
             if (receiverThread != null)
@@ -110,6 +115,8 @@ namespace BelbeZo
             receiverThreadStarted = false;
             if(receiverThread != null)
                 receiverThread.Abort();
+            if (receiverClient != null)
+                receiverClient.Close();
             if (praserTaskTimer != null)
                 praserTaskTimer.Close();
             Thread.Sleep(100);
@@ -134,8 +141,8 @@ namespace BelbeZo
         }       
 
         /// <summary>
-        /// Every 50ms, this parser timer task is called to process messages that have been received since the last execution.  First, 
-        /// a message is dequeued and checked.  If the message could not be parsed as a sensor or command message, it is handed to
+        /// Every 50ms, this parser timer task is called to process messages that have been received since the last execution.  Each
+        /// message is dequeued in turn and checked.  If the message could not be parsed as a sensor or command message, it is handed to
         /// parseGroupedMotorMessage.
         /// </summary>
         private void parserTimerTask(object sender, System.Timers.ElapsedEventArgs e)
@@ -146,15 +153,17 @@ namespace BelbeZo
 
             try
             {
+                while (messageQueue.Count > 0)
+                {
+                    parserResultType r = parserResultType.parserError;
 
-                parserResultType r = parserResultType.parserError;
+                    PacketReceived pkt = (PacketReceived)messageQueue.Dequeue();
+                    if (pkt == null) return;        // Weird issue... but it can occur sometimes...
 
-                PacketReceived pkt = (PacketReceived)messageQueue.Dequeue();
-                if (pkt == null) return;        // Weird issue... but it can occur sometimes...
-
-                r = parseMessage(pkt);
-                if (r == parserResultType.parserError)
-                    r = parseGroupedMotorMessage(pkt);
+                    r = parseMessage(pkt);
+                    if (r == parserResultType.parserError)
+                        r = parseGroupedMotorMessage(pkt);
+                }
             }
             catch (InvalidOperationException ioe)
             {
@@ -349,6 +358,7 @@ namespace BelbeZo
             Terminate();
             Thread.Sleep(100);
             InitializeMessageProcessor();
+            Start();
         }
 
         /// <summary>
@@ -373,7 +383,7 @@ namespace BelbeZo
         {
             Task.Run(async () =>
             {
-                using (UdpClient udpClient = new UdpClient(listeningPort))
+                using (UdpClient udpClient = receiverClient = new UdpClient(listeningPort))
                 {
                     while (receiverThreadStarted)
                     {
@@ -394,7 +404,12 @@ namespace BelbeZo
                         }
                     }
                 }
-            });
+            }).ContinueWith(t =>
+            {
+                // A receive error or a port already in use ends receiving; it is reported unless Terminate closed the socket
+                if (receiverThreadStarted)
+                    Utilities.DEBUG_MSG(LogLevel.Error, "Message processor stopped receiving: " + t.Exception.InnerException.Message, true);
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
         /// <summary>
         /// Called by the parserTimerTask method

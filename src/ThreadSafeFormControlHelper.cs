@@ -70,9 +70,8 @@ namespace BelbeZo
             //If the control for which we want to execute function is destroyed then simply return 0
             //We cannot perform any task on it
             if (control.IsDisposed || control.Disposing) return 0;
-            // If Invoke throws a NullReferenceException it is only logged, and the code falls
-            // through to call function on this calling thread instead of the thread that owns the
-            // control.
+            // A NullReferenceException from Invoke is logged and thrown on to the caller, so
+            // function is not run a second time on this calling thread.
             if (control.InvokeRequired)
             {
                 try
@@ -83,6 +82,7 @@ namespace BelbeZo
                 catch (NullReferenceException ex)
                 {
                     Console.WriteLine("NullReferenceException EXCEPTION THROWN " + ex.ToString());
+                    throw;
                 }
             }
 
@@ -96,9 +96,8 @@ namespace BelbeZo
             //If the control for which we want to execute function is destroyed then simply return null
             //We cannot perform any task on it
             if (control.IsDisposed || control.Disposing) return null;
-            // If Invoke throws a NullReferenceException it is only logged, and the code falls
-            // through to call function on this calling thread instead of the thread that owns the
-            // control.
+            // A NullReferenceException from Invoke is logged and thrown on to the caller, so
+            // function is not run a second time on this calling thread.
             if (control.InvokeRequired)
             {
                 try
@@ -109,6 +108,7 @@ namespace BelbeZo
                 catch (NullReferenceException ex)
                 {
                     Console.WriteLine("NullReferenceException EXCEPTION THROWN " + ex.ToString());
+                    throw;
                 }
             }
 

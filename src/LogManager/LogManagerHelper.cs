@@ -24,8 +24,9 @@ namespace BelbeZo.LogManager
                 {
                     var level = ((AppenderSkeleton)curAppender).Threshold;
                     // Returns early when the threshold already matches, so listeners are not
-                    // notified of a change that did not happen.
-                    if (level.Equals(GetLevelType(logType)))
+                    // notified of a change that did not happen. An appender configured without a
+                    // threshold has null here, which matches no level.
+                    if (level == GetLevelType(logType))
                         return;
                     ((AppenderSkeleton)curAppender).Threshold = GetLevelType(logType);
                     // Notifies repository listeners after the threshold change.

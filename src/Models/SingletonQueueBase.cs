@@ -116,8 +116,9 @@ namespace BelbeZo.Models
                             Process(result);
                         }
                     }
-                    catch (System.Exception)
+                    catch (System.Exception ex)
                     {
+                        SingletonBase<LogManager.Log>.Instance.Logger.Error("Queue item processing failed", ex);
                     }
                 }
             }

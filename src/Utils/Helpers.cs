@@ -260,7 +260,8 @@ namespace BelbeZo.Utils
         public static void DoPutRequest(byte[] buffer, string resourceURL, Int32 contentType)
         {
             // Non-confirmable PUT whose payload is the buffer wrapped in a CBOR map under the key
-            // "bytes". It is sent directly, not through CoapDispatch.
+            // "bytes", so it is labelled CBOR whatever contentType says. It is sent directly, not
+            // through CoapDispatch.
             Request request = new Request(Method.PUT, false);
             request.URI = new Uri(resourceURL);
 
@@ -274,7 +275,7 @@ namespace BelbeZo.Utils
             CBORObject cbor = CBORObject.NewMap().Add("bytes", buffer);
             byte[] cborBytes = cbor.EncodeToBytes();
 
-            request.ContentType = MediaType.TextPlain;
+            request.ContentType = MediaType.ApplicationCbor;
             request.URI = new Uri(resourceURL);
             request.Payload = cborBytes;
             request.Send();
@@ -791,7 +792,7 @@ namespace BelbeZo.Utils
 
         public static void VERBOSE_MESSAGE(string msg)
         {
-            Utilities.DEBUG_MSG(LogLevel.Error, msg, true);
+            Utilities.DEBUG_MSG(LogLevel.Verbose, msg, true);
         }
         #endregion
 

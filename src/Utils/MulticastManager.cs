@@ -71,6 +71,7 @@ namespace BelbeZo.Utils
                     {
                         Log.Instance.Logger.Debug(value + " problem with announcement sent using " + ddpKinds);
                     }
+                    udpclient.Close();
                 }
             }
             else

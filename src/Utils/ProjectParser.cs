@@ -140,9 +140,10 @@ namespace BelbeZo.Utils
                         modFixture.role = (string)jo.SelectToken(fixStr + ".role");
                         modFixture.space = (string)jo.SelectToken(fixStr + ".space");
                         string ip_address = (string)jo.SelectToken(fixStr + ".address");
-                        string[] ipSplit = ip_address.Split(charSeparators);
+                        // An address without ":port" gives a null port, and a missing address null for both.
+                        string[] ipSplit = ip_address?.Split(charSeparators) ?? new string[1];
                         modFixture.address = ipSplit[0];
-                        modFixture.port = ipSplit[1];
+                        modFixture.port = ipSplit.Length > 1 ? ipSplit[1] : null;
                         modFixture.colorSpace = (string)jo.SelectToken(fixStr + ".colorSpace");
                         modFixture.gridX = (string)jo.SelectToken(fixStr + ".gridX");
                         modFixture.gridY = (string)jo.SelectToken(fixStr + ".gridY");
@@ -197,9 +198,10 @@ namespace BelbeZo.Utils
                         modFixture.role = (string)jo.SelectToken(fixStr + ".role");
                         modFixture.space = (string)jo.SelectToken(fixStr + ".space");
                         string ip_address = (string)jo.SelectToken(fixStr + ".address");
-                        string[] ipSplit = ip_address.Split(charSeparators);
+                        // An address without ":port" gives a null port, and a missing address null for both.
+                        string[] ipSplit = ip_address?.Split(charSeparators) ?? new string[1];
                         modFixture.address = ipSplit[0];
-                        modFixture.port = ipSplit[1];
+                        modFixture.port = ipSplit.Length > 1 ? ipSplit[1] : null;
                         modFixture.colorSpace = (string)jo.SelectToken(fixStr + ".colorSpace");
                         modFixture.gridX = (string)jo.SelectToken(fixStr + ".gridX");
                         modFixture.gridY = (string)jo.SelectToken(fixStr + ".gridY");
@@ -286,7 +288,7 @@ namespace BelbeZo.Utils
         {
             int i;
             JObject jo = JObject.Parse(proj_json);
-            for (i = 1; i < maxZones; i++)
+            for (i = 1; i <= maxZones; i++)
 
             {
 
@@ -312,7 +314,7 @@ namespace BelbeZo.Utils
         {
             int i;
             JObject jo = JObject.Parse(proj_json);
-            for (i = 1; i < maxZones; i++)
+            for (i = 1; i <= maxZones; i++)
 
             {
 

@@ -45,6 +45,41 @@ namespace BelbeZo.Tests
             }
         }
 
+        private class PutResource : Resource
+        {
+            public readonly TaskCompletionSource<int> ContentType = new TaskCompletionSource<int>();
+
+            public PutResource() : base("put")
+            {
+            }
+
+            protected override void DoPut(CoapExchange exchange)
+            {
+                ContentType.TrySetResult(exchange.Request.ContentType);
+                exchange.Respond(StatusCode.Changed);
+            }
+        }
+
+        [Fact]
+        public void PutCarryingCborIsLabelledCbor()
+        {
+            CoapServer server = new CoapServer(new IPEndPoint(IPAddress.Parse(CoapGatewayIp), 5683));
+            PutResource put = new PutResource();
+            server.Add(put);
+            server.Start();
+            try
+            {
+                Helpers.DoPutRequest(Encoding.ASCII.GetBytes(",1,vs,sdn.move.stop"), "coap://" + CoapGatewayIp + ":5683/put", 0);
+
+                Assert.True(put.ContentType.Task.Wait(5000));
+                Assert.Equal(MediaType.ApplicationCbor, put.ContentType.Task.Result);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         [Fact]
         public void GetThroughCoapDispatchIsAnsweredToItsHandler()
         {
@@ -88,6 +123,64 @@ namespace BelbeZo.Tests
             finally
             {
                 fixture.Ui(() => gm.removeGateway(g));
+            }
+        }
+
+        [Fact]
+        public void BurstOfMessagesIsHandledWithoutWaitingATickForEach()
+        {
+            GatewayManager gm = fixture.Home.GwManager;
+            gateway g = fixture.Ui(() => Helpers.AddNewGatewayDevice(GatewayIp, fixture.Processor, null, gm));
+            try
+            {
+                using (UdpClient peer = new UdpClient(new IPEndPoint(IPAddress.Parse(GatewayIp), 0)))
+                {
+                    byte[] echo = Encoding.ASCII.GetBytes("GW got /tftp/127.0.0.1");
+                    for (int i = 0; i < 200; i++)
+                    {
+                        peer.Send(echo, echo.Length, new IPEndPoint(IPAddress.Loopback, 9761));
+                    }
+                    byte[] last = Encoding.ASCII.GetBytes("GW got /fw/file/load/x.bin");
+                    peer.Send(last, last.Length, new IPEndPoint(IPAddress.Loopback, 9761));
+                    // One message per 50 ms tick would take ten seconds.
+                    for (int i = 0; i < 30 && !g.isTFTP_Load_sent; i++)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                Assert.True(g.isTFTP_Load_sent);
+            }
+            finally
+            {
+                fixture.Ui(() => gm.removeGateway(g));
+            }
+        }
+
+        [Fact]
+        public void GatewaysAddedAndRemovedWhileTheListIsWalkedLeaveTheWalkWhole()
+        {
+            GatewayManager gm = fixture.Home.GwManager;
+            gateway first = new gateway("127.0.0.33", fixture.Processor);
+            gateway second = new gateway("127.0.0.34", fixture.Processor);
+            gm.addGateway(first);
+            try
+            {
+                // As the poll timer walks the list while the window adds or removes a gateway.
+                foreach (gateway g in gm.getGatewayList())
+                {
+                    if (g == first)
+                    {
+                        gm.addGateway(second);
+                        gm.removeGateway(first);
+                    }
+                }
+                Assert.Null(gm.getGatewayByAddress("127.0.0.33"));
+                Assert.Same(second, gm.getGatewayByAddress("127.0.0.34"));
+            }
+            finally
+            {
+                gm.removeGateway(first);
+                gm.removeGateway(second);
             }
         }
 

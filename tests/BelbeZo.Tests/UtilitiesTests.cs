@@ -5,14 +5,21 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
+using BelbeZo.Devices;
+using BelbeZo.LogManager;
 using BelbeZo.Models;
 using BelbeZo.Utils;
+using log4net.Appender;
+using log4net.Core;
+using log4net.Layout;
+using log4net.Repository.Hierarchy;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace BelbeZo.Tests
 {
     /// <summary>
-    /// Utilities' device list.
+    /// Utilities' device list, the project parser and the logging level.
     /// </summary>
     [Collection("Program")]
     public class UtilitiesTests
@@ -99,6 +106,59 @@ namespace BelbeZo.Tests
             pnlGateway row = Assert.Single(Rows(home));
             Assert.Same(wentOffline, row.gateWay);
             Assert.Equal("offline", row.btnExpand.Tag);
+        }
+
+        [Fact]
+        public void ProjectWith250SpacesAndAddressesWithoutPortIsRead()
+        {
+            JObject spaces = new JObject();
+            for (int i = 1; i <= 250; i++)
+            {
+                spaces["user_space_" + i] = new JObject { ["name"] = "space " + i };
+            }
+            JObject floor = new JObject
+            {
+                ["name"] = "floor 1",
+                ["fixtures"] = new JObject { ["fixture-1-1_1"] = new JObject { ["name"] = "light", ["address"] = "127.0.0.5" } },
+                ["sensors"] = new JObject { ["sensor-1-1_1"] = new JObject { ["name"] = "pir" } }
+            };
+            string project = new JObject { ["Prirotec"] = new JObject
+            {
+                ["controllers"] = new JObject { ["controller_1"] = new JObject { ["spaces"] = spaces } },
+                ["buildings"] = new JObject { ["building_1"] = new JObject { ["floors"] = new JObject { ["floor_1"] = floor } } }
+            } }.ToString();
+
+            TextWriter console = Console.Out;
+            Console.SetOut(TextWriter.Null);    // the parser prints every space it counts
+            try
+            {
+                Assert.Equal("space 250", ProjectParser.getProjectSpaces(project)[249].name);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            BelbeZoFixture light = ProjectParser.getProjectFixtureDetails(project, "fixture-1-1_1");
+            Assert.Equal("127.0.0.5", light.address);
+            Assert.Null(light.port);
+            Assert.Null(ProjectParser.getProjectSensorDetails(project, "sensor-1-1_1").address);
+        }
+
+        [Fact]
+        public void LoggingLevelIsSetOnAConsoleAppenderWithoutThreshold()
+        {
+            Hierarchy hierarchy = ((Logger)Log.Instance.Logger.Logger).Hierarchy;
+            ConsoleAppender console = new ConsoleAppender { Name = "console", Layout = new SimpleLayout() };
+            hierarchy.Root.AddAppender(console);
+            try
+            {
+                LogManagerHelper.SetLoggingLevel("error");
+                Assert.Equal(Level.Error, console.Threshold);
+            }
+            finally
+            {
+                hierarchy.Root.RemoveAppender(console);
+            }
         }
     }
 }
