@@ -266,23 +266,30 @@ namespace BelbeZo
         /// </summary>
         public void AddCoapLight(CoapActuator light)
         {
-            if (IsLightAlreadyInGateway(light.url))
+            lock (CoapLights)
             {
-                return;
+                if (IsLightAlreadyInGateway(light.url))
+                {
+                    return;
+                }
+                CoapLights.Add(light);
             }
-            CoapLights.Add(light);
         }
 
         /// <summary>
-        /// Adds the motor unless one with the same url is already listed.
+        /// Adds the motor unless one with the same url is already listed. Discovery replies arrive on
+        /// several threads, so the check and the add are one step under the list's lock.
         /// </summary>
         public void AddCoapMotor(CoapMotor motor)
         {
-            if (IsLightAlreadyInGateway(motor.url))
+            lock (CoapMotors)
             {
-                return;
+                if (IsLightAlreadyInGateway(motor.url))
+                {
+                    return;
+                }
+                CoapMotors.Add(motor);
             }
-            CoapMotors.Add(motor);
         }
 
         /// <summary>
@@ -290,11 +297,14 @@ namespace BelbeZo
         /// </summary>
         public void AddCoapSensor(CoapSensor coapSensor)
         {
-            if (IsSensorAlreadyInGateway(coapSensor.url))
+            lock (CoapSensors)
             {
-                return;
+                if (IsSensorAlreadyInGateway(coapSensor.url))
+                {
+                    return;
+                }
+                CoapSensors.Add(coapSensor);
             }
-            CoapSensors.Add(coapSensor);
         }
 
         /// <summary>

@@ -182,6 +182,15 @@ namespace BelbeZo.Tests
         }
 
         [Fact]
+        public void MotorsFromDiscoveryRepliesArrivingTogetherAreAllListed()
+        {
+            gateway g = NewGateway();
+            System.Threading.Tasks.Parallel.For(0, 2000, i =>
+                g.AddCoapMotor(new CoapMotor("Motor " + i, "motor", "uuid-" + i, GatewayIp, g, "/prirotec/actuators/" + i)));
+            Assert.Equal(2000, g.CoapMotors.Count);
+        }
+
+        [Fact]
         public void ActuatorCommandsCarryAndKeepTheLevelAsked()
         {
             const string path = "/prirotec/actuators/1A";
