@@ -31,11 +31,11 @@ namespace BelbeZo.Devices
             string _name,
             string _class,
             string _uuid,
-            string _url,
+            string ipAddress,
             gateway _gateway,
             CoapDispatch _coapDispatcher,
             string uri)
-            : base(_name, _class, _uuid, _url, _gateway, uri)
+            : base(_name, _class, _uuid, ipAddress, _gateway, uri)
         {
 
         }
