@@ -87,14 +87,14 @@ namespace BelbeZo.Devices
             Console.WriteLine("I AM A COAP LIGHT INTENSITY");
         }
 
-        public CoapActuator(string _name, string c, string id, string ipAddress, gateway _gateway, string uri)
+        public CoapActuator(string _name, string deviceClass, string _uuid, string ipAddress, gateway _gateway, string uri)
         {
             common();
             NodeAddress = ExtractNodeID(uri);
             url = "coap://" + ipAddress + ":5683" + uri;
             name = _name;
-            _class = c;
-            uuid = id;
+            _class = deviceClass;
+            uuid = _uuid;
             parentGateway = _gateway;
         }
 
