@@ -12,11 +12,11 @@ namespace BelbeZo
         /// <summary>
         /// Constructor order is address, values, type; the values array is stored as given.
         /// </summary>
-        public SensorEventArgs(string add, string[] v, string t)
+        public SensorEventArgs(string ipAddress, string[] values, string type)
         {
-            ipAddress = add;
-            values = v;
-            type = t;
+            this.ipAddress = ipAddress;
+            this.values = values;
+            this.type = type;
         }
     }
 }
