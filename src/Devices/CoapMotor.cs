@@ -158,9 +158,9 @@ namespace BelbeZo.Devices
 
             // The command path carries the node address as a decimal number, e.g. NodeAddress "1A"
             // becomes "motor/wink/26".
-            string motorID = "motor/wink/" + output;
+            string command = "motor/wink/" + output;
             var gateway = GetParentGateway();
-            gateway.insertCommand(motorID, null);
+            gateway.insertCommand(command, null);
         }
         internal void AddLabel(string labelText, MotorNamePopup namePopup = null)
         {
@@ -173,9 +173,9 @@ namespace BelbeZo.Devices
                 return;
             }
 
-            string motorID = "motor/set/label/" + output + "/" + labelText;
+            string command = "motor/set/label/" + output + "/" + labelText;
             var gateway = GetParentGateway();
-            gateway.insertCommand(motorID, null);
+            gateway.insertCommand(command, null);
         }
 
         internal void SetName(string p)
@@ -197,8 +197,8 @@ namespace BelbeZo.Devices
                 return;
             }
 
-            string motorID = "motorgroup/remove/" + output + "/" + groupID;
-            gateway.insertCommand(motorID, null);
+            string command = "motorgroup/remove/" + output + "/" + groupID;
+            gateway.insertCommand(command, null);
         }
 
         /// <summary>
@@ -232,8 +232,8 @@ namespace BelbeZo.Devices
             }
 
             // Groups is not updated here. Membership is only read from it.
-            string motorID = "motorgroup/add/" + output + "/" + groupID + "/" + priority;
-            gateway.insertCommand(motorID, null);
+            string command = "motorgroup/add/" + output + "/" + groupID + "/" + priority;
+            gateway.insertCommand(command, null);
         }
 
         internal override void SetPresentValue<T>(T value)
@@ -259,8 +259,8 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string motorID = "motor/get/ip/" + output + "/" + IntermediatePosition;
-            gateway.insertCommand(motorID, null);
+            string command = "motor/get/ip/" + output + "/" + IntermediatePosition;
+            gateway.insertCommand(command, null);
         }
 
 
@@ -277,8 +277,8 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string motorID = "motor/set/ip/" + output + "/" + IntermediatePosition;
-            gateway.insertCommand(motorID, null);
+            string command = "motor/set/ip/" + output + "/" + IntermediatePosition;
+            gateway.insertCommand(command, null);
         }
 
         internal void SendMotortoIP(string motor_id_in_hex, int IntermediatePosition)
@@ -292,8 +292,8 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string motorID = "motor/goto/ip/" + output + "/" + IntermediatePosition;
-            gateway.insertCommand(motorID, null);
+            string command = "motor/goto/ip/" + output + "/" + IntermediatePosition;
+            gateway.insertCommand(command, null);
         }
 
         internal void ResetIP(string motor_id_in_hex, int IntermediatePosition)
@@ -307,8 +307,8 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string motorID = "motor/reset/ip/" + output + "/" + IntermediatePosition;
-            gateway.insertCommand(motorID, null);
+            string command = "motor/reset/ip/" + output + "/" + IntermediatePosition;
+            gateway.insertCommand(command, null);
         }
 
     }
