@@ -149,8 +149,8 @@ namespace BelbeZo.Devices
         internal void Wink()
         {
 
-            int output;
-            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out output))
+            int nodeNumber;
+            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out nodeNumber))
             {
                 SingletonBase<Log>.Instance.Logger.Error("Failed to parse name. Provide correct hexadecimal format name");
                 return;
@@ -158,7 +158,7 @@ namespace BelbeZo.Devices
 
             // The command path carries the node address as a decimal number, e.g. NodeAddress "1A"
             // becomes "motor/wink/26".
-            string command = "motor/wink/" + output;
+            string command = "motor/wink/" + nodeNumber;
             var gateway = GetParentGateway();
             gateway.insertCommand(command, null);
         }
@@ -166,14 +166,14 @@ namespace BelbeZo.Devices
         {
             this.MotorNamePopup = namePopup;
 
-            int output;
-            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out output))
+            int nodeNumber;
+            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out nodeNumber))
             {
                 System.Console.WriteLine("Failed to parse node address.");
                 return;
             }
 
-            string command = "motor/set/label/" + output + "/" + labelText;
+            string command = "motor/set/label/" + nodeNumber + "/" + labelText;
             var gateway = GetParentGateway();
             gateway.insertCommand(command, null);
         }
@@ -190,14 +190,14 @@ namespace BelbeZo.Devices
         {
             var gateway = GetParentGateway();
 
-            int output;
-            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out output))
+            int nodeNumber;
+            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out nodeNumber))
             {
                 SingletonBase<Log>.Instance.Logger.Error("Failed to parse name. Provide correct hexadecimal format name");
                 return;
             }
 
-            string command = "motorgroup/remove/" + output + "/" + groupID;
+            string command = "motorgroup/remove/" + nodeNumber + "/" + groupID;
             gateway.insertCommand(command, null);
         }
 
@@ -224,15 +224,15 @@ namespace BelbeZo.Devices
                 }
             }
 
-            int output;
-            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out output))
+            int nodeNumber;
+            if (!int.TryParse(NodeAddress, NumberStyles.HexNumber, null, out nodeNumber))
             {
                 SingletonBase<Log>.Instance.Logger.Error("Failed to parse name. Provide correct hexadecimal format name");
                 return;
             }
 
             // Groups is not updated here. Membership is only read from it.
-            string command = "motorgroup/add/" + output + "/" + groupID + "/" + priority;
+            string command = "motorgroup/add/" + nodeNumber + "/" + groupID + "/" + priority;
             gateway.insertCommand(command, null);
         }
 
@@ -249,9 +249,9 @@ namespace BelbeZo.Devices
         /// </summary>
         internal void GetIPValues(string motor_id_in_hex, int IntermediatePosition)
         {
-            int output;
+            int nodeNumber;
 
-            if (!int.TryParse(motor_id_in_hex, System.Globalization.NumberStyles.HexNumber, null, out output))
+            if (!int.TryParse(motor_id_in_hex, System.Globalization.NumberStyles.HexNumber, null, out nodeNumber))
             {
                 SingletonBase<Log>.Instance.Logger.Error("Failed to parse name. Provide correct hexadecimal format name");
                 return;
@@ -259,7 +259,7 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string command = "motor/get/ip/" + output + "/" + IntermediatePosition;
+            string command = "motor/get/ip/" + nodeNumber + "/" + IntermediatePosition;
             gateway.insertCommand(command, null);
         }
 
@@ -267,9 +267,9 @@ namespace BelbeZo.Devices
         internal void IPSettingstoMotorPosition(string motor_id_in_hex, int IntermediatePosition)
         {
 
-            int output;
+            int nodeNumber;
 
-            if (!int.TryParse(motor_id_in_hex, NumberStyles.HexNumber, null, out output))
+            if (!int.TryParse(motor_id_in_hex, NumberStyles.HexNumber, null, out nodeNumber))
             {
                 SingletonBase<Log>.Instance.Logger.Error("Failed to parse name. Provide correct hexadecimal format name");
                 return;
@@ -277,14 +277,14 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string command = "motor/set/ip/" + output + "/" + IntermediatePosition;
+            string command = "motor/set/ip/" + nodeNumber + "/" + IntermediatePosition;
             gateway.insertCommand(command, null);
         }
 
         internal void SendMotortoIP(string motor_id_in_hex, int IntermediatePosition)
         {
-            int output;
-            if (!int.TryParse(motor_id_in_hex, NumberStyles.HexNumber, null, out output))
+            int nodeNumber;
+            if (!int.TryParse(motor_id_in_hex, NumberStyles.HexNumber, null, out nodeNumber))
             {
                 SingletonBase<Log>.Instance.Logger.Error("Failed to parse name. Provide correct hexadecimal format name");
                 return;
@@ -292,14 +292,14 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string command = "motor/goto/ip/" + output + "/" + IntermediatePosition;
+            string command = "motor/goto/ip/" + nodeNumber + "/" + IntermediatePosition;
             gateway.insertCommand(command, null);
         }
 
         internal void ResetIP(string motor_id_in_hex, int IntermediatePosition)
         {
-            int output;
-            if (!int.TryParse(motor_id_in_hex, NumberStyles.HexNumber, null, out output))
+            int nodeNumber;
+            if (!int.TryParse(motor_id_in_hex, NumberStyles.HexNumber, null, out nodeNumber))
             {
                 SingletonBase<Log>.Instance.Logger.Error("Failed to parse name. Provide correct hexadecimal format name");
                 return;
@@ -307,7 +307,7 @@ namespace BelbeZo.Devices
 
             var gateway = GetParentGateway();
 
-            string command = "motor/reset/ip/" + output + "/" + IntermediatePosition;
+            string command = "motor/reset/ip/" + nodeNumber + "/" + IntermediatePosition;
             gateway.insertCommand(command, null);
         }
 
