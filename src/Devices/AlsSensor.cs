@@ -136,7 +136,7 @@ namespace BelbeZo.Devices
             PeterO.Cbor.CBORObject cbor = null;
             string presentValue = "";
             string multiplierValue = "0";
-            if (msg.ContentType == (int)CoAP.MediaType.ApplicationCbor)
+            if (msg.ContentType == CoAP.MediaType.ApplicationCbor)
             {
                 cbor = PeterO.Cbor.CBORObject.DecodeFromBytes(msg.Payload);
                 if (cbor == null)
@@ -161,7 +161,7 @@ namespace BelbeZo.Devices
                     return -1;
                 }
             }
-            else if (msg.ContentType == (int)CoAP.MediaType.TextPlain)
+            else if (msg.ContentType == CoAP.MediaType.TextPlain)
             {
                 result = msg.PayloadString;
                 // Plain-text replies are a flat comma list of key,value pairs. Keys are read at

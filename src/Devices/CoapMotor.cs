@@ -219,7 +219,7 @@ namespace BelbeZo.Devices
                 {
                     RemoveFromGroup(groupID);
                     // Give a break of 200ms 
-                    System.Threading.Thread.Sleep((int)200);
+                    System.Threading.Thread.Sleep(200);
                     break;
                 }
             }
