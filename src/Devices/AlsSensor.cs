@@ -88,8 +88,7 @@ namespace BelbeZo.Devices
 
         public double GetValue()
         {
-            double doubleValue = Convert.ToDouble(value);
-            return doubleValue;
+            return Convert.ToDouble(value);
         }
         
         public int GetRssi()
@@ -124,7 +123,6 @@ namespace BelbeZo.Devices
         public double get()
         {
             CoAP.Response msg = null;
-            ASCIIEncoding ascii = new ASCIIEncoding();
 
             msg = BelbeZo.Utils.Helpers.DoGetRequest(url);
 

@@ -145,9 +145,7 @@ namespace BelbeZo.GatewayPersistence
                 Directory.CreateDirectory(appDataFolderPath);
             }
 
-            string filepath = appDataFolderPath + @"\GatewayDetails.csv";
-
-            return filepath;
+            return appDataFolderPath + @"\GatewayDetails.csv";
         }
     }
 }
