@@ -122,11 +122,11 @@ namespace BelbeZo.Devices
         /// </summary>
         public double get()
         {
-            CoAP.Response msg = null;
+            CoAP.Response response = null;
 
-            msg = BelbeZo.Utils.Helpers.DoGetRequest(url);
+            response = BelbeZo.Utils.Helpers.DoGetRequest(url);
 
-            if (msg == null || msg.StatusCode == CoAP.StatusCode.MethodNotAllowed)
+            if (response == null || response.StatusCode == CoAP.StatusCode.MethodNotAllowed)
             {
                 return -1;
             }
@@ -134,9 +134,9 @@ namespace BelbeZo.Devices
             PeterO.Cbor.CBORObject cbor = null;
             string presentValue = "";
             string multiplierValue = "0";
-            if (msg.ContentType == CoAP.MediaType.ApplicationCbor)
+            if (response.ContentType == CoAP.MediaType.ApplicationCbor)
             {
-                cbor = PeterO.Cbor.CBORObject.DecodeFromBytes(msg.Payload);
+                cbor = PeterO.Cbor.CBORObject.DecodeFromBytes(response.Payload);
                 if (cbor == null)
                 {
                     return -1;
@@ -159,9 +159,9 @@ namespace BelbeZo.Devices
                     return -1;
                 }
             }
-            else if (msg.ContentType == CoAP.MediaType.TextPlain)
+            else if (response.ContentType == CoAP.MediaType.TextPlain)
             {
-                result = msg.PayloadString;
+                result = response.PayloadString;
                 // Plain-text replies are a flat comma list of key,value pairs. Keys are read at
                 // every other entry, each with the entry after it as its value, so a value is never
                 // taken for a key. A reply without m keeps the multiplier at 0.
