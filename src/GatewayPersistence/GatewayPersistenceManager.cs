@@ -57,7 +57,7 @@ namespace BelbeZo.GatewayPersistence
                         });
                     }
 
-                    foreach (BelbeZo.Devices.CoapActuator actuator in gateway.CoapMotors)
+                    foreach (BelbeZo.Devices.CoapMotor actuator in gateway.CoapMotors)
                     {
                         details.Add(new GatewayDetailsModel
                         {
@@ -67,7 +67,7 @@ namespace BelbeZo.GatewayPersistence
                             SerialNumber = String.Format("\t{0}", actuator.SerialNumber),
                             Protocol = actuator.HardwareVersion,
                             NodeAddress = String.Format("\t{0}", actuator.NodeAddress),
-                            Groups = this.GetGroupinString(((BelbeZo.Devices.CoapMotor)actuator).Groups.Keys)
+                            Groups = this.GetGroupinString(actuator.Groups.Keys)
                         });
                     }
 
