@@ -17,17 +17,17 @@ namespace BelbeZo.GatewayPersistence
             ThreadName = "GatewayPersistenceThread";
         }
 
-        internal void Store(List<gateway> gatewayModels)
+        internal void Store(List<gateway> gateways)
         {
             List<BelbeZo.Models.GatewayDetailsModel> details = new List<Models.GatewayDetailsModel>();
 
             // An empty gateway list queues nothing, so the existing file is left as it was.
-            if (gatewayModels.Count == 0)
+            if (gateways.Count == 0)
             {
                 return;
             }
 
-            foreach (gateway gateway in gatewayModels)
+            foreach (gateway gateway in gateways)
             {
                 // Only online gateways are written; each gateway row is followed by rows for its
                 // lights, motors and sensors.
