@@ -514,13 +514,13 @@ namespace BelbeZo
         private void ctTriggered()
         {
             int n_gateways_reported = 0;
-            double ipd = 0;
+            double colorTemp = 0;
             foreach (gateway item in zoneGateways)
             {
                 double i = item.getCT();
                 if (i != 0)
                 {
-                    ipd += i;
+                    colorTemp += i;
                     n_gateways_reported++;
                 }
             }
@@ -528,8 +528,8 @@ namespace BelbeZo
             if (n_gateways_reported == 0) { return; }
             // Average over reporting gateways only. For example, readings 4000, 0 and 5000 give
             // (4000 + 5000) / 2 = 4500.
-            ipd = ipd / n_gateways_reported;
-            averageColorTemp = ipd;
+            colorTemp = colorTemp / n_gateways_reported;
+            averageColorTemp = colorTemp;
 
             if (onNewZoneSensorAverage != null) { onNewZoneSensorAverage(this, new SensorAveEventArgs(name, averageColorTemp, "ct")); }
         }
