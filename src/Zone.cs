@@ -158,8 +158,8 @@ namespace BelbeZo
         /// </summary>
         private void beaconTimeoutElapsed(Object source, ElapsedEventArgs e)
         {
-            string res = Utilities.GetTimestamp(DateTime.Now);
-            string msg = "Zone " + name + "  BEACON PIR TIMED OUT @ " + res.ToString();
+            string timestamp = Utilities.GetTimestamp(DateTime.Now);
+            string msg = "Zone " + name + "  BEACON PIR TIMED OUT @ " + timestamp;
             SingletonBase<Log>.Instance.Logger.Error(msg);
            
             parent.debug_message(msg + "\n");
