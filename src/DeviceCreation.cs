@@ -104,9 +104,9 @@ namespace BelbeZo
            // Reset on every call, so the flag never carries over from an earlier run.
            PrirotecTroffer = false;
             
-            foreach (var tmp in AddressRange.Enumerate(range))
+            foreach (var address in AddressRange.Enumerate(range))
             {
-                    var coapGateway = Helpers.AddNewGatewayDevice(tmp.ToString(), msgProcessor, ActiveZone, gwManager);
+                    var coapGateway = Helpers.AddNewGatewayDevice(address.ToString(), msgProcessor, ActiveZone, gwManager);
                     if (coapGateway == null)
                     {
                         return false;
