@@ -178,9 +178,9 @@ namespace BelbeZo.Devices
             gateway.insertCommand(command, null);
         }
 
-        internal void SetName(string p)
+        internal void SetName(string motorName)
         {
-            name = p;
+            name = motorName;
 
             if (MotorNamePopup != null)
                 MotorNamePopup.checkMotorNameSaved(name);
