@@ -1595,42 +1595,42 @@ namespace BelbeZo
             }
             else
             {
-                string str1 = "";
+                string timeoutText = "";
                 foreach (string strip in timoutGatewayIp)
                 {
-                    if (str1.Length == 0)
-                        str1 = strip;
+                    if (timeoutText.Length == 0)
+                        timeoutText = strip;
                     else
-                        str1 = str1 + ", " + strip;
+                        timeoutText = timeoutText + ", " + strip;
                 }
                 if (timoutGatewayIp.Count > 0)
-                    str1 = "TIME OUT ERROR: " + str1;
+                    timeoutText = "TIME OUT ERROR: " + timeoutText;
 
-                string str2 = "";
+                string updatedText = "";
                 foreach (string strip in installedGatewayIp)
                 {
-                    if (str2.Length == 0)
-                        str2 = strip;
+                    if (updatedText.Length == 0)
+                        updatedText = strip;
                     else
-                        str2 = str2 + ", " + strip;
+                        updatedText = updatedText + ", " + strip;
                 }
                 if (installedGatewayIp.Count > 0)
-                    str2 = "UPDATED: " + str2;
+                    updatedText = "UPDATED: " + updatedText;
 
-                string str3 = "";
+                string notLoadedText = "";
                 foreach (string strip in notLoadedGatewayIp)
                 {
-                    if (str3.Length == 0)
-                        str3 = strip;
+                    if (notLoadedText.Length == 0)
+                        notLoadedText = strip;
                     else
-                        str3 = str3 + ", " + strip;
+                        notLoadedText = notLoadedText + ", " + strip;
                 }
                 if (notLoadedGatewayIp.Count > 0)
-                    str3 = "NOT LOADED ERROR: " + str3;
+                    notLoadedText = "NOT LOADED ERROR: " + notLoadedText;
 
                 // The order is updated gateways, then timeouts, then load failures. An empty group
                 // still leaves its separator.
-                MessageBox.Show(str2 + "\n\r" + str1 + "\n\r" + str3, "UPDATE SUMMARY");
+                MessageBox.Show(updatedText + "\n\r" + timeoutText + "\n\r" + notLoadedText, "UPDATE SUMMARY");
 
             }
             // The log reader is stopped after the summary.
