@@ -86,13 +86,13 @@ namespace BelbeZo
         {
             // A client area narrower than 800 shifts the dialog right. For example, a width of 700
             // gives (800 - 700 + 100) / 2 = 100.
-            int moveLeft = 0;
+            int shiftRight = 0;
             if (ClientRectangle.Width < 800)
             {
-                moveLeft = (800 - ClientRectangle.Width + 100 ) / 2;
+                shiftRight = (800 - ClientRectangle.Width + 100 ) / 2;
             }
 
-            Label lblLabel;
+            Label lblSelectAll;
 
             tmr_GatewayStatus.Enabled = true;
             
@@ -110,7 +110,7 @@ namespace BelbeZo
             // The height set here is what stays: the panel is 920 by 610.
             pnlbatchUpdate.Height = 610;
 
-            pnlbatchUpdate.Location = new Point((Width - pnlbatchUpdate.Width) / 2 + moveLeft, (Height - pnlbatchUpdate.Height) / 2);
+            pnlbatchUpdate.Location = new Point((Width - pnlbatchUpdate.Width) / 2 + shiftRight, (Height - pnlbatchUpdate.Height) / 2);
 
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
 
@@ -135,16 +135,16 @@ namespace BelbeZo
 
 
 
-            lblLabel = new Label();
-            lblLabel.Text = "Select All";
-            lblLabel.Anchor = ((AnchorStyles)((AnchorStyles.Left)));
-            lblLabel.Width = 125;
-            lblLabel.Height = 30;
-            lblLabel.Top = 33;
-            lblLabel.Left = 100;
-            lblLabel.Font = new Font(pfc.Family(), 14, System.Drawing.FontStyle.Regular);
+            lblSelectAll = new Label();
+            lblSelectAll.Text = "Select All";
+            lblSelectAll.Anchor = ((AnchorStyles)((AnchorStyles.Left)));
+            lblSelectAll.Width = 125;
+            lblSelectAll.Height = 30;
+            lblSelectAll.Top = 33;
+            lblSelectAll.Left = 100;
+            lblSelectAll.Font = new Font(pfc.Family(), 14, System.Drawing.FontStyle.Regular);
 
-            pnlFirmwareSelector.Controls.Add(lblLabel);
+            pnlFirmwareSelector.Controls.Add(lblSelectAll);
 
             gatewaySelectAllBox.Text = "";
             gatewaySelectAllBox.AutoSize = false;
@@ -1442,9 +1442,9 @@ namespace BelbeZo
                         if (checkItems.Count > 3)
                         {
                             rtnVal = 2;
-                            string[] strarr = checkItems[checkItems.Count - 1].Split(',');
-                            if (strarr.Length > 1)
-                                strStatus = strarr[1].Trim();
+                            string[] fields = checkItems[checkItems.Count - 1].Split(',');
+                            if (fields.Length > 1)
+                                strStatus = fields[1].Trim();
 
                             if (pgrUpdateProgress.Value < 80)
                             {
