@@ -89,9 +89,9 @@ namespace BelbeZo
 
                     gw.setStatusOfEndpoint(GatewayStatus.Offline);
                     System.Threading.Thread.Sleep(1000);
-                    // When a reset is required, currentGateway must already be set and its
-                    // parentForm must be a Home, or the cast throws partway through the loop.
-                    Home parentForm = (Home)currentGateway.parentForm;
+                    // When a reset is required, currentGateway must already be set, or this
+                    // throws partway through the loop.
+                    Home parentForm = currentGateway.parentForm;
                     parentForm.removeGateEayFromList(gw, currentGateway);
                     System.Threading.Thread.Sleep(500);
                     gw.isNeedTogetIpCOnfiguration = true;

@@ -137,7 +137,7 @@ namespace BelbeZo
 
             lblSelectAll = new Label();
             lblSelectAll.Text = "Select All";
-            lblSelectAll.Anchor = ((AnchorStyles)((AnchorStyles.Left)));
+            lblSelectAll.Anchor = AnchorStyles.Left;
             lblSelectAll.Width = 125;
             lblSelectAll.Height = 30;
             lblSelectAll.Top = 33;
