@@ -671,8 +671,7 @@ namespace BelbeZo
                     // has no key 0, the button keeps its text, or shows "-" if it was empty.
                     if (curCoapMotor.Groups.ContainsKey(0))
                     {
-                        var no = curCoapMotor.Groups[0];
-                        GctraniGrpNO = no.ToString();
+                        GctraniGrpNO = curCoapMotor.Groups[0].ToString();
                     }
                     // The button is rewritten only when it is empty or its text differs from the
                     // motor's group 0 value, which avoids needless text changes on each update.
