@@ -666,16 +666,16 @@ namespace BelbeZo
                 if (curCoapMotor != null)
                 {
 
-                    string GctraniGrpNO = pnlMotorTile.btnMotorPriority.Text;
+                    string priorityText = pnlMotorTile.btnMotorPriority.Text;
                     // Group key 0 holds the number shown on the priority button; when the motor
                     // has no key 0, the button keeps its text, or shows "-" if it was empty.
                     if (curCoapMotor.Groups.ContainsKey(0))
                     {
-                        GctraniGrpNO = curCoapMotor.Groups[0].ToString();
+                        priorityText = curCoapMotor.Groups[0].ToString();
                     }
                     // The button is rewritten only when it is empty or its text differs from the
                     // motor's group 0 value, which avoids needless text changes on each update.
-                    if (curCoapMotor.Groups != null && (pnlMotorTile.btnMotorPriority.Text == "" || GctraniGrpNO != pnlMotorTile.btnMotorPriority.Text))
+                    if (curCoapMotor.Groups != null && (pnlMotorTile.btnMotorPriority.Text == "" || priorityText != pnlMotorTile.btnMotorPriority.Text))
                     {
                         if (curCoapMotor.Groups.ContainsKey(0))
                         {
