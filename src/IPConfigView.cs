@@ -386,7 +386,7 @@ namespace BelbeZo
         {
         }
 
-        private void batchFirmwareUpdatePopup_Load(object sender, EventArgs e)
+        private void Loading_Load(object sender, EventArgs e)
         {
             
             // Setup overlay panel
@@ -502,7 +502,7 @@ namespace BelbeZo
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.Text = "BatchFirmwareUpdate";
-            this.Load += new EventHandler(this.batchFirmwareUpdatePopup_Load);
+            this.Load += new EventHandler(this.Loading_Load);
             this.ResumeLayout(false);
         }
     }

@@ -152,7 +152,7 @@ namespace BelbeZo
             this.Name = "MotorNamePopup";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "MotorPosition";
-            this.Load += new System.EventHandler(this.MotorPosition_Load);
+            this.Load += new System.EventHandler(this.MotorNamePopup_Load);
             this.pnlOverlay.ResumeLayout(false);
             this.pnlContent.ResumeLayout(false);
             this.pnlContent.PerformLayout();

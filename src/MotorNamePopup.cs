@@ -249,7 +249,7 @@ namespace BelbeZo
             closePopup();
         }
 
-        private void MotorPosition_Load(object sender, EventArgs e)
+        private void MotorNamePopup_Load(object sender, EventArgs e)
         {
             //Content Panel
             pnlContent.Size = new Size(550, 350);
