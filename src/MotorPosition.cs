@@ -127,13 +127,13 @@ public class MotorPosition : Form
             {
                 foreach (gateway gw in Gateways)
                 {
-                    JObject o = new JObject();
+                    JObject command = new JObject();
 
                     JProperty jpid = new JProperty("id", "1");
                     JProperty jpmethod = new JProperty("method", "sdn.group.move.stop");
 
-                    o.Add(jpid);
-                    o.Add(jpmethod);
+                    command.Add(jpid);
+                    command.Add(jpmethod);
 
                     JProperty seq = new JProperty("seq", commandSequence);
                     JProperty jpTargetID = new JProperty("targetID", selectedGroupID.ToString());
@@ -143,10 +143,10 @@ public class MotorPosition : Form
                     jparas.Add(jpTargetID);
 
                     JProperty jparams = new JProperty("params", jparas);
-                    o.Add(jparams);
+                    command.Add(jparams);
 
                     commandSequence++;
-                    gw.group_tcp_command(o, (bool isSuceess, string response) =>
+                    gw.group_tcp_command(command, (bool isSuceess, string response) =>
                     {});
 
                 }
@@ -185,13 +185,13 @@ public class MotorPosition : Form
         {
             foreach (gateway gw in Gateways)
             {
-                JObject o = new JObject();
+                JObject command = new JObject();
 
                 JProperty jpid = new JProperty("id", "4");
                 JProperty jpmethod = new JProperty("method", "sdn.group.move.to");
 
-                o.Add(jpid);
-                o.Add(jpmethod);
+                command.Add(jpid);
+                command.Add(jpmethod);
 
 
                 JProperty JpPosition = new JProperty("position", position);
@@ -207,10 +207,10 @@ public class MotorPosition : Form
                 jparas.Add(seq);
 
                 JProperty jparams = new JProperty("params", jparas);
-                o.Add(jparams);
+                command.Add(jparams);
 
                 commandSequence++;
-                gw.group_tcp_command(o, (bool isSuceess, string response) =>
+                gw.group_tcp_command(command, (bool isSuceess, string response) =>
                 {});
 
             }
