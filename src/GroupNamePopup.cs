@@ -107,8 +107,7 @@ namespace BelbeZo
 
             if(this.gatewayNameToUpdate != null)
             {
-                gateway gateway = this.gatewayNameToUpdate;
-                gateway.SetGroupLabel(this.groupid, txtGroupname.Text.Trim());
+                this.gatewayNameToUpdate.SetGroupLabel(this.groupid, txtGroupname.Text.Trim());
                 isNameReceivedFrimGateway = false;
 
                 // The continuation runs on a thread-pool thread, so it must go through

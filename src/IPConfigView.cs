@@ -127,8 +127,7 @@ namespace BelbeZo
         {
             
             int parentMargin = 0;
-            Rectangle pch = this.ClientRectangle;
-            if(pch.Width<500)
+            if(this.ClientRectangle.Width<500)
             {
                 // This pushes the content right when the client area is narrower than 500. For
                 // example, a width of 400 gives (500 - 400 + 50) / 2 = 75.

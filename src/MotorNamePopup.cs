@@ -123,11 +123,10 @@ namespace BelbeZo
 
             if (gatewayNameToUpdate != null)
             {
-                var gw = gatewayNameToUpdate;
                 // Registers this dialog with the gateway manager before the read-back request is
                 // issued.
                 homeClass.GwManager.gatewaynamePopup = this;
-                gw.AssignLabel(txtmotoroname.Text.Trim());
+                gatewayNameToUpdate.AssignLabel(txtmotoroname.Text.Trim());
                 // This fixed one-second pause between sending and reading back runs on the UI
                 // thread, so the dialog does not repaint during it.
                 Thread.Sleep(1000);
@@ -202,8 +201,7 @@ namespace BelbeZo
             if (gatewayNameToUpdate == null) {
                 if (ListOfMotorToModify.Count > 0)
                 {
-                    var mtr = ListOfMotorToModify[0];
-                    mtr.MotorNamePopup = null;
+                    ListOfMotorToModify[0].MotorNamePopup = null;
                 }
             }
             this.DialogResult = DialogResult.Cancel;
@@ -329,8 +327,7 @@ namespace BelbeZo
             if (gatewayNameToUpdate != null){
                 txtmotoroname.Text = gatewayNameToUpdate.GatewayLabel;
             }else if (ListOfMotorToModify.Count > 0) {
-                var mtr = ListOfMotorToModify[0];
-                txtmotoroname.Text = mtr.name;
+                txtmotoroname.Text = ListOfMotorToModify[0].name;
             }
 
             // The handler is attached after the prefill, so setting the initial name does not hide

@@ -274,8 +274,7 @@ public class MotorPosition : Form
 	private void MotorPosition_Load(object sender, EventArgs e)
 	{
         int dialogueposition = 0;
-        var contentsize = this.ClientRectangle;
-        if (contentsize.Width < 500)
+        if (this.ClientRectangle.Width < 500)
         {
             // Extra horizontal shift for narrow forms. A client width of 400 gives (500 - 400 +
             // 70) / 2 = 85 pixels.

@@ -1253,27 +1253,23 @@ namespace BelbeZo
         private void moveUpToolStripMenuItem_Click(object sender, EventArgs e)
         {
 
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsOpen(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsOpen(selectedGroupID);
         }
 
         private void moveDownToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsClose(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsClose(selectedGroupID);
         }
 
 
         private void btnCtrlCloseClicked(object sender, EventArgs e)
         {
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsStop(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsStop(selectedGroupID);
         }
 
         private void StopAlignMenuItem_Click(object sender, EventArgs e)
         {
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsStopandAlign(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsStopandAlign(selectedGroupID);
         }
 
         /// <summary>
