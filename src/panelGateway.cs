@@ -35,11 +35,8 @@ public class panelGateway : Panel
     /// it without a null check.
     /// </summary>
     public batchFirmwareUpdatePopup batchFirmwareUpdatePopup;
-    //added to hadle logic no 1 and 2
     public bool isInstallSendFromTimeout = false;
-    //added to hadle logic no 3
     public bool isFirmwareTransferedStatus = false;
-    //added to hadle logic no 4  
     public bool isLoadedStatus = false;
     public bool isLoadProcessComplete = false;
     public bool isInstallCommandCalled = false;
