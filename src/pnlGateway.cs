@@ -414,9 +414,9 @@ namespace BelbeZo
                 sortIndex = 3;
             }
             int positionIndex = 0;
-            ArrayList arrOffline = new ArrayList();
-            ArrayList arrOnline = new ArrayList();
-            bool isCurrentSortOrderOnlyFortheMotors = false;
+            ArrayList arrKeysWithMotors = new ArrayList();
+            ArrayList arrKeys = new ArrayList();
+            bool isCurrentWithMotors = false;
             // Only pnlGateway children are counted, so other controls in the list panel never
             // shift the computed index.
             foreach (Control x in gatewayListPanel.Controls)
@@ -426,28 +426,27 @@ namespace BelbeZo
                     pnlGateway pnlGatewaytile = ((pnlGateway)x);
                     if (sortIndex == 1)
                     {
-                        arrOnline.Add(pnlGatewaytile.gatewayIPInNumber);
+                        arrKeys.Add(pnlGatewaytile.gatewayIPInNumber);
                     }
                     else if (sortIndex == 2)
                     {
-                        arrOnline.Add(pnlGatewaytile.gateWay.GatewayLabel.ToString());
+                        arrKeys.Add(pnlGatewaytile.gateWay.GatewayLabel.ToString());
                     }
                     else
                     {
-                        // In the motor order, gateways with at least one motor go to arrOffline
-                        // and gateways without motors go to arrOnline; the list names do not
-                        // describe online state here.
+                        // In the motor order, gateways with at least one motor go to
+                        // arrKeysWithMotors and gateways without motors go to arrKeys.
                         if (pnlGatewaytile.gateWay.CoapMotors.Count > 0)
                         {
-                            arrOffline.Add(pnlGatewaytile.gatewayIPInNumber);
+                            arrKeysWithMotors.Add(pnlGatewaytile.gatewayIPInNumber);
                             if (currentIP == pnlGatewaytile.gatewayIPInNumber)
                             {
-                                isCurrentSortOrderOnlyFortheMotors = true;
+                                isCurrentWithMotors = true;
                             }
                         }
                         else
                         {
-                            arrOnline.Add(pnlGatewaytile.gatewayIPInNumber);
+                            arrKeys.Add(pnlGatewaytile.gatewayIPInNumber);
                         }
                     }
                 }
@@ -456,31 +455,31 @@ namespace BelbeZo
             // never both, so Sort compares like with like; mixing kinds in one list would throw.
             if (sortIndex == 1 || sortIndex == 2)
             {
-                arrOnline.Sort();
+                arrKeys.Sort();
             }
             else
             {
-                arrOnline.Sort();
-                arrOffline.Sort();
+                arrKeys.Sort();
+                arrKeysWithMotors.Sort();
             }
 
             if (sortIndex == 1)
             {
-                positionIndex = arrOnline.IndexOf(currentIP);
+                positionIndex = arrKeys.IndexOf(currentIP);
             }
             else if (sortIndex == 2)
             {
                 // Returns the first match, so two gateways with the same label share one index; it
                 // is -1 when currentName is left at its empty default and no label is empty.
-                positionIndex = arrOnline.IndexOf(currentName);
+                positionIndex = arrKeys.IndexOf(currentName);
             }
             else
             {
                 // A gateway with motors is placed after every gateway without motors: with 3
                 // without and 2 with, the second of the latter gets 1 + 3 = 4.
-                if (isCurrentSortOrderOnlyFortheMotors)
+                if (isCurrentWithMotors)
                 {
-                    positionIndex = arrOffline.IndexOf(currentIP) + arrOnline.Count;
+                    positionIndex = arrKeysWithMotors.IndexOf(currentIP) + arrKeys.Count;
                 }
                 else
                 {
@@ -489,11 +488,11 @@ namespace BelbeZo
                     // motors.
                     if (isinitialRender)
                     {
-                        positionIndex = arrOnline.IndexOf(currentIP) + arrOffline.Count;
+                        positionIndex = arrKeys.IndexOf(currentIP) + arrKeysWithMotors.Count;
                     }
                     else
                     {
-                        positionIndex = arrOnline.IndexOf(currentIP);
+                        positionIndex = arrKeys.IndexOf(currentIP);
                     }
                 }
             }
