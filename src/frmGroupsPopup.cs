@@ -530,20 +530,20 @@ namespace BelbeZo
                     {
                         if (grpRow.Controls[j] is CustomDropdown)
                         {
-                            CustomDropdown cd = (CustomDropdown)grpRow.Controls[j];
-                            if (cd.motorIndex == 0)
+                            CustomDropdown dropdown = (CustomDropdown)grpRow.Controls[j];
+                            if (dropdown.motorIndex == 0)
                             {
                                 activeGroups = motor1Groups;
                             }
-                            else if (cd.motorIndex == 1)
+                            else if (dropdown.motorIndex == 1)
                             {
                                 activeGroups = motor2Groups;
                             }
-                            else if (cd.motorIndex == 2)
+                            else if (dropdown.motorIndex == 2)
                             {
                                 activeGroups = motor3Groups;
                             }
-                            else if (cd.motorIndex == 3)
+                            else if (dropdown.motorIndex == 3)
                             {
                                 activeGroups = motor4Groups;
                             }
@@ -551,22 +551,22 @@ namespace BelbeZo
                             {
                                 // Groups maps the 1-based group ID to a priority. Example: Groups
                                 // {2: 3} shows "3" in row index 1 and "-" in the other rows.
-                                cd.Text = activeGroups.ContainsKey(i + 1) ? activeGroups[i + 1].ToString() : "-";
-                                cd.motor = (gtw.CoapMotors.Count >= 1) ? gtw.CoapMotors[cd.motorIndex] : null;
+                                dropdown.Text = activeGroups.ContainsKey(i + 1) ? activeGroups[i + 1].ToString() : "-";
+                                dropdown.motor = (gtw.CoapMotors.Count >= 1) ? gtw.CoapMotors[dropdown.motorIndex] : null;
                             }
                             else
                             {
-                                cd.Text = "-";
+                                dropdown.Text = "-";
                             }
                             // Columns with no motor behind them stay disabled. In control mode
                             // every cell is read-only.
-                            if (gtw.CoapMotors.Count < cd.motorIndex + 1)
+                            if (gtw.CoapMotors.Count < dropdown.motorIndex + 1)
                             {
-                                cd.Enabled = false;
+                                dropdown.Enabled = false;
                             }
                             if (isFromControlledGroups)
                             {
-                                cd.Enabled = false;
+                                dropdown.Enabled = false;
                             }
 
                         }
