@@ -155,16 +155,16 @@ namespace BelbeZo
             isNameReceivedFrimGateway = true;
             if (this.gatewayNameToUpdate.IPv4Address == gateway.IPv4Address)
             {
-                string gname = "";               
-                int grpid = groupid;
+                string groupName = "";               
+                int groupIndex = groupid;
                 // groupid is 1-based and arrGroupNameLabel is 0-based. For example, group 3 reads
                 // arrGroupNameLabel[2]. Group 0, or an index past the array, skips the check
                 // entirely.
-                grpid--;
-                if (grpid >= 0 && this.gatewayNameToUpdate.arrGroupNameLabel.Count() > grpid)
+                groupIndex--;
+                if (groupIndex >= 0 && this.gatewayNameToUpdate.arrGroupNameLabel.Count() > groupIndex)
                 {
-                    gname = this.gatewayNameToUpdate.arrGroupNameLabel[grpid];
-                    this.checkGatewayNameSaved(gname);
+                    groupName = this.gatewayNameToUpdate.arrGroupNameLabel[groupIndex];
+                    this.checkGatewayNameSaved(groupName);
                 }
             }
         }
