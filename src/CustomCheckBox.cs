@@ -54,17 +54,17 @@ public class CustomCheckBox : CheckBox
        
         // The 30x30 box starts one pixel down; the control must be at least 31 pixels wide and
         // tall or the border is clipped.
-        Rectangle ss = new Rectangle(point, new Size(30, 30));
+        Rectangle box = new Rectangle(point, new Size(30, 30));
 
-        pevent.Graphics.FillRectangle(Brushes.White, ss);
+        pevent.Graphics.FillRectangle(Brushes.White, box);
 
         if (Checked)
         {
-            Point pp = new Point(4, 4);
-            pevent.Graphics.DrawImage(BelbeZo.Properties.Resources.groupSelect, pp);
+            Point tickLocation = new Point(4, 4);
+            pevent.Graphics.DrawImage(BelbeZo.Properties.Resources.groupSelect, tickLocation);
         }
  
-        pevent.Graphics.DrawRectangle(Pens.Black, ss);
+        pevent.Graphics.DrawRectangle(Pens.Black, box);
 
     }
 }
