@@ -25,12 +25,12 @@ namespace BelbeZo
         public Utils.FirmwareUpgradeType type { get; set; }    
         public int interval { get; set; }
 
-        public FirmwareUpgradeInfos(string add, string fn, FirmwareUpgradeType ty, int ninterval)
+        public FirmwareUpgradeInfos(string tftpAddress, string fileName, FirmwareUpgradeType type, int interval)
         {
-            this.tftpAddress = add;
-            this.fileName = fn;
-            this.type = ty;
-            this.interval = ninterval;
+            this.tftpAddress = tftpAddress;
+            this.fileName = fileName;
+            this.type = type;
+            this.interval = interval;
         }    
     }
 }
