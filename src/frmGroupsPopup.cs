@@ -1049,25 +1049,25 @@ namespace BelbeZo
             }
             // Position of the arrow relative to the form, so the list can be placed in form
             // coordinates whatever panels the arrow sits in.
-            Point elementParentFrom = btnArrow.FindForm().PointToClient(btnArrow.Parent.PointToScreen(btnArrow.Location));
+            Point arrowLocation = btnArrow.FindForm().PointToClient(btnArrow.Parent.PointToScreen(btnArrow.Location));
 
             // Bottom edge the list would have if opened below the arrow. Example: arrow at form Y
             // 400, arrow height 20, list height 150 gives 570.
-            int TriggerDropDownHeight = elementParentFrom.Y + btnArrow.Height + this.pnDropDownlList.Height;
+            int listBottom = arrowLocation.Y + btnArrow.Height + this.pnDropDownlList.Height;
 
             // Opens below when that bottom fits within the form height, otherwise above the arrow.
             // Example: with a form height of 494, a bottom of 570 does not fit, so the list goes
             // to Y 400 - 150 = 250.
-            if (this.Height > TriggerDropDownHeight)
+            if (this.Height > listBottom)
             {
                 // Subtracting the arrow's own Left lines the list up with the left edge of the
                 // dropdown that holds the arrow. Example: arrow at Left 70, form X 370 gives list
                 // X 300.
-                this.pnDropDownlList.Location = new Point(elementParentFrom.X - btnArrow.Left, elementParentFrom.Y + btnArrow.Height);
+                this.pnDropDownlList.Location = new Point(arrowLocation.X - btnArrow.Left, arrowLocation.Y + btnArrow.Height);
             }
             else
             {
-                this.pnDropDownlList.Location = new Point(elementParentFrom.X - btnArrow.Left, elementParentFrom.Y - this.pnDropDownlList.Height);
+                this.pnDropDownlList.Location = new Point(arrowLocation.X - btnArrow.Left, arrowLocation.Y - this.pnDropDownlList.Height);
             }
 
             // A second click on any arrow hides the list again. BringToFront keeps it above the
