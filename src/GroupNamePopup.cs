@@ -107,8 +107,7 @@ namespace BelbeZo
 
             if(this.gatewayNameToUpdate != null)
             {
-                gateway gateway = this.gatewayNameToUpdate;
-                gateway.SetGroupLabel(this.groupid, txtGroupname.Text.Trim());
+                this.gatewayNameToUpdate.SetGroupLabel(this.groupid, txtGroupname.Text.Trim());
                 isNameReceivedFrimGateway = false;
 
                 // The continuation runs on a thread-pool thread, so it must go through
@@ -156,16 +155,16 @@ namespace BelbeZo
             isNameReceivedFrimGateway = true;
             if (this.gatewayNameToUpdate.IPv4Address == gateway.IPv4Address)
             {
-                string gname = "";               
-                int grpid = groupid;
+                string groupName = "";               
+                int groupIndex = groupid;
                 // groupid is 1-based and arrGroupNameLabel is 0-based. For example, group 3 reads
                 // arrGroupNameLabel[2]. Group 0, or an index past the array, skips the check
                 // entirely.
-                grpid--;
-                if (grpid >= 0 && this.gatewayNameToUpdate.arrGroupNameLabel.Count() > grpid)
+                groupIndex--;
+                if (groupIndex >= 0 && this.gatewayNameToUpdate.arrGroupNameLabel.Count() > groupIndex)
                 {
-                    gname = this.gatewayNameToUpdate.arrGroupNameLabel[grpid];
-                    this.checkGatewayNameSaved(gname);
+                    groupName = this.gatewayNameToUpdate.arrGroupNameLabel[groupIndex];
+                    this.checkGatewayNameSaved(groupName);
                 }
             }
         }

@@ -89,9 +89,9 @@ namespace BelbeZo
 
                     gw.setStatusOfEndpoint(GatewayStatus.Offline);
                     System.Threading.Thread.Sleep(1000);
-                    // When a reset is required, currentGateway must already be set and its
-                    // parentForm must be a Home, or the cast throws partway through the loop.
-                    Home parentForm = (Home)currentGateway.parentForm;
+                    // When a reset is required, currentGateway must already be set, or this
+                    // throws partway through the loop.
+                    Home parentForm = currentGateway.parentForm;
                     parentForm.removeGateEayFromList(gw, currentGateway);
                     System.Threading.Thread.Sleep(500);
                     gw.isNeedTogetIpCOnfiguration = true;
@@ -127,8 +127,7 @@ namespace BelbeZo
         {
             
             int parentMargin = 0;
-            Rectangle pch = this.ClientRectangle;
-            if(pch.Width<500)
+            if(this.ClientRectangle.Width<500)
             {
                 // This pushes the content right when the client area is narrower than 500. For
                 // example, a width of 400 gives (500 - 400 + 50) / 2 = 75.
@@ -386,7 +385,7 @@ namespace BelbeZo
         {
         }
 
-        private void batchFirmwareUpdatePopup_Load(object sender, EventArgs e)
+        private void Loading_Load(object sender, EventArgs e)
         {
             
             // Setup overlay panel
@@ -502,7 +501,7 @@ namespace BelbeZo
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.Text = "BatchFirmwareUpdate";
-            this.Load += new EventHandler(this.batchFirmwareUpdatePopup_Load);
+            this.Load += new EventHandler(this.Loading_Load);
             this.ResumeLayout(false);
         }
     }

@@ -86,13 +86,13 @@ namespace BelbeZo
         {
             // A client area narrower than 800 shifts the dialog right. For example, a width of 700
             // gives (800 - 700 + 100) / 2 = 100.
-            int moveLeft = 0;
+            int shiftRight = 0;
             if (ClientRectangle.Width < 800)
             {
-                moveLeft = (800 - ClientRectangle.Width + 100 ) / 2;
+                shiftRight = (800 - ClientRectangle.Width + 100 ) / 2;
             }
 
-            Label lblLabel;
+            Label lblSelectAll;
 
             tmr_GatewayStatus.Enabled = true;
             
@@ -110,7 +110,7 @@ namespace BelbeZo
             // The height set here is what stays: the panel is 920 by 610.
             pnlbatchUpdate.Height = 610;
 
-            pnlbatchUpdate.Location = new Point((Width - pnlbatchUpdate.Width) / 2 + moveLeft, (Height - pnlbatchUpdate.Height) / 2);
+            pnlbatchUpdate.Location = new Point((Width - pnlbatchUpdate.Width) / 2 + shiftRight, (Height - pnlbatchUpdate.Height) / 2);
 
             pnlOverlay.BackColor = Color.FromArgb(185, Color.Black);
 
@@ -135,16 +135,16 @@ namespace BelbeZo
 
 
 
-            lblLabel = new Label();
-            lblLabel.Text = "Select All";
-            lblLabel.Anchor = ((AnchorStyles)((AnchorStyles.Left)));
-            lblLabel.Width = 125;
-            lblLabel.Height = 30;
-            lblLabel.Top = 33;
-            lblLabel.Left = 100;
-            lblLabel.Font = new Font(pfc.Family(), 14, System.Drawing.FontStyle.Regular);
+            lblSelectAll = new Label();
+            lblSelectAll.Text = "Select All";
+            lblSelectAll.Anchor = AnchorStyles.Left;
+            lblSelectAll.Width = 125;
+            lblSelectAll.Height = 30;
+            lblSelectAll.Top = 33;
+            lblSelectAll.Left = 100;
+            lblSelectAll.Font = new Font(pfc.Family(), 14, System.Drawing.FontStyle.Regular);
 
-            pnlFirmwareSelector.Controls.Add(lblLabel);
+            pnlFirmwareSelector.Controls.Add(lblSelectAll);
 
             gatewaySelectAllBox.Text = "";
             gatewaySelectAllBox.AutoSize = false;
@@ -1442,9 +1442,9 @@ namespace BelbeZo
                         if (checkItems.Count > 3)
                         {
                             rtnVal = 2;
-                            string[] strarr = checkItems[checkItems.Count - 1].Split(',');
-                            if (strarr.Length > 1)
-                                strStatus = strarr[1].Trim();
+                            string[] fields = checkItems[checkItems.Count - 1].Split(',');
+                            if (fields.Length > 1)
+                                strStatus = fields[1].Trim();
 
                             if (pgrUpdateProgress.Value < 80)
                             {
@@ -1595,42 +1595,42 @@ namespace BelbeZo
             }
             else
             {
-                string str1 = "";
+                string timeoutText = "";
                 foreach (string strip in timoutGatewayIp)
                 {
-                    if (str1.Length == 0)
-                        str1 = strip;
+                    if (timeoutText.Length == 0)
+                        timeoutText = strip;
                     else
-                        str1 = str1 + ", " + strip;
+                        timeoutText = timeoutText + ", " + strip;
                 }
                 if (timoutGatewayIp.Count > 0)
-                    str1 = "TIME OUT ERROR: " + str1;
+                    timeoutText = "TIME OUT ERROR: " + timeoutText;
 
-                string str2 = "";
+                string updatedText = "";
                 foreach (string strip in installedGatewayIp)
                 {
-                    if (str2.Length == 0)
-                        str2 = strip;
+                    if (updatedText.Length == 0)
+                        updatedText = strip;
                     else
-                        str2 = str2 + ", " + strip;
+                        updatedText = updatedText + ", " + strip;
                 }
                 if (installedGatewayIp.Count > 0)
-                    str2 = "UPDATED: " + str2;
+                    updatedText = "UPDATED: " + updatedText;
 
-                string str3 = "";
+                string notLoadedText = "";
                 foreach (string strip in notLoadedGatewayIp)
                 {
-                    if (str3.Length == 0)
-                        str3 = strip;
+                    if (notLoadedText.Length == 0)
+                        notLoadedText = strip;
                     else
-                        str3 = str3 + ", " + strip;
+                        notLoadedText = notLoadedText + ", " + strip;
                 }
                 if (notLoadedGatewayIp.Count > 0)
-                    str3 = "NOT LOADED ERROR: " + str3;
+                    notLoadedText = "NOT LOADED ERROR: " + notLoadedText;
 
                 // The order is updated gateways, then timeouts, then load failures. An empty group
                 // still leaves its separator.
-                MessageBox.Show(str2 + "\n\r" + str1 + "\n\r" + str3, "UPDATE SUMMARY");
+                MessageBox.Show(updatedText + "\n\r" + timeoutText + "\n\r" + notLoadedText, "UPDATE SUMMARY");
 
             }
             // The log reader is stopped after the summary.

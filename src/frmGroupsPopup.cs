@@ -530,20 +530,20 @@ namespace BelbeZo
                     {
                         if (grpRow.Controls[j] is CustomDropdown)
                         {
-                            CustomDropdown cd = (CustomDropdown)grpRow.Controls[j];
-                            if (cd.motorIndex == 0)
+                            CustomDropdown dropdown = (CustomDropdown)grpRow.Controls[j];
+                            if (dropdown.motorIndex == 0)
                             {
                                 activeGroups = motor1Groups;
                             }
-                            else if (cd.motorIndex == 1)
+                            else if (dropdown.motorIndex == 1)
                             {
                                 activeGroups = motor2Groups;
                             }
-                            else if (cd.motorIndex == 2)
+                            else if (dropdown.motorIndex == 2)
                             {
                                 activeGroups = motor3Groups;
                             }
-                            else if (cd.motorIndex == 3)
+                            else if (dropdown.motorIndex == 3)
                             {
                                 activeGroups = motor4Groups;
                             }
@@ -551,22 +551,22 @@ namespace BelbeZo
                             {
                                 // Groups maps the 1-based group ID to a priority. Example: Groups
                                 // {2: 3} shows "3" in row index 1 and "-" in the other rows.
-                                cd.Text = activeGroups.ContainsKey(i + 1) ? activeGroups[i + 1].ToString() : "-";
-                                cd.motor = (gtw.CoapMotors.Count >= 1) ? gtw.CoapMotors[cd.motorIndex] : null;
+                                dropdown.Text = activeGroups.ContainsKey(i + 1) ? activeGroups[i + 1].ToString() : "-";
+                                dropdown.motor = (gtw.CoapMotors.Count >= 1) ? gtw.CoapMotors[dropdown.motorIndex] : null;
                             }
                             else
                             {
-                                cd.Text = "-";
+                                dropdown.Text = "-";
                             }
                             // Columns with no motor behind them stay disabled. In control mode
                             // every cell is read-only.
-                            if (gtw.CoapMotors.Count < cd.motorIndex + 1)
+                            if (gtw.CoapMotors.Count < dropdown.motorIndex + 1)
                             {
-                                cd.Enabled = false;
+                                dropdown.Enabled = false;
                             }
                             if (isFromControlledGroups)
                             {
-                                cd.Enabled = false;
+                                dropdown.Enabled = false;
                             }
 
                         }
@@ -1049,25 +1049,25 @@ namespace BelbeZo
             }
             // Position of the arrow relative to the form, so the list can be placed in form
             // coordinates whatever panels the arrow sits in.
-            Point elementParentFrom = btnArrow.FindForm().PointToClient(btnArrow.Parent.PointToScreen(btnArrow.Location));
+            Point arrowLocation = btnArrow.FindForm().PointToClient(btnArrow.Parent.PointToScreen(btnArrow.Location));
 
             // Bottom edge the list would have if opened below the arrow. Example: arrow at form Y
             // 400, arrow height 20, list height 150 gives 570.
-            int TriggerDropDownHeight = elementParentFrom.Y + btnArrow.Height + this.pnDropDownlList.Height;
+            int listBottom = arrowLocation.Y + btnArrow.Height + this.pnDropDownlList.Height;
 
             // Opens below when that bottom fits within the form height, otherwise above the arrow.
             // Example: with a form height of 494, a bottom of 570 does not fit, so the list goes
             // to Y 400 - 150 = 250.
-            if (this.Height > TriggerDropDownHeight)
+            if (this.Height > listBottom)
             {
                 // Subtracting the arrow's own Left lines the list up with the left edge of the
                 // dropdown that holds the arrow. Example: arrow at Left 70, form X 370 gives list
                 // X 300.
-                this.pnDropDownlList.Location = new Point(elementParentFrom.X - btnArrow.Left, elementParentFrom.Y + btnArrow.Height);
+                this.pnDropDownlList.Location = new Point(arrowLocation.X - btnArrow.Left, arrowLocation.Y + btnArrow.Height);
             }
             else
             {
-                this.pnDropDownlList.Location = new Point(elementParentFrom.X - btnArrow.Left, elementParentFrom.Y - this.pnDropDownlList.Height);
+                this.pnDropDownlList.Location = new Point(arrowLocation.X - btnArrow.Left, arrowLocation.Y - this.pnDropDownlList.Height);
             }
 
             // A second click on any arrow hides the list again. BringToFront keeps it above the
@@ -1253,27 +1253,23 @@ namespace BelbeZo
         private void moveUpToolStripMenuItem_Click(object sender, EventArgs e)
         {
 
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsOpen(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsOpen(selectedGroupID);
         }
 
         private void moveDownToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsClose(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsClose(selectedGroupID);
         }
 
 
         private void btnCtrlCloseClicked(object sender, EventArgs e)
         {
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsStop(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsStop(selectedGroupID);
         }
 
         private void StopAlignMenuItem_Click(object sender, EventArgs e)
         {
-            gateway gtw = pnlgateway.gateWay;
-            gtw.AllMotorsStopandAlign(selectedGroupID);
+            pnlgateway.gateWay.AllMotorsStopandAlign(selectedGroupID);
         }
 
         /// <summary>
