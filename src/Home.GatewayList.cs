@@ -621,8 +621,8 @@ namespace BelbeZo
 
         private void setStaticIPToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            JCS.ToggleSwitch btnExpand = sender as JCS.ToggleSwitch;
-            PnlGatewayHeader pnlGatewayHeader = btnExpand.Parent as PnlGatewayHeader;
+            JCS.ToggleSwitch toggleSwitch = sender as JCS.ToggleSwitch;
+            PnlGatewayHeader pnlGatewayHeader = toggleSwitch.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
             List<gateway> list = new List<gateway>();
@@ -647,8 +647,8 @@ namespace BelbeZo
         }
         private void setDynamicIPToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            JCS.ToggleSwitch btnExpand = sender as JCS.ToggleSwitch;
-            PnlGatewayHeader pnlGatewayHeader = btnExpand.Parent as PnlGatewayHeader;
+            JCS.ToggleSwitch toggleSwitch = sender as JCS.ToggleSwitch;
+            PnlGatewayHeader pnlGatewayHeader = toggleSwitch.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
             gateway gw1 = pnlGateway.gateWay;
@@ -707,8 +707,8 @@ namespace BelbeZo
         public void moveDownToolStripMenuItem_Click(object sender, EventArgs e)
         {
             closeGatewaySettingsPopup();
-            Button btnMoveUp = sender as Button;
-            PnlGatewayHeader pnlGatewayHeader = btnMoveUp.Parent as PnlGatewayHeader;
+            Button btnMoveDown = sender as Button;
+            PnlGatewayHeader pnlGatewayHeader = btnMoveDown.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
             List<gateway> list = new List<gateway>();
@@ -748,8 +748,8 @@ namespace BelbeZo
 
         public void stopalignStripMenuItem_Click(object sender, EventArgs e)
         {
-            Button btnMoveUp = sender as Button;
-            PnlGatewayHeader pnlGatewayHeader = btnMoveUp.Parent as PnlGatewayHeader;
+            Button btnStopAlign = sender as Button;
+            PnlGatewayHeader pnlGatewayHeader = btnStopAlign.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
             gateway gw1 = pnlGateway.gateWay;
@@ -764,8 +764,8 @@ namespace BelbeZo
         }
         public void goToToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Button btnMoveUp = sender as Button;
-            PnlGatewayHeader pnlGatewayHeader = btnMoveUp.Parent as PnlGatewayHeader;
+            Button btnGoTo = sender as Button;
+            PnlGatewayHeader pnlGatewayHeader = btnGoTo.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
             List<gateway> list = new List<gateway>();
 
@@ -793,13 +793,13 @@ namespace BelbeZo
         {
             List<CoapMotor> list = new List<CoapMotor>();
 
-            Button parentControl = sender as Button;
-            PnlMotor pnl = parentControl.Parent as PnlMotor;
-            CoapMotor tile = pnl.motor;
+            Button btnNameUpdate = sender as Button;
+            PnlMotor pnl = btnNameUpdate.Parent as PnlMotor;
+            CoapMotor motor = pnl.motor;
 
-            list.Add(tile);
+            list.Add(motor);
 
-            MotorNamePopup childform = new MotorNamePopup(list, tile.name);
+            MotorNamePopup childform = new MotorNamePopup(list, motor.name);
             childform.Width = this.Width;
             childform.Height = this.Height;
             childform.StartPosition = FormStartPosition.Manual;
