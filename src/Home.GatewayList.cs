@@ -651,34 +651,34 @@ namespace BelbeZo
             PnlGatewayHeader pnlGatewayHeader = toggleSwitch.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
-            gateway gw1 = pnlGateway.gateWay;
+            gateway gateway = pnlGateway.gateWay;
             // The type is marked "Waiting" before the command, so the gateway shows as pending
             // while it takes a new address.
-            gw1.IP_Type = "Waiting";
-            gw1.insertCommand("ipconfig/set/dynamic", null);
+            gateway.IP_Type = "Waiting";
+            gateway.insertCommand("ipconfig/set/dynamic", null);
             // This sequence runs on the UI thread with about 3 s of sleeps in total, which gives
             // the gateway time to drop its old address. The window does not respond during this
             // time.
             Thread.Sleep(1000);
-            gw1.Reset_after_newipChange(gw1.IPv4Address);
-            gw1.setStatusOfEndpoint(Utils.GatewayStatus.Offline);
+            gateway.Reset_after_newipChange(gateway.IPv4Address);
+            gateway.setStatusOfEndpoint(Utils.GatewayStatus.Offline);
             Thread.Sleep(1000);
             Home homeClass = pnlGateway.parentForm;
             // The gateway is marked offline and taken out of the list. It can then be found again
             // under its new address.
-            homeClass.removeGateEayFromList(gw1, pnlGateway);
+            homeClass.removeGateEayFromList(gateway, pnlGateway);
             Thread.Sleep(500);
-            gw1.isNeedTogetIpCOnfiguration = true;
+            gateway.isNeedTogetIpCOnfiguration = true;
             Utilities.updateOnlineGatewayCount(this);
             Thread.Sleep(500);
-            gw1.Reset_after_newipChange(gw1.IPv4Address);
-            gw1.ipCOngigurationChangedtime = DateTime.Now;
-            gw1.newIpAddres_afterIpChange = "";
+            gateway.Reset_after_newipChange(gateway.IPv4Address);
+            gateway.ipCOngigurationChangedtime = DateTime.Now;
+            gateway.newIpAddres_afterIpChange = "";
             // The current address is recorded as the old one and the retry count is reset to zero
             // before the power recycle check. That check then starts from a clean state.
-            gw1.OldIpAddres_beforeIpChange = gw1.IPv4Address;
-            gw1.Reset_Retries_afterIpChange = 0;
-            check_for_powerRecycle(gw1);
+            gateway.OldIpAddres_beforeIpChange = gateway.IPv4Address;
+            gateway.Reset_Retries_afterIpChange = 0;
+            check_for_powerRecycle(gateway);
         }
 
 
@@ -690,12 +690,12 @@ namespace BelbeZo
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
+            gateway gateway = pnlGateway.gateWay;
             // Only a gateway with at least one motor receives the command. A gateway with only
             // sensors is left alone.
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             foreach (gateway gw in list)
@@ -713,10 +713,10 @@ namespace BelbeZo
 
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            gateway gateway = pnlGateway.gateWay;
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             foreach (gateway gw in list)
@@ -734,10 +734,10 @@ namespace BelbeZo
 
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            gateway gateway = pnlGateway.gateWay;
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             foreach (gateway gw in list)
@@ -752,13 +752,13 @@ namespace BelbeZo
             PnlGatewayHeader pnlGatewayHeader = btnStopAlign.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
-            gateway gw1 = pnlGateway.gateWay;
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            gateway gateway = pnlGateway.gateWay;
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
                 // The stop-and-align call is sent once for each value from 1 to 5.
                 for (int i = 1; i <= 5; i++)
                 {
-                    gw1.AllMotorsStopandAlign(i);
+                    gateway.AllMotorsStopandAlign(i);
                 }
             }
         }
@@ -769,16 +769,16 @@ namespace BelbeZo
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
+            gateway gateway = pnlGateway.gateWay;
             // If the gateway has no motors, the dialog still opens, but with an empty list.
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             // -1 is passed as the third argument here, while every motor on the gateway is passed
             // in the list.
-            MotorPosition childform = new MotorPosition(list, "Gateway:  " + gw1.IPv4Address, -1);
+            MotorPosition childform = new MotorPosition(list, "Gateway:  " + gateway.IPv4Address, -1);
             childform.Width = this.Width;
             childform.Height = this.Height;
             childform.StartPosition = FormStartPosition.Manual;
