@@ -24,7 +24,7 @@ namespace BelbeZo
 
         public void SortGateways()
         {
-            int onlineRow = 0;
+            int position = 0;
             // The sort mode comes from the exact caption of the sort button. Any caption that is
             // not listed, including "Sort By", falls back to mode 3.
             int sortType = 3;
@@ -44,11 +44,11 @@ namespace BelbeZo
             {
                 sortType = 3;
             }
-            // In mode 3 the names do not mean network state. "listOfOnline" gets gateways with no
-            // motors, and "listOfOffline" gets gateways with at least one motor. The second list
+            // In mode 3 "sortKeys" gets gateways with no motors, and "motorGatewayKeys" gets
+            // gateways with at least one motor. The second list
             // is appended to the first, so gateways with motors end up placed after the others.
-            ArrayList listOfOnline = new ArrayList();
-            ArrayList listOfOffline = new ArrayList();
+            ArrayList sortKeys = new ArrayList();
+            ArrayList motorGatewayKeys = new ArrayList();
 
             foreach (Control c1 in pnlDeviceList.Controls)
             {
@@ -61,21 +61,21 @@ namespace BelbeZo
                     {
                         // Modes 1 and 3 store the boxed value of gatewayIPInNumber. The cast to
                         // long in the placement loop only succeeds while that field stays a long.
-                        listOfOnline.Add(pnl.gatewayIPInNumber);
+                        sortKeys.Add(pnl.gatewayIPInNumber);
                     }
                     else if (sortType == 2) //#1 ipaddress #2 name #3 controli(gateways with minum 1 motor -dont contorl only sensor gateway)
                     {
-                        listOfOnline.Add(pnl.gateWay.GatewayLabel.ToString());
+                        sortKeys.Add(pnl.gateWay.GatewayLabel.ToString());
                     }
                     else
                     {
                         if (pnl.gateWay.CoapMotors.Count > 0)
                         {
-                            listOfOffline.Add(pnl.gatewayIPInNumber);
+                            motorGatewayKeys.Add(pnl.gatewayIPInNumber);
                         }
                         else
                         {
-                            listOfOnline.Add(pnl.gatewayIPInNumber);
+                            sortKeys.Add(pnl.gatewayIPInNumber);
                         }
                     }
                 }
@@ -87,27 +87,27 @@ namespace BelbeZo
             {
                 // Sort then Reverse gives descending order. For example, IP values 10, 30, 20
                 // become 30, 20, 10.
-                listOfOnline.Sort();
-                listOfOnline.Reverse();
+                sortKeys.Sort();
+                sortKeys.Reverse();
             }
             else if (sortType == 3)
             {
-                listOfOnline.Sort();
-                listOfOnline.Reverse();
+                sortKeys.Sort();
+                sortKeys.Reverse();
                 // Each group is sorted descending on its own before joining, so the gateways with
                 // motors never mix with the others.
-                listOfOffline.Sort();
-                listOfOffline.Reverse();
-                onlineRow = 0;
-                for (onlineRow = 0; onlineRow < listOfOffline.Count; onlineRow++)
+                motorGatewayKeys.Sort();
+                motorGatewayKeys.Reverse();
+                position = 0;
+                for (position = 0; position < motorGatewayKeys.Count; position++)
                 {
-                    listOfOnline.Add(listOfOffline[onlineRow]);
+                    sortKeys.Add(motorGatewayKeys[position]);
                 }
             }
-            onlineRow = 0;
+            position = 0;
             // Each entry in sort order moves its matching panel to child index equal to its
             // position. Setting indexes 0, 1, 2… in sequence leaves the panels in list order.
-            for (onlineRow = 0; onlineRow < listOfOnline.Count; onlineRow++)
+            for (position = 0; position < sortKeys.Count; position++)
             {
                 foreach (Control c1 in pnlDeviceList.Controls)
                 {
@@ -119,25 +119,25 @@ namespace BelbeZo
                             // The inner loop stops at the first panel with a matching key. If two
                             // panels share an IP value or a label, every matching entry hits the
                             // same first panel, and the second panel is never moved on purpose.
-                            if (pnl.gatewayIPInNumber == (long)listOfOnline[onlineRow])
+                            if (pnl.gatewayIPInNumber == (long)sortKeys[position])
                             {
-                                pnlDeviceList.Controls.SetChildIndex(pnl, onlineRow);
+                                pnlDeviceList.Controls.SetChildIndex(pnl, position);
                                 break;
                             }
                         }
                         else if (sortType == 2)
                         {
-                            if (pnl.gateWay.GatewayLabel.ToString() == (string)listOfOnline[onlineRow])
+                            if (pnl.gateWay.GatewayLabel.ToString() == (string)sortKeys[position])
                             {
-                                pnlDeviceList.Controls.SetChildIndex(pnl, onlineRow);
+                                pnlDeviceList.Controls.SetChildIndex(pnl, position);
                                 break;
                             }
                         }
                         else if (sortType == 3)
                         {
-                            if (pnl.gatewayIPInNumber == (long)listOfOnline[onlineRow])
+                            if (pnl.gatewayIPInNumber == (long)sortKeys[position])
                             {
-                                pnlDeviceList.Controls.SetChildIndex(pnl, onlineRow);
+                                pnlDeviceList.Controls.SetChildIndex(pnl, position);
                                 break;
                             }
                         }
