@@ -148,11 +148,11 @@ namespace BelbeZo
             pnlDeviceList.Refresh();
         }
 
-        public void DoAdvancedSearch(string txtIPAddress)
+        public void DoAdvancedSearch(string ipAddress)
         {
             // An address that fails validation returns quietly. The current device list and
             // gateway manager are left untouched.
-            if (!Helpers.IsIPAddressValid(txtIPAddress, true))
+            if (!Helpers.IsIPAddressValid(ipAddress, true))
                 return;
 
             // The old panels and gateways are cleared before the new search. Otherwise results
@@ -177,14 +177,14 @@ namespace BelbeZo
             // No zone is given, so the device creation is not tied to a zone.
             deviceCreation = new DeviceCreation(this, this.msgProcessor, GwManager, z);
 
-            bool statusCracteNewdevice;                                          // create devices
-            statusCracteNewdevice = deviceCreation.CreateDevices(txtIPAddress);
+            bool devicesCreated;                                          // create devices
+            devicesCreated = deviceCreation.CreateDevices(ipAddress);
 
             // Only a failed creation hides the spinners and shows an error.
-            if (statusCracteNewdevice)
+            if (devicesCreated)
                 return;
 
-            if (!statusCracteNewdevice)
+            if (!devicesCreated)
             {
                 MessageBox.Show(this, "Failed to create devices", "error", MessageBoxButtons.OK);
                 imgProgress.Visible = false;
