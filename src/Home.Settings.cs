@@ -595,14 +595,14 @@ namespace BelbeZo
             try
             {
                 saveSettings();
-                string cmd2 = "/fw/log/level/error";
+                string command = "/fw/log/level/error";
                 // The log level always ends up verbose. The error value set just above is replaced
                 // at once.
-                cmd2 = "/fw/log/level/verbose";
+                command = "/fw/log/level/verbose";
                 Settings.Default.logLevel = "verbose";
                 if (this != null)
                 {
-                    injectCommand(cmd2);
+                    injectCommand(command);
                 }
 
                 if (txtSettings_LLDP.Text != "")
@@ -635,9 +635,9 @@ namespace BelbeZo
 
                     // Dividing by 1 and rounding leaves the integer unchanged, so the value is
                     // sent as entered after capping.
-                    cmd2 = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
-                    injectCommand(cmd2);
-                    debug_message("sending lldp " + cmd2 + "\n");
+                    command = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
+                    injectCommand(command);
+                    debug_message("sending lldp " + command + "\n");
                 }
             }
             catch (Exception ex)
@@ -719,12 +719,12 @@ namespace BelbeZo
                 Settings.Default.MulticastControlServerSelfDiscoveryEnabled = false;
             }
 
-            string cmd2 = "/fw/log/level/error";
-            cmd2 = "/fw/log/level/verbose";
+            string command = "/fw/log/level/error";
+            command = "/fw/log/level/verbose";
             Settings.Default.logLevel = "verbose";
             if (this != null)
             {
-                injectCommand(cmd2);
+                injectCommand(command);
             }
 
             if (txtSettings_LLDP.Text != "")
@@ -750,9 +750,9 @@ namespace BelbeZo
                     }
                 }
 
-                cmd2 = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
-                injectCommand(cmd2);
-                debug_message("sending lldp " + cmd2 + "\n");
+                command = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
+                injectCommand(command);
+                debug_message("sending lldp " + command + "\n");
             }
         }
 
