@@ -255,14 +255,14 @@ namespace BelbeZo
                 // behind the dialog.
                 closeGatewaySettingsPopup();
                 selectedGateways.Add(selected);
-                IPConfigView x = new IPConfigView(selectedGateways, fwset, selected.IPv4Address, false);
+                IPConfigView ipConfigView = new IPConfigView(selectedGateways, fwset, selected.IPv4Address, false);
                 // Child dialogs are sized and placed exactly over this form so they cover it.
-                x.Width = this.Width;
-                x.Height = this.Height;
-                x.StartPosition = FormStartPosition.Manual;
-                x.Top = this.Top;
-                x.Left = this.Left;
-                x.ShowDialog();
+                ipConfigView.Width = this.Width;
+                ipConfigView.Height = this.Height;
+                ipConfigView.StartPosition = FormStartPosition.Manual;
+                ipConfigView.Top = this.Top;
+                ipConfigView.Left = this.Left;
+                ipConfigView.ShowDialog();
             }
         }
 
@@ -270,23 +270,23 @@ namespace BelbeZo
         /// Gateways are matched by IPv4 address, so every panel showing that address is redrawn
         /// with the given gateway object.
         /// </summary>
-        public void refreshMotorGroupPriority(gateway gtway)
+        public void refreshMotorGroupPriority(gateway gateway)
         {
             // MessageProcessor calls this from its timer thread; the panels are redrawn on the
             // window's thread, where the list refresh and the gear popup change them too.
             if (pnlDeviceList.InvokeRequired)
             {
-                ThreadSafeFormControlHelper.ControlInvoke(pnlDeviceList, new Action(() => refreshMotorGroupPriority(gtway)));
+                ThreadSafeFormControlHelper.ControlInvoke(pnlDeviceList, new Action(() => refreshMotorGroupPriority(gateway)));
                 return;
             }
             foreach (var control in pnlDeviceList.Controls)
             {
                 if (control is pnlGateway)
                 {
-                    pnlGateway te = (pnlGateway)control;
-                    if (te.gateWay.IPv4Address == gtway.IPv4Address)
+                    pnlGateway pnl = (pnlGateway)control;
+                    if (pnl.gateWay.IPv4Address == gateway.IPv4Address)
                     {
-                        te.updatepnlGateway(gtway, this);
+                        pnl.updatepnlGateway(gateway, this);
                     }
                 }
             }
