@@ -858,7 +858,7 @@ namespace BelbeZo
                     var targetTask = Task.Run(async delegate
                     {
 
-                        int myNewDev = 0;
+                        int interfaceCount = 0;
                         if (localVar.gc != null)
                         {
                             // Controls are created on the UI thread through Invoke, because the
@@ -922,14 +922,14 @@ namespace BelbeZo
                                         pnlCurrentiteration.Margin = new Padding(10, 10, 0, 0);
                                         newflPnlInterface.Controls.Add(pnlCurrentiteration);
 
-                                        Label motorLbl = new Label();
-                                        motorLbl.Text = key + " (" + localVar.ipinfodict[key] + ")";
-                                        motorLbl.Anchor = AnchorStyles.Left;
-                                        motorLbl.Padding = new Padding(5, 5, 0, 0);
-                                        motorLbl.Location = new Point(0, 5);
-                                        motorLbl.Size = new Size(pnlCurrentiteration.Size.Width - 40, 30);
-                                        motorLbl.Name = key;
-                                        pnlCurrentiteration.Controls.Add(motorLbl);
+                                        Label lblInterface = new Label();
+                                        lblInterface.Text = key + " (" + localVar.ipinfodict[key] + ")";
+                                        lblInterface.Anchor = AnchorStyles.Left;
+                                        lblInterface.Padding = new Padding(5, 5, 0, 0);
+                                        lblInterface.Location = new Point(0, 5);
+                                        lblInterface.Size = new Size(pnlCurrentiteration.Size.Width - 40, 30);
+                                        lblInterface.Name = key;
+                                        pnlCurrentiteration.Controls.Add(lblInterface);
 
 
                                         // Clicking a row clears every sibling's selection and
@@ -953,7 +953,7 @@ namespace BelbeZo
 
                                         }
 
-                                        myNewDev += 1;
+                                        interfaceCount += 1;
                                     }
                                     flPnlInterface.Controls.Add(newflPnlInterface);
 
@@ -1014,13 +1014,13 @@ namespace BelbeZo
                                                 {
                                                     if (ctrpanel is FlowLayoutPanel flowlayoutpanel)
                                                     {
-                                                        foreach (Control deviceControl in flowlayoutpanel.Controls)
+                                                        foreach (Control listControl in flowlayoutpanel.Controls)
                                                         {
-                                                            if (deviceControl is PanelDoubleBuffered pnlDeviceControl)
+                                                            if (listControl is PanelDoubleBuffered pnlInterfaceList)
                                                             {
-                                                                foreach (Control motorControl in pnlDeviceControl.Controls)
+                                                                foreach (Control rowControl in pnlInterfaceList.Controls)
                                                                 {
-                                                                    if (motorControl is PanelDoubleBuffered pnlRow && pnlRow.Tag.ToString() == localVar.gc.chosenInterfaceName)
+                                                                    if (rowControl is PanelDoubleBuffered pnlRow && pnlRow.Tag.ToString() == localVar.gc.chosenInterfaceName)
                                                                     {
                                                                         if (pnlRow.selected)
                                                                         {
