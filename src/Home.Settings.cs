@@ -852,18 +852,18 @@ namespace BelbeZo
                 {
 
                     // The dictionary and the form are captured together for the background task.
-                    var localVar = new { ipinfodict, gc = this };
+                    var localVar = new { ipinfodict, home = this };
                     int timeToWait = ndelay;
 
                     var targetTask = Task.Run(async delegate
                     {
 
                         int interfaceCount = 0;
-                        if (localVar.gc != null)
+                        if (localVar.home != null)
                         {
                             // Controls are created on the UI thread through Invoke, because the
                             // task runs on a pool thread.
-                            localVar.gc.Invoke(new MethodInvoker(delegate
+                            localVar.home.Invoke(new MethodInvoker(delegate
                             {
                                 try
                                 {
@@ -877,7 +877,7 @@ namespace BelbeZo
                                     lblConflictLocalIp.Location = new Point(20, 10);
                                     lblConflictLocalIp.Size = new Size(360, 30);
                                     lblConflictLocalIp.Text = "Local IP address does not exist as per Settings";
-                                    lblConflictLocalIp.Font = new Font(localVar.gc.pfcBold.Family(), 14, FontStyle.Regular);
+                                    lblConflictLocalIp.Font = new Font(localVar.home.pfcBold.Family(), 14, FontStyle.Regular);
                                     pnlTmpIp.Controls.Add(lblConflictLocalIp);
 
                                     Label lblIntroductoryText = new Label();
@@ -885,7 +885,7 @@ namespace BelbeZo
                                     lblIntroductoryText.Location = new Point(20, 50);
                                     lblIntroductoryText.Size = new Size(360, 60);
                                     lblIntroductoryText.Text = "The following addresses exist. Please select one to continue using belbezo:";
-                                    lblIntroductoryText.Font = new Font(localVar.gc.pfcBold.Family(), 12, FontStyle.Regular);
+                                    lblIntroductoryText.Font = new Font(localVar.home.pfcBold.Family(), 12, FontStyle.Regular);
                                     pnlTmpIp.Controls.Add(lblIntroductoryText);
 
                                     FlowLayoutPanel flPnlInterface = new FlowLayoutPanel();
@@ -962,7 +962,7 @@ namespace BelbeZo
                                     pnlTmpIp.BorderColor = Settings.Default.highlightsPanelColor;
                                     popupNotification tmpNoti = new popupNotification(null, pnlTmpIp, "afterUpdate", 100, "Submit", 500, 200, null, 48, -4);
                                     tmpNoti.Location = new Point(tmpNoti.Location.X + 48, tmpNoti.Location.Y + 24);
-                                    tmpNoti.gc = localVar.gc;
+                                    tmpNoti.gc = localVar.home;
                                     tmpNoti.btnCancel.BackColor = Settings.Default.customGrayColor;
                                     tmpNoti.btnCancel.Text = "Retry";
                                     tmpNoti.btnCancel.Size = new Size(140, 50);
@@ -1000,9 +1000,9 @@ namespace BelbeZo
                             // See if the selected IP address is empty:
                             hasSelectedValues = false;
 
-                            if (localVar.gc != null)
+                            if (localVar.home != null)
                             {
-                                localVar.gc.Invoke(new MethodInvoker(delegate
+                                localVar.home.Invoke(new MethodInvoker(delegate
                                 {
                                     try
                                     {
@@ -1020,7 +1020,7 @@ namespace BelbeZo
                                                             {
                                                                 foreach (Control rowControl in pnlInterfaceList.Controls)
                                                                 {
-                                                                    if (rowControl is PanelDoubleBuffered pnlRow && pnlRow.Tag.ToString() == localVar.gc.chosenInterfaceName)
+                                                                    if (rowControl is PanelDoubleBuffered pnlRow && pnlRow.Tag.ToString() == localVar.home.chosenInterfaceName)
                                                                     {
                                                                         if (pnlRow.selected)
                                                                         {
@@ -1071,12 +1071,12 @@ namespace BelbeZo
                         if (hasSelectedValues == true)
                         {
                             // Submit wrote the selected row's tag to chosenInterfaceName.
-                            string newlocalip = applyThisipinfodict[localVar.gc.chosenInterfaceName] as string;
+                            string newlocalip = applyThisipinfodict[localVar.home.chosenInterfaceName] as string;
                             // The settings text boxes belong to the window's thread.
-                            localVar.gc.Invoke(new MethodInvoker(() => setLocalIp(newlocalip)));
+                            localVar.home.Invoke(new MethodInvoker(() => setLocalIp(newlocalip)));
                         }
                         // The chooser is closed whether or not a choice was applied.
-                        localVar.gc.CloseAllOtherPopups("pnlRemIp");
+                        localVar.home.CloseAllOtherPopups("pnlRemIp");
 
 
                     });
