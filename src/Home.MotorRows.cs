@@ -93,66 +93,66 @@ namespace BelbeZo
             // returns and no rows are added a second time.
             if (pnlGateway.pnlmotortileLabels != null)
                 return;
-            Panel pnlTitle1 = new Panel();
-            pnlGateway.pnlmotortileLabels = pnlTitle1;
-            pnlTitle1.Location = new Point(0, 0);
-            pnlTitle1.Height = GATEWAY_MOTORS_TITLE_HEIGHT;
-            pnlTitle1.Width = pnlGateway.Width;
+            Panel pnlTitle = new Panel();
+            pnlGateway.pnlmotortileLabels = pnlTitle;
+            pnlTitle.Location = new Point(0, 0);
+            pnlTitle.Height = GATEWAY_MOTORS_TITLE_HEIGHT;
+            pnlTitle.Width = pnlGateway.Width;
 
-            Label Title1 = new Label();
-            Title1.Text = "Motor Labels";
-            Title1.AutoSize = true;
-            Title1.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
-            Title1.ForeColor = Color.FromArgb(137, 150, 164);
-            Title1.Location = new Point(pnlTitle1.Location.X + 82, 10);
-            pnlTitle1.Controls.Add(Title1);
+            Label lblMotorLabels = new Label();
+            lblMotorLabels.Text = "Motor Labels";
+            lblMotorLabels.AutoSize = true;
+            lblMotorLabels.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
+            lblMotorLabels.ForeColor = Color.FromArgb(137, 150, 164);
+            lblMotorLabels.Location = new Point(pnlTitle.Location.X + 82, 10);
+            pnlTitle.Controls.Add(lblMotorLabels);
 
 
-            Label Title4 = new Label();
-            Title4.Text = "Control";
-            Title4.AutoSize = true;
-            Title4.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
-            Title4.ForeColor = Color.FromArgb(137, 150, 164);
+            Label lblMotorControls = new Label();
+            lblMotorControls.Text = "Control";
+            lblMotorControls.AutoSize = true;
+            lblMotorControls.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
+            lblMotorControls.ForeColor = Color.FromArgb(137, 150, 164);
             // Heading X offsets are fixed pixels that line up with the control positions in
             // renderMotorsToGateway. For example, "Control" sits at 82 + 430 = 512.
-            Title4.Location = new Point(Title1.Location.X + 430, 10);
-            pnlTitle1.Controls.Add(Title4);
+            lblMotorControls.Location = new Point(lblMotorLabels.Location.X + 430, 10);
+            pnlTitle.Controls.Add(lblMotorControls);
 
 
-            Label Title5 = new Label();
-            Title5.Text = "Priority";
-            Title5.AutoSize = true;
-            Title5.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
-            Title5.ForeColor = Color.FromArgb(137, 150, 164);
-            Title5.Location = new Point(Title4.Location.X + 225, 10);
+            Label lblMotorPriority = new Label();
+            lblMotorPriority.Text = "Priority";
+            lblMotorPriority.AutoSize = true;
+            lblMotorPriority.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
+            lblMotorPriority.ForeColor = Color.FromArgb(137, 150, 164);
+            lblMotorPriority.Location = new Point(lblMotorControls.Location.X + 225, 10);
             // The priority heading is hidden, and the ID heading takes its X position instead.
-            Title5.Visible = false;
-            pnlTitle1.Controls.Add(Title5);
+            lblMotorPriority.Visible = false;
+            pnlTitle.Controls.Add(lblMotorPriority);
 
-            Label Title6 = new Label();
-            Title6.Text = "ID";
-            Title6.AutoSize = true;
-            Title6.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
-            Title6.ForeColor = Color.FromArgb(137, 150, 164);
-            Title6.Location = new Point(Title4.Location.X + 225, 10);
-            pnlTitle1.Controls.Add(Title6);
+            Label lblMotorID = new Label();
+            lblMotorID.Text = "ID";
+            lblMotorID.AutoSize = true;
+            lblMotorID.Font = new Font(this.pfc.Family(), 12, FontStyle.Regular);
+            lblMotorID.ForeColor = Color.FromArgb(137, 150, 164);
+            lblMotorID.Location = new Point(lblMotorControls.Location.X + 225, 10);
+            pnlTitle.Controls.Add(lblMotorID);
 
 
             Label TitleBorderBottom = new Label();
             TitleBorderBottom.Text = "";
             TitleBorderBottom.Height = 2;
             TitleBorderBottom.BackColor = Color.FromArgb(236, 237, 239);
-            TitleBorderBottom.Location = new Point(pnlTitle1.Location.X, 41);
-            TitleBorderBottom.Width = pnlTitle1.Width;
+            TitleBorderBottom.Location = new Point(pnlTitle.Location.X, 41);
+            TitleBorderBottom.Width = pnlTitle.Width;
             TitleBorderBottom.Dock = DockStyle.None;
-            pnlTitle1.Controls.Add(TitleBorderBottom);
-            pnlGatewayBody.Controls.Add(pnlTitle1);
-            pnlGateway.pnlmotortileLabels = pnlTitle1;
+            pnlTitle.Controls.Add(TitleBorderBottom);
+            pnlGatewayBody.Controls.Add(pnlTitle);
+            pnlGateway.pnlmotortileLabels = pnlTitle;
             // motorsCount must not exceed gateWay.CoapMotors.Count, because each row reads the
             // motor at its own index.
             for (int i = 0; i < motorsCount; i++)
             {
-                renderMotorsToGateway(pnlGateway, pnlGatewayBody, gateWayIndex, i, Title1, Title4, Title5, Title6);
+                renderMotorsToGateway(pnlGateway, pnlGatewayBody, gateWayIndex, i, lblMotorLabels, lblMotorControls, lblMotorPriority, lblMotorID);
             }
         }
 
