@@ -1071,7 +1071,7 @@ namespace BelbeZo
                         if (hasSelectedValues == true)
                         {
                             // Submit wrote the selected row's tag to chosenInterfaceName.
-                            string newlocalip = applyThisipinfodict[localVar.home.chosenInterfaceName] as string;
+                            string newlocalip = applyThisipinfodict[localVar.home.chosenInterfaceName];
                             // The settings text boxes belong to the window's thread.
                             localVar.home.Invoke(new MethodInvoker(() => setLocalIp(newlocalip)));
                         }

@@ -156,7 +156,7 @@ namespace BelbeZo
         {
             //Get the StatusEventArgs
             StatusEventArgs statusArgs = (StatusEventArgs)e.Argument;
-            e.Result = (object)statusArgs;
+            e.Result = statusArgs;
         }
 
         //Handles completion of bg work
@@ -467,7 +467,7 @@ namespace BelbeZo
             {
                 if (LastSelectedZone != "")
                 {
-                    Zone z = (Zone)getSelectedZone(LastSelectedZone);
+                    Zone z = getSelectedZone(LastSelectedZone);
 
                     //Get a list of Gateways currently in this Zone
                     if (z != null)
@@ -1313,7 +1313,7 @@ namespace BelbeZo
             Zone z = null;
             if (zoneName != "")
             {
-                z = (Zone)this.zoneManager.getZoneByName(zoneName);
+                z = this.zoneManager.getZoneByName(zoneName);
             }
 
             return z;
