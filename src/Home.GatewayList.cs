@@ -663,10 +663,9 @@ namespace BelbeZo
             gateway.Reset_after_newipChange(gateway.IPv4Address);
             gateway.setStatusOfEndpoint(Utils.GatewayStatus.Offline);
             Thread.Sleep(1000);
-            Home homeClass = pnlGateway.parentForm;
             // The gateway is marked offline and taken out of the list. It can then be found again
             // under its new address.
-            homeClass.removeGateEayFromList(gateway, pnlGateway);
+            pnlGateway.parentForm.removeGateEayFromList(gateway, pnlGateway);
             Thread.Sleep(500);
             gateway.isNeedTogetIpCOnfiguration = true;
             Utilities.updateOnlineGatewayCount(this);

@@ -406,8 +406,7 @@ namespace BelbeZo
 
             ResetSystemModules();
 
-            string line = projectFile;
-            strJsonProject = ReadJsonProject(line);
+            strJsonProject = ReadJsonProject(projectFile);
             if (strJsonProject == "")
             {
                 return;

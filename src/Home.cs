@@ -407,9 +407,7 @@ namespace BelbeZo
         public gateway getGatewayByAddress(string address)
         {
            
-            gateway gw = GwManager.getGatewayByAddress(address);
-          
-            return gw;
+            return GwManager.getGatewayByAddress(address);
             
         }
 
