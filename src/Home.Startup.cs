@@ -123,19 +123,19 @@ namespace BelbeZo
         }
         private void frmMain_Resize(object sender, EventArgs e)
         {
-            int lbAppTitle = 0;
+            int appTitleX = 0;
             // The title sits 150 px from the right edge on wide windows; at 1000 px or less it is
             // fixed at x = 780. For example, a 1360 px window puts it at 1210.
             if (this.Width > 1000)
             {
-                lbAppTitle = this.Width - 150;
+                appTitleX = this.Width - 150;
             }
             else
             {
-                lbAppTitle = 780;
+                appTitleX = 780;
             }
 
-            lblAppTitle.Location = new System.Drawing.Point(lbAppTitle, 30);
+            lblAppTitle.Location = new System.Drawing.Point(appTitleX, 30);
 
             // Skips the scroll update on the first Resize after restoring from maximised and
             // clears the remembered state, so the next resize recalculates normally.
