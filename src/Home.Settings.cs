@@ -17,12 +17,12 @@ namespace BelbeZo
     public partial class Home : Form
     {
         // Exposure the settings panel from a button instead...
-        private void settingsPopup(Button btnSettings, PnlGatewayHeader headerpanel)
+        private void settingsPopup(Button btnGWSettings, PnlGatewayHeader headerpanel)
         {
             // Both points are in form client coordinates, so the popup can be placed on the form
             // itself whatever container holds the settings button.
-            Point parentPoint = btnSettings.Parent.PointToScreen(btnSettings.Location); // get absolute position of the panel's upper left corner
-            Point targetPoint = btnSettings.FindForm().PointToClient(parentPoint); // get parent form relative to this absolute position
+            Point parentPoint = btnGWSettings.Parent.PointToScreen(btnGWSettings.Location); // get absolute position of the panel's upper left corner
+            Point targetPoint = btnGWSettings.FindForm().PointToClient(parentPoint); // get parent form relative to this absolute position
 
             // The popup's Y position identifies which gateway row opened it. A second click on the
             // same row toggles the popup. A click on another row builds a new popup at that row.
