@@ -1195,8 +1195,8 @@ namespace BelbeZo
                 //------------------------------------
                 Settings.Default.ControlServerMulticastIPAddress = localIp;
 
-                string[] deviceIPObj = localIp.Split(new char[] { '.' });
-                string localIp2 = "";
+                string[] localIpParts = localIp.Split(new char[] { '.' });
+                string defaultIpAddress = "";
 
 
 
@@ -1229,26 +1229,26 @@ namespace BelbeZo
 
                     }
                 }
-                else if (deviceIPObj.Length == 4)
+                else if (localIpParts.Length == 4)
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        string octedPart = deviceIPObj[i];
+                        string octedPart = localIpParts[i];
 
-                        if (localIp2.Length == 0)
+                        if (defaultIpAddress.Length == 0)
                         {
-                            localIp2 = octedPart;
+                            defaultIpAddress = octedPart;
                         }
                         else
                         {
-                            localIp2 += "." + octedPart;
+                            defaultIpAddress += "." + octedPart;
                         }
 
                     }
-                    localIp2 += fourthOctet;
+                    defaultIpAddress += fourthOctet;
 
 
-                    Settings.Default.SettingsDefaultIPAddress = localIp2;
+                    Settings.Default.SettingsDefaultIPAddress = defaultIpAddress;
                     if (this.txtSettings_IP != null)
                     {
                         this.txtSettings_IP.Text = Settings.Default.SettingsDefaultIPAddress.ToString();
