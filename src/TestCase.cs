@@ -82,12 +82,12 @@ namespace BelbeZo
         /// <summary>
         /// Only the gateway list and parent are kept; usecase_type is not read.
         /// </summary>
-        public TestCase(List<gateway> gatewayList, string usecase_type, Home f)
+        public TestCase(List<gateway> gatewayList, string usecase_type, Home home)
         {
             // The caller's list object is stored, not a copy, so addGateway also changes that list
             // and later changes made by the caller show up here.
             demoGateways = gatewayList;
-            parent = f;
+            parent = home;
 
             
         }
@@ -208,7 +208,7 @@ namespace BelbeZo
         /// This runs after the base parameterless constructor, so its empty list is replaced by the
         /// caller's list. parent is left unset here.
         /// </summary>
-        public AirQualityTestcase(List<gateway> gatewayList, string usecase_type, Home f)
+        public AirQualityTestcase(List<gateway> gatewayList, string usecase_type, Home home)
         {
             demoGateways = gatewayList;
 
@@ -423,7 +423,7 @@ namespace BelbeZo
             name = n;
         }
 
-        public PirTestcase(List<gateway> gatewayList, string usecase_type, Home f)
+        public PirTestcase(List<gateway> gatewayList, string usecase_type, Home home)
         {
             demoGateways = gatewayList;
 
@@ -616,7 +616,7 @@ namespace BelbeZo
         {
             name = n;
         }
-        public AlTestcase(List<gateway> gatewayList, string usecase_type, Home f)
+        public AlTestcase(List<gateway> gatewayList, string usecase_type, Home home)
         {
             demoGateways = gatewayList;
         }
