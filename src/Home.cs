@@ -928,12 +928,12 @@ namespace BelbeZo
                     /*
                      * Send out multicast messages in Transcend mode
                      */
-                    ASCIIEncoding tmpStrEncoder = new ASCIIEncoding();
+                    ASCIIEncoding asciiEncoder = new ASCIIEncoding();
                     Int32 sentBytes = 0;
                     if (Properties.Settings.Default.MulticastControlServerSelfDiscoveryEnabled == true)
                     {
                         multicastCommand = "/server/address/" + Properties.Settings.Default.ControlServerMulticastIPAddress.ToString();
-                        byte[] sendBytes = tmpStrEncoder.GetBytes(multicastCommand);
+                        byte[] sendBytes = asciiEncoder.GetBytes(multicastCommand);
                         Helpers.INFO_MESSAGE("server discovery using " + Properties.Settings.Default.ControlServerMulticastIPAddress.ToString() + "\n");      
 
                         try
@@ -965,7 +965,7 @@ namespace BelbeZo
                         Thread.Sleep(1000);
                         multicastCommand = "/dashboard/address/" + Properties.Settings.Default.DashboardServerMulticastIPAddress.ToString();
 
-                        byte[] sendBytes = tmpStrEncoder.GetBytes(multicastCommand);
+                        byte[] sendBytes = asciiEncoder.GetBytes(multicastCommand);
                         Helpers.INFO_MESSAGE("Dashboard discovery using " + Properties.Settings.Default.DashboardServerMulticastIPAddress.ToString() + "\n");
                         // Unlike the control-server send, this Send has no local catch. An
                         // InvalidOperationException here is not caught by the outer handler
