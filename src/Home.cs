@@ -156,7 +156,7 @@ namespace BelbeZo
         {
             //Get the StatusEventArgs
             StatusEventArgs statusArgs = (StatusEventArgs)e.Argument;
-            e.Result = (object)statusArgs;
+            e.Result = statusArgs;
         }
 
         //Handles completion of bg work
@@ -407,9 +407,7 @@ namespace BelbeZo
         public gateway getGatewayByAddress(string address)
         {
            
-            gateway gw = GwManager.getGatewayByAddress(address);
-          
-            return gw;
+            return GwManager.getGatewayByAddress(address);
             
         }
 
@@ -467,7 +465,7 @@ namespace BelbeZo
             {
                 if (LastSelectedZone != "")
                 {
-                    Zone z = (Zone)getSelectedZone(LastSelectedZone);
+                    Zone z = getSelectedZone(LastSelectedZone);
 
                     //Get a list of Gateways currently in this Zone
                     if (z != null)
@@ -930,12 +928,12 @@ namespace BelbeZo
                     /*
                      * Send out multicast messages in Transcend mode
                      */
-                    ASCIIEncoding tmpStrEncoder = new ASCIIEncoding();
+                    ASCIIEncoding asciiEncoder = new ASCIIEncoding();
                     Int32 sentBytes = 0;
                     if (Properties.Settings.Default.MulticastControlServerSelfDiscoveryEnabled == true)
                     {
                         multicastCommand = "/server/address/" + Properties.Settings.Default.ControlServerMulticastIPAddress.ToString();
-                        byte[] sendBytes = tmpStrEncoder.GetBytes(multicastCommand);
+                        byte[] sendBytes = asciiEncoder.GetBytes(multicastCommand);
                         Helpers.INFO_MESSAGE("server discovery using " + Properties.Settings.Default.ControlServerMulticastIPAddress.ToString() + "\n");      
 
                         try
@@ -967,7 +965,7 @@ namespace BelbeZo
                         Thread.Sleep(1000);
                         multicastCommand = "/dashboard/address/" + Properties.Settings.Default.DashboardServerMulticastIPAddress.ToString();
 
-                        byte[] sendBytes = tmpStrEncoder.GetBytes(multicastCommand);
+                        byte[] sendBytes = asciiEncoder.GetBytes(multicastCommand);
                         Helpers.INFO_MESSAGE("Dashboard discovery using " + Properties.Settings.Default.DashboardServerMulticastIPAddress.ToString() + "\n");
                         // Unlike the control-server send, this Send has no local catch. An
                         // InvalidOperationException here is not caught by the outer handler
@@ -1313,7 +1311,7 @@ namespace BelbeZo
             Zone z = null;
             if (zoneName != "")
             {
-                z = (Zone)this.zoneManager.getZoneByName(zoneName);
+                z = this.zoneManager.getZoneByName(zoneName);
             }
 
             return z;

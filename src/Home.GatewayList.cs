@@ -24,7 +24,7 @@ namespace BelbeZo
 
         public void SortGateways()
         {
-            int onlineRow = 0;
+            int position = 0;
             // The sort mode comes from the exact caption of the sort button. Any caption that is
             // not listed, including "Sort By", falls back to mode 3.
             int sortType = 3;
@@ -44,11 +44,11 @@ namespace BelbeZo
             {
                 sortType = 3;
             }
-            // In mode 3 the names do not mean network state. "listOfOnline" gets gateways with no
-            // motors, and "listOfOffline" gets gateways with at least one motor. The second list
+            // In mode 3 "sortKeys" gets gateways with no motors, and "motorGatewayKeys" gets
+            // gateways with at least one motor. The second list
             // is appended to the first, so gateways with motors end up placed after the others.
-            ArrayList listOfOnline = new ArrayList();
-            ArrayList listOfOffline = new ArrayList();
+            ArrayList sortKeys = new ArrayList();
+            ArrayList motorGatewayKeys = new ArrayList();
 
             foreach (Control c1 in pnlDeviceList.Controls)
             {
@@ -61,21 +61,21 @@ namespace BelbeZo
                     {
                         // Modes 1 and 3 store the boxed value of gatewayIPInNumber. The cast to
                         // long in the placement loop only succeeds while that field stays a long.
-                        listOfOnline.Add(pnl.gatewayIPInNumber);
+                        sortKeys.Add(pnl.gatewayIPInNumber);
                     }
                     else if (sortType == 2) //#1 ipaddress #2 name #3 controli(gateways with minum 1 motor -dont contorl only sensor gateway)
                     {
-                        listOfOnline.Add(pnl.gateWay.GatewayLabel.ToString());
+                        sortKeys.Add(pnl.gateWay.GatewayLabel.ToString());
                     }
                     else
                     {
                         if (pnl.gateWay.CoapMotors.Count > 0)
                         {
-                            listOfOffline.Add(pnl.gatewayIPInNumber);
+                            motorGatewayKeys.Add(pnl.gatewayIPInNumber);
                         }
                         else
                         {
-                            listOfOnline.Add(pnl.gatewayIPInNumber);
+                            sortKeys.Add(pnl.gatewayIPInNumber);
                         }
                     }
                 }
@@ -87,27 +87,27 @@ namespace BelbeZo
             {
                 // Sort then Reverse gives descending order. For example, IP values 10, 30, 20
                 // become 30, 20, 10.
-                listOfOnline.Sort();
-                listOfOnline.Reverse();
+                sortKeys.Sort();
+                sortKeys.Reverse();
             }
             else if (sortType == 3)
             {
-                listOfOnline.Sort();
-                listOfOnline.Reverse();
+                sortKeys.Sort();
+                sortKeys.Reverse();
                 // Each group is sorted descending on its own before joining, so the gateways with
                 // motors never mix with the others.
-                listOfOffline.Sort();
-                listOfOffline.Reverse();
-                onlineRow = 0;
-                for (onlineRow = 0; onlineRow < listOfOffline.Count; onlineRow++)
+                motorGatewayKeys.Sort();
+                motorGatewayKeys.Reverse();
+                position = 0;
+                for (position = 0; position < motorGatewayKeys.Count; position++)
                 {
-                    listOfOnline.Add(listOfOffline[onlineRow]);
+                    sortKeys.Add(motorGatewayKeys[position]);
                 }
             }
-            onlineRow = 0;
+            position = 0;
             // Each entry in sort order moves its matching panel to child index equal to its
             // position. Setting indexes 0, 1, 2… in sequence leaves the panels in list order.
-            for (onlineRow = 0; onlineRow < listOfOnline.Count; onlineRow++)
+            for (position = 0; position < sortKeys.Count; position++)
             {
                 foreach (Control c1 in pnlDeviceList.Controls)
                 {
@@ -119,25 +119,25 @@ namespace BelbeZo
                             // The inner loop stops at the first panel with a matching key. If two
                             // panels share an IP value or a label, every matching entry hits the
                             // same first panel, and the second panel is never moved on purpose.
-                            if (pnl.gatewayIPInNumber == (long)listOfOnline[onlineRow])
+                            if (pnl.gatewayIPInNumber == (long)sortKeys[position])
                             {
-                                pnlDeviceList.Controls.SetChildIndex(pnl, onlineRow);
+                                pnlDeviceList.Controls.SetChildIndex(pnl, position);
                                 break;
                             }
                         }
                         else if (sortType == 2)
                         {
-                            if (pnl.gateWay.GatewayLabel.ToString() == (string)listOfOnline[onlineRow])
+                            if (pnl.gateWay.GatewayLabel.ToString() == (string)sortKeys[position])
                             {
-                                pnlDeviceList.Controls.SetChildIndex(pnl, onlineRow);
+                                pnlDeviceList.Controls.SetChildIndex(pnl, position);
                                 break;
                             }
                         }
                         else if (sortType == 3)
                         {
-                            if (pnl.gatewayIPInNumber == (long)listOfOnline[onlineRow])
+                            if (pnl.gatewayIPInNumber == (long)sortKeys[position])
                             {
-                                pnlDeviceList.Controls.SetChildIndex(pnl, onlineRow);
+                                pnlDeviceList.Controls.SetChildIndex(pnl, position);
                                 break;
                             }
                         }
@@ -148,11 +148,11 @@ namespace BelbeZo
             pnlDeviceList.Refresh();
         }
 
-        public void DoAdvancedSearch(string txtIPAddress)
+        public void DoAdvancedSearch(string ipAddress)
         {
             // An address that fails validation returns quietly. The current device list and
             // gateway manager are left untouched.
-            if (!Helpers.IsIPAddressValid(txtIPAddress, true))
+            if (!Helpers.IsIPAddressValid(ipAddress, true))
                 return;
 
             // The old panels and gateways are cleared before the new search. Otherwise results
@@ -177,14 +177,14 @@ namespace BelbeZo
             // No zone is given, so the device creation is not tied to a zone.
             deviceCreation = new DeviceCreation(this, this.msgProcessor, GwManager, z);
 
-            bool statusCracteNewdevice;                                          // create devices
-            statusCracteNewdevice = deviceCreation.CreateDevices(txtIPAddress);
+            bool devicesCreated;                                          // create devices
+            devicesCreated = deviceCreation.CreateDevices(ipAddress);
 
             // Only a failed creation hides the spinners and shows an error.
-            if (statusCracteNewdevice)
+            if (devicesCreated)
                 return;
 
-            if (!statusCracteNewdevice)
+            if (!devicesCreated)
             {
                 MessageBox.Show(this, "Failed to create devices", "error", MessageBoxButtons.OK);
                 imgProgress.Visible = false;
@@ -621,8 +621,8 @@ namespace BelbeZo
 
         private void setStaticIPToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            JCS.ToggleSwitch btnExpand = sender as JCS.ToggleSwitch;
-            PnlGatewayHeader pnlGatewayHeader = btnExpand.Parent as PnlGatewayHeader;
+            JCS.ToggleSwitch toggleSwitch = sender as JCS.ToggleSwitch;
+            PnlGatewayHeader pnlGatewayHeader = toggleSwitch.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
             List<gateway> list = new List<gateway>();
@@ -647,38 +647,37 @@ namespace BelbeZo
         }
         private void setDynamicIPToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            JCS.ToggleSwitch btnExpand = sender as JCS.ToggleSwitch;
-            PnlGatewayHeader pnlGatewayHeader = btnExpand.Parent as PnlGatewayHeader;
+            JCS.ToggleSwitch toggleSwitch = sender as JCS.ToggleSwitch;
+            PnlGatewayHeader pnlGatewayHeader = toggleSwitch.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
-            gateway gw1 = pnlGateway.gateWay;
+            gateway gateway = pnlGateway.gateWay;
             // The type is marked "Waiting" before the command, so the gateway shows as pending
             // while it takes a new address.
-            gw1.IP_Type = "Waiting";
-            gw1.insertCommand("ipconfig/set/dynamic", null);
+            gateway.IP_Type = "Waiting";
+            gateway.insertCommand("ipconfig/set/dynamic", null);
             // This sequence runs on the UI thread with about 3 s of sleeps in total, which gives
             // the gateway time to drop its old address. The window does not respond during this
             // time.
             Thread.Sleep(1000);
-            gw1.Reset_after_newipChange(gw1.IPv4Address);
-            gw1.setStatusOfEndpoint(Utils.GatewayStatus.Offline);
+            gateway.Reset_after_newipChange(gateway.IPv4Address);
+            gateway.setStatusOfEndpoint(Utils.GatewayStatus.Offline);
             Thread.Sleep(1000);
-            Home homeClass = pnlGateway.parentForm;
             // The gateway is marked offline and taken out of the list. It can then be found again
             // under its new address.
-            homeClass.removeGateEayFromList(gw1, pnlGateway);
+            pnlGateway.parentForm.removeGateEayFromList(gateway, pnlGateway);
             Thread.Sleep(500);
-            gw1.isNeedTogetIpCOnfiguration = true;
+            gateway.isNeedTogetIpCOnfiguration = true;
             Utilities.updateOnlineGatewayCount(this);
             Thread.Sleep(500);
-            gw1.Reset_after_newipChange(gw1.IPv4Address);
-            gw1.ipCOngigurationChangedtime = DateTime.Now;
-            gw1.newIpAddres_afterIpChange = "";
+            gateway.Reset_after_newipChange(gateway.IPv4Address);
+            gateway.ipCOngigurationChangedtime = DateTime.Now;
+            gateway.newIpAddres_afterIpChange = "";
             // The current address is recorded as the old one and the retry count is reset to zero
             // before the power recycle check. That check then starts from a clean state.
-            gw1.OldIpAddres_beforeIpChange = gw1.IPv4Address;
-            gw1.Reset_Retries_afterIpChange = 0;
-            check_for_powerRecycle(gw1);
+            gateway.OldIpAddres_beforeIpChange = gateway.IPv4Address;
+            gateway.Reset_Retries_afterIpChange = 0;
+            check_for_powerRecycle(gateway);
         }
 
 
@@ -690,12 +689,12 @@ namespace BelbeZo
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
+            gateway gateway = pnlGateway.gateWay;
             // Only a gateway with at least one motor receives the command. A gateway with only
             // sensors is left alone.
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             foreach (gateway gw in list)
@@ -707,16 +706,16 @@ namespace BelbeZo
         public void moveDownToolStripMenuItem_Click(object sender, EventArgs e)
         {
             closeGatewaySettingsPopup();
-            Button btnMoveUp = sender as Button;
-            PnlGatewayHeader pnlGatewayHeader = btnMoveUp.Parent as PnlGatewayHeader;
+            Button btnMoveDown = sender as Button;
+            PnlGatewayHeader pnlGatewayHeader = btnMoveDown.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            gateway gateway = pnlGateway.gateWay;
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             foreach (gateway gw in list)
@@ -734,10 +733,10 @@ namespace BelbeZo
 
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            gateway gateway = pnlGateway.gateWay;
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             foreach (gateway gw in list)
@@ -748,37 +747,37 @@ namespace BelbeZo
 
         public void stopalignStripMenuItem_Click(object sender, EventArgs e)
         {
-            Button btnMoveUp = sender as Button;
-            PnlGatewayHeader pnlGatewayHeader = btnMoveUp.Parent as PnlGatewayHeader;
+            Button btnStopAlign = sender as Button;
+            PnlGatewayHeader pnlGatewayHeader = btnStopAlign.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
 
-            gateway gw1 = pnlGateway.gateWay;
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            gateway gateway = pnlGateway.gateWay;
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
                 // The stop-and-align call is sent once for each value from 1 to 5.
                 for (int i = 1; i <= 5; i++)
                 {
-                    gw1.AllMotorsStopandAlign(i);
+                    gateway.AllMotorsStopandAlign(i);
                 }
             }
         }
         public void goToToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Button btnMoveUp = sender as Button;
-            PnlGatewayHeader pnlGatewayHeader = btnMoveUp.Parent as PnlGatewayHeader;
+            Button btnGoTo = sender as Button;
+            PnlGatewayHeader pnlGatewayHeader = btnGoTo.Parent as PnlGatewayHeader;
             pnlGateway pnlGateway = pnlGatewayHeader.Parent as pnlGateway;
             List<gateway> list = new List<gateway>();
 
-            gateway gw1 = pnlGateway.gateWay;
+            gateway gateway = pnlGateway.gateWay;
             // If the gateway has no motors, the dialog still opens, but with an empty list.
-            if (gw1.CoapMotors != null && gw1.CoapMotors.Any())
+            if (gateway.CoapMotors != null && gateway.CoapMotors.Any())
             {
-                list.Add(gw1);
+                list.Add(gateway);
             }
 
             // -1 is passed as the third argument here, while every motor on the gateway is passed
             // in the list.
-            MotorPosition childform = new MotorPosition(list, "Gateway:  " + gw1.IPv4Address, -1);
+            MotorPosition childform = new MotorPosition(list, "Gateway:  " + gateway.IPv4Address, -1);
             childform.Width = this.Width;
             childform.Height = this.Height;
             childform.StartPosition = FormStartPosition.Manual;
@@ -793,13 +792,13 @@ namespace BelbeZo
         {
             List<CoapMotor> list = new List<CoapMotor>();
 
-            Button parentControl = sender as Button;
-            PnlMotor pnl = parentControl.Parent as PnlMotor;
-            CoapMotor tile = pnl.motor;
+            Button btnNameUpdate = sender as Button;
+            PnlMotor pnl = btnNameUpdate.Parent as PnlMotor;
+            CoapMotor motor = pnl.motor;
 
-            list.Add(tile);
+            list.Add(motor);
 
-            MotorNamePopup childform = new MotorNamePopup(list, tile.name);
+            MotorNamePopup childform = new MotorNamePopup(list, motor.name);
             childform.Width = this.Width;
             childform.Height = this.Height;
             childform.StartPosition = FormStartPosition.Manual;

@@ -17,12 +17,12 @@ namespace BelbeZo
     public partial class Home : Form
     {
         // Exposure the settings panel from a button instead...
-        private void settingsPopup(Button btnSettings, PnlGatewayHeader headerpanel)
+        private void settingsPopup(Button btnGWSettings, PnlGatewayHeader headerpanel)
         {
             // Both points are in form client coordinates, so the popup can be placed on the form
             // itself whatever container holds the settings button.
-            Point parentPoint = btnSettings.Parent.PointToScreen(btnSettings.Location); // get absolute position of the panel's upper left corner
-            Point targetPoint = btnSettings.FindForm().PointToClient(parentPoint); // get parent form relative to this absolute position
+            Point parentPoint = btnGWSettings.Parent.PointToScreen(btnGWSettings.Location); // get absolute position of the panel's upper left corner
+            Point targetPoint = btnGWSettings.FindForm().PointToClient(parentPoint); // get parent form relative to this absolute position
 
             // The popup's Y position identifies which gateway row opened it. A second click on the
             // same row toggles the popup. A click on another row builds a new popup at that row.
@@ -255,14 +255,14 @@ namespace BelbeZo
                 // behind the dialog.
                 closeGatewaySettingsPopup();
                 selectedGateways.Add(selected);
-                IPConfigView x = new IPConfigView(selectedGateways, fwset, selected.IPv4Address, false);
+                IPConfigView ipConfigView = new IPConfigView(selectedGateways, fwset, selected.IPv4Address, false);
                 // Child dialogs are sized and placed exactly over this form so they cover it.
-                x.Width = this.Width;
-                x.Height = this.Height;
-                x.StartPosition = FormStartPosition.Manual;
-                x.Top = this.Top;
-                x.Left = this.Left;
-                x.ShowDialog();
+                ipConfigView.Width = this.Width;
+                ipConfigView.Height = this.Height;
+                ipConfigView.StartPosition = FormStartPosition.Manual;
+                ipConfigView.Top = this.Top;
+                ipConfigView.Left = this.Left;
+                ipConfigView.ShowDialog();
             }
         }
 
@@ -270,23 +270,23 @@ namespace BelbeZo
         /// Gateways are matched by IPv4 address, so every panel showing that address is redrawn
         /// with the given gateway object.
         /// </summary>
-        public void refreshMotorGroupPriority(gateway gtway)
+        public void refreshMotorGroupPriority(gateway gateway)
         {
             // MessageProcessor calls this from its timer thread; the panels are redrawn on the
             // window's thread, where the list refresh and the gear popup change them too.
             if (pnlDeviceList.InvokeRequired)
             {
-                ThreadSafeFormControlHelper.ControlInvoke(pnlDeviceList, new Action(() => refreshMotorGroupPriority(gtway)));
+                ThreadSafeFormControlHelper.ControlInvoke(pnlDeviceList, new Action(() => refreshMotorGroupPriority(gateway)));
                 return;
             }
             foreach (var control in pnlDeviceList.Controls)
             {
                 if (control is pnlGateway)
                 {
-                    pnlGateway te = (pnlGateway)control;
-                    if (te.gateWay.IPv4Address == gtway.IPv4Address)
+                    pnlGateway pnl = (pnlGateway)control;
+                    if (pnl.gateWay.IPv4Address == gateway.IPv4Address)
                     {
-                        te.updatepnlGateway(gtway, this);
+                        pnl.updatepnlGateway(gateway, this);
                     }
                 }
             }
@@ -595,14 +595,14 @@ namespace BelbeZo
             try
             {
                 saveSettings();
-                string cmd2 = "/fw/log/level/error";
+                string command = "/fw/log/level/error";
                 // The log level always ends up verbose. The error value set just above is replaced
                 // at once.
-                cmd2 = "/fw/log/level/verbose";
+                command = "/fw/log/level/verbose";
                 Settings.Default.logLevel = "verbose";
                 if (this != null)
                 {
-                    injectCommand(cmd2);
+                    injectCommand(command);
                 }
 
                 if (txtSettings_LLDP.Text != "")
@@ -635,9 +635,9 @@ namespace BelbeZo
 
                     // Dividing by 1 and rounding leaves the integer unchanged, so the value is
                     // sent as entered after capping.
-                    cmd2 = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
-                    injectCommand(cmd2);
-                    debug_message("sending lldp " + cmd2 + "\n");
+                    command = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
+                    injectCommand(command);
+                    debug_message("sending lldp " + command + "\n");
                 }
             }
             catch (Exception ex)
@@ -719,12 +719,12 @@ namespace BelbeZo
                 Settings.Default.MulticastControlServerSelfDiscoveryEnabled = false;
             }
 
-            string cmd2 = "/fw/log/level/error";
-            cmd2 = "/fw/log/level/verbose";
+            string command = "/fw/log/level/error";
+            command = "/fw/log/level/verbose";
             Settings.Default.logLevel = "verbose";
             if (this != null)
             {
-                injectCommand(cmd2);
+                injectCommand(command);
             }
 
             if (txtSettings_LLDP.Text != "")
@@ -750,9 +750,9 @@ namespace BelbeZo
                     }
                 }
 
-                cmd2 = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
-                injectCommand(cmd2);
-                debug_message("sending lldp " + cmd2 + "\n");
+                command = "/lldp/set/" + (Math.Round((double)llldValue / 1)).ToString();
+                injectCommand(command);
+                debug_message("sending lldp " + command + "\n");
             }
         }
 
@@ -852,18 +852,18 @@ namespace BelbeZo
                 {
 
                     // The dictionary and the form are captured together for the background task.
-                    var localVar = new { ipinfodict, gc = this };
+                    var localVar = new { ipinfodict, home = this };
                     int timeToWait = ndelay;
 
                     var targetTask = Task.Run(async delegate
                     {
 
-                        int myNewDev = 0;
-                        if (localVar.gc != null)
+                        int interfaceCount = 0;
+                        if (localVar.home != null)
                         {
                             // Controls are created on the UI thread through Invoke, because the
                             // task runs on a pool thread.
-                            localVar.gc.Invoke(new MethodInvoker(delegate
+                            localVar.home.Invoke(new MethodInvoker(delegate
                             {
                                 try
                                 {
@@ -877,7 +877,7 @@ namespace BelbeZo
                                     lblConflictLocalIp.Location = new Point(20, 10);
                                     lblConflictLocalIp.Size = new Size(360, 30);
                                     lblConflictLocalIp.Text = "Local IP address does not exist as per Settings";
-                                    lblConflictLocalIp.Font = new Font(localVar.gc.pfcBold.Family(), 14, FontStyle.Regular);
+                                    lblConflictLocalIp.Font = new Font(localVar.home.pfcBold.Family(), 14, FontStyle.Regular);
                                     pnlTmpIp.Controls.Add(lblConflictLocalIp);
 
                                     Label lblIntroductoryText = new Label();
@@ -885,7 +885,7 @@ namespace BelbeZo
                                     lblIntroductoryText.Location = new Point(20, 50);
                                     lblIntroductoryText.Size = new Size(360, 60);
                                     lblIntroductoryText.Text = "The following addresses exist. Please select one to continue using belbezo:";
-                                    lblIntroductoryText.Font = new Font(localVar.gc.pfcBold.Family(), 12, FontStyle.Regular);
+                                    lblIntroductoryText.Font = new Font(localVar.home.pfcBold.Family(), 12, FontStyle.Regular);
                                     pnlTmpIp.Controls.Add(lblIntroductoryText);
 
                                     FlowLayoutPanel flPnlInterface = new FlowLayoutPanel();
@@ -922,14 +922,14 @@ namespace BelbeZo
                                         pnlCurrentiteration.Margin = new Padding(10, 10, 0, 0);
                                         newflPnlInterface.Controls.Add(pnlCurrentiteration);
 
-                                        Label motorLbl = new Label();
-                                        motorLbl.Text = key + " (" + localVar.ipinfodict[key] + ")";
-                                        motorLbl.Anchor = AnchorStyles.Left;
-                                        motorLbl.Padding = new Padding(5, 5, 0, 0);
-                                        motorLbl.Location = new Point(0, 5);
-                                        motorLbl.Size = new Size(pnlCurrentiteration.Size.Width - 40, 30);
-                                        motorLbl.Name = key;
-                                        pnlCurrentiteration.Controls.Add(motorLbl);
+                                        Label lblInterface = new Label();
+                                        lblInterface.Text = key + " (" + localVar.ipinfodict[key] + ")";
+                                        lblInterface.Anchor = AnchorStyles.Left;
+                                        lblInterface.Padding = new Padding(5, 5, 0, 0);
+                                        lblInterface.Location = new Point(0, 5);
+                                        lblInterface.Size = new Size(pnlCurrentiteration.Size.Width - 40, 30);
+                                        lblInterface.Name = key;
+                                        pnlCurrentiteration.Controls.Add(lblInterface);
 
 
                                         // Clicking a row clears every sibling's selection and
@@ -953,7 +953,7 @@ namespace BelbeZo
 
                                         }
 
-                                        myNewDev += 1;
+                                        interfaceCount += 1;
                                     }
                                     flPnlInterface.Controls.Add(newflPnlInterface);
 
@@ -962,7 +962,7 @@ namespace BelbeZo
                                     pnlTmpIp.BorderColor = Settings.Default.highlightsPanelColor;
                                     popupNotification tmpNoti = new popupNotification(null, pnlTmpIp, "afterUpdate", 100, "Submit", 500, 200, null, 48, -4);
                                     tmpNoti.Location = new Point(tmpNoti.Location.X + 48, tmpNoti.Location.Y + 24);
-                                    tmpNoti.gc = localVar.gc;
+                                    tmpNoti.gc = localVar.home;
                                     tmpNoti.btnCancel.BackColor = Settings.Default.customGrayColor;
                                     tmpNoti.btnCancel.Text = "Retry";
                                     tmpNoti.btnCancel.Size = new Size(140, 50);
@@ -1000,9 +1000,9 @@ namespace BelbeZo
                             // See if the selected IP address is empty:
                             hasSelectedValues = false;
 
-                            if (localVar.gc != null)
+                            if (localVar.home != null)
                             {
-                                localVar.gc.Invoke(new MethodInvoker(delegate
+                                localVar.home.Invoke(new MethodInvoker(delegate
                                 {
                                     try
                                     {
@@ -1014,13 +1014,13 @@ namespace BelbeZo
                                                 {
                                                     if (ctrpanel is FlowLayoutPanel flowlayoutpanel)
                                                     {
-                                                        foreach (Control deviceControl in flowlayoutpanel.Controls)
+                                                        foreach (Control listControl in flowlayoutpanel.Controls)
                                                         {
-                                                            if (deviceControl is PanelDoubleBuffered pnlDeviceControl)
+                                                            if (listControl is PanelDoubleBuffered pnlInterfaceList)
                                                             {
-                                                                foreach (Control motorControl in pnlDeviceControl.Controls)
+                                                                foreach (Control rowControl in pnlInterfaceList.Controls)
                                                                 {
-                                                                    if (motorControl is PanelDoubleBuffered pnlRow && pnlRow.Tag.ToString() == localVar.gc.chosenInterfaceName)
+                                                                    if (rowControl is PanelDoubleBuffered pnlRow && pnlRow.Tag.ToString() == localVar.home.chosenInterfaceName)
                                                                     {
                                                                         if (pnlRow.selected)
                                                                         {
@@ -1071,12 +1071,12 @@ namespace BelbeZo
                         if (hasSelectedValues == true)
                         {
                             // Submit wrote the selected row's tag to chosenInterfaceName.
-                            string newlocalip = applyThisipinfodict[localVar.gc.chosenInterfaceName] as string;
+                            string newlocalip = applyThisipinfodict[localVar.home.chosenInterfaceName];
                             // The settings text boxes belong to the window's thread.
-                            localVar.gc.Invoke(new MethodInvoker(() => setLocalIp(newlocalip)));
+                            localVar.home.Invoke(new MethodInvoker(() => setLocalIp(newlocalip)));
                         }
                         // The chooser is closed whether or not a choice was applied.
-                        localVar.gc.CloseAllOtherPopups("pnlRemIp");
+                        localVar.home.CloseAllOtherPopups("pnlRemIp");
 
 
                     });
@@ -1195,8 +1195,8 @@ namespace BelbeZo
                 //------------------------------------
                 Settings.Default.ControlServerMulticastIPAddress = localIp;
 
-                string[] deviceIPObj = localIp.Split(new char[] { '.' });
-                string localIp2 = "";
+                string[] localIpParts = localIp.Split(new char[] { '.' });
+                string defaultIpAddress = "";
 
 
 
@@ -1229,26 +1229,26 @@ namespace BelbeZo
 
                     }
                 }
-                else if (deviceIPObj.Length == 4)
+                else if (localIpParts.Length == 4)
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        string octedPart = deviceIPObj[i];
+                        string octedPart = localIpParts[i];
 
-                        if (localIp2.Length == 0)
+                        if (defaultIpAddress.Length == 0)
                         {
-                            localIp2 = octedPart;
+                            defaultIpAddress = octedPart;
                         }
                         else
                         {
-                            localIp2 += "." + octedPart;
+                            defaultIpAddress += "." + octedPart;
                         }
 
                     }
-                    localIp2 += fourthOctet;
+                    defaultIpAddress += fourthOctet;
 
 
-                    Settings.Default.SettingsDefaultIPAddress = localIp2;
+                    Settings.Default.SettingsDefaultIPAddress = defaultIpAddress;
                     if (this.txtSettings_IP != null)
                     {
                         this.txtSettings_IP.Text = Settings.Default.SettingsDefaultIPAddress.ToString();
