@@ -360,7 +360,7 @@ namespace BelbeZo.Utils
             g.ContentType = response.ContentType;
 
             // 60 is the CoAP content format number for CBOR and 0 is text/plain.
-            if (response.ContentType == 60) //application/cbor
+            if (response.ContentType == MediaType.ApplicationCbor)
             {
                 try
                 {
@@ -390,7 +390,7 @@ namespace BelbeZo.Utils
                     return null;
                 }
             }
-             else if (response.ContentType == 0) //plain text
+             else if (response.ContentType == MediaType.TextPlain)
             {
                 Utilities.DEBUG_MSG(LogLevel.None, MethodBase.GetCurrentMethod().Name + ": processing PLAIN TEXT", true);
 
@@ -497,7 +497,7 @@ namespace BelbeZo.Utils
             string url = "";
             string uuid="";
 
-            if (response.ContentType == 60) //application/cbor
+            if (response.ContentType == MediaType.ApplicationCbor)
             {
                 // Unlike the actuator path, this decode has no catch, so a malformed CBOR payload
                 // throws to the caller.
@@ -525,7 +525,7 @@ namespace BelbeZo.Utils
                 }
                 
             }
-            else if (response.ContentType == 0) //plain text
+            else if (response.ContentType == MediaType.TextPlain)
             {
                 Utilities.DEBUG_MSG(LogLevel.None, MethodBase.GetCurrentMethod().Name + ": processing PLAIN TEXT", true);
 
@@ -848,7 +848,7 @@ namespace BelbeZo.Utils
                 return null;
             }
 
-            if (response.ContentType == 60) //application/cbor
+            if (response.ContentType == MediaType.ApplicationCbor)
             {
                 try
                 {

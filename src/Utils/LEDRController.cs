@@ -70,7 +70,7 @@ namespace BelbeZo.Utils
                 return;
             }
 
-            if (response.ContentType == 60) //application/cbor
+            if (response.ContentType == MediaType.ApplicationCbor)
             {
                 string payload;
                 // A malformed CBOR payload throws from here, because only JSON errors are caught
@@ -97,7 +97,7 @@ namespace BelbeZo.Utils
                     Log.Instance.Logger.Error("Exception caught: INVALID reply from gateway ", exception);
                 }
             }
-            else if (response.ContentType == 0) //plain text
+            else if (response.ContentType == MediaType.TextPlain)
             {
                 string payload = response.PayloadString;
 
