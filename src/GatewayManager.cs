@@ -737,7 +737,7 @@ namespace BelbeZo
 
             string sourceIp = response.Source.ToString();
             string[] data = sourceIp.Split(delim);
-            if (response.ContentType == (int)MediaType.ApplicationLinkFormat)
+            if (response.ContentType == MediaType.ApplicationLinkFormat)
             {
                 IEnumerable<WebLink> weblinks = LinkFormat.Parse(response.PayloadString);
                 if (weblinks == null)
