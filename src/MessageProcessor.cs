@@ -558,9 +558,9 @@ namespace BelbeZo
                 {
                     if (lStrMsgs.Length < 4)
                         return parserResultType.parserError;
-                    String serialNumber = lStrMsgs[3];
+                    String gatewayAddress = lStrMsgs[3];
                     gateway gw;
-                    gw = gwManager.getGatewayByAddress(serialNumber);
+                    gw = gwManager.getGatewayByAddress(gatewayAddress);
                     if (gw == null)
                     {
                         return parserResultType.parserError;
@@ -575,12 +575,12 @@ namespace BelbeZo
                     {
                         SingletonBase<LogManager.Log>.Instance.Logger.Debug(messageReceived);
                         if (OnStatusMessage != null)
-                            OnStatusMessage(this, new StatusEventArgs(serialNumber, GatewayStatus.Loading));
+                            OnStatusMessage(this, new StatusEventArgs(gatewayAddress, GatewayStatus.Loading));
                     }
                     else if (lStrMsgs[2] == "Normal")
                     {
                         if (OnStatusMessage != null)
-                            OnStatusMessage(this, new StatusEventArgs(serialNumber, GatewayStatus.Online));
+                            OnStatusMessage(this, new StatusEventArgs(gatewayAddress, GatewayStatus.Online));
                     }
                     else if (lStrMsgs[2] == "prov")
                     {
@@ -589,13 +589,13 @@ namespace BelbeZo
                     else if (lStrMsgs[2] == "LoadFailed")
                     {
                         if (OnStatusMessage != null)
-                            OnStatusMessage(this, new StatusEventArgs(serialNumber, GatewayStatus.Online));
+                            OnStatusMessage(this, new StatusEventArgs(gatewayAddress, GatewayStatus.Online));
                     }
                     else if (lStrMsgs[2] == "LoadCompleted")
                     {
                         SingletonBase<LogManager.Log>.Instance.Logger.Debug(messageReceived);
                         if (OnStatusMessage != null)
-                            OnStatusMessage(this, new StatusEventArgs(serialNumber, GatewayStatus.LoadingCompleted));
+                            OnStatusMessage(this, new StatusEventArgs(gatewayAddress, GatewayStatus.LoadingCompleted));
                     }
                 }
             }           
