@@ -30,7 +30,7 @@ namespace BelbeZo
         /// </summary>
         volatile bool cmdThreadStarted;
         private Thread commandThread;
-        private System.Timers.Timer MonitorThread;
+        private System.Timers.Timer MonitorTimer;
         private CoapServer coapServer;
 
         /// <summary>
@@ -307,11 +307,11 @@ namespace BelbeZo
 
             // System.Timers.Timer raises Elapsed on a thread-pool thread, so a slow poll can
             // overlap the next tick. IsInProgress guards against that.
-            MonitorThread = new System.Timers.Timer(2000);
-            if (MonitorThread != null)
+            MonitorTimer = new System.Timers.Timer(2000);
+            if (MonitorTimer != null)
             {
-                MonitorThread.Elapsed += MonitorThread_Elapsed;
-                MonitorThread.Start();
+                MonitorTimer.Elapsed += MonitorTimer_Elapsed;
+                MonitorTimer.Start();
             }
 
             // Removing the handler before adding it means a second call to startThreads does not
@@ -408,7 +408,7 @@ namespace BelbeZo
         /// identity, network, then each light, sensor and motor. Every reply is handled
         /// asynchronously through MonitoringQueue.
         /// </summary>
-        private void MonitorThread_Elapsed(object sender, ElapsedEventArgs e)
+        private void MonitorTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // This check and the assignment below it are not atomic. Two ticks that start at the
             // same moment can both get past the check.
@@ -593,9 +593,9 @@ namespace BelbeZo
 
                 Thread.Sleep(50);
 
-                MonitorThread.Stop();
+                MonitorTimer.Stop();
 
-                MonitorThread.Dispose();
+                MonitorTimer.Dispose();
 
                 Thread.Sleep(50);
                 // Terminate CoAP server
