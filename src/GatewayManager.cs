@@ -922,12 +922,12 @@ namespace BelbeZo
                 }
             }
 	
-            foreach (CoapMotor l in g.CoapMotors)
+            foreach (CoapMotor m in g.CoapMotors)
             {
                 var uuid = Helpers.ExtractUuid(child);
-                if(uuid == l.uuid)
+                if(uuid == m.uuid)
                 {
-                    Helpers.ExtractActuatorInfo(child, l);
+                    Helpers.ExtractActuatorInfo(child, m);
                 }
             }
         }
@@ -1141,16 +1141,16 @@ namespace BelbeZo
                 return;
             }
 
-            foreach (CoapMotor l in g.CoapMotors)
+            foreach (CoapMotor m in g.CoapMotors)
             {
                 var uuid = Helpers.ExtractUuid(child);
-                if (uuid == l.uuid)
+                if (uuid == m.uuid)
                 {
                     g.ContentType = response.ContentType;
                     
-                    l.SetName(Helpers.ExtractMotorName(child));
+                    m.SetName(Helpers.ExtractMotorName(child));
 
-                    l.SetPresentValue(Helpers.ExtractMotorPresentValue(child));
+                    m.SetPresentValue(Helpers.ExtractMotorPresentValue(child));
                 }
             }
         }
@@ -1220,23 +1220,23 @@ namespace BelbeZo
             }
 
 
-            CoapActuator l = Helpers.CreateCoapActuatorInstance(response, g, URI);
-            if (l == null)
+            CoapActuator actuator = Helpers.CreateCoapActuatorInstance(response, g, URI);
+            if (actuator == null)
             {
                 return;
             }
-            Console.WriteLine("-- adding " + l.name + " to default zone and gateway " + g.IPv4Address);
+            Console.WriteLine("-- adding " + actuator.name + " to default zone and gateway " + g.IPv4Address);
 
             // Finding any motor changes the whole gateway's class to MotorGateway.
-            if (l.deviceType == "motor")
+            if (actuator.deviceType == "motor")
             {
-                g.AddCoapMotor((CoapMotor)l);
+                g.AddCoapMotor((CoapMotor)actuator);
                 g.Class = GatewayType.MotorGateway;
             }
             else
             {
 
-                g.AddCoapLight(l);
+                g.AddCoapLight(actuator);
             }
         }
 
