@@ -1082,11 +1082,9 @@ namespace BelbeZo
                 return;
             }
 
-            String Server = Helpers.ExtractServerIP(child);
-            g.transcendServer = Server;
+            g.transcendServer = Helpers.ExtractServerIP(child);
 
-            String MAC = Helpers.ExtractMacAddress(child);
-            g.MACAddress = MAC;
+            g.MACAddress = Helpers.ExtractMacAddress(child);
         }
         void ActuatorDataProcessor(CoAP.Response response)
         {
@@ -1196,8 +1194,7 @@ namespace BelbeZo
             char[] delim = { ':' };
             string sourceIp = response.Source.ToString();
             string[] data = sourceIp.Split(delim);
-            gateway g = getGatewayByAddress(data[0]);
-            return g;
+            return getGatewayByAddress(data[0]);
         }
 
         void GatewayActuatorsResourceDiscoveryCallback(object sender, CoAP.ResponseEventArgs e)
