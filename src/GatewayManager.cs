@@ -752,11 +752,11 @@ namespace BelbeZo
                 
       	        foreach (WebLink wl in weblinks)
                 {
-                    string strTemp = wl.Uri.ToString();
+                    string path = wl.Uri.ToString();
                     // A path such as "/prirotec/actuators/12" splits, without its leading '/', into
                     // "prirotec", "actuators", "12". A link with fewer than two segments throws
                     // IndexOutOfRangeException.
-                    string[] parts = strTemp.TrimStart('/').Split(delim1);
+                    string[] parts = path.TrimStart('/').Split(delim1);
                     
                     if (parts[1] == "actuators")
                     {
@@ -766,11 +766,11 @@ namespace BelbeZo
                         {
                             urlActList.Add(parts[2]);
                             
-                            string temp = "coap://" + g.IPv4Address +":5683/"+ parts[0] + "/" + parts[1] + "/" + parts[2];  
+                            string url = "coap://" + g.IPv4Address +":5683/"+ parts[0] + "/" + parts[1] + "/" + parts[2];  
 
-                            if (g.IsLightAlreadyInGateway(temp) == false)
+                            if (g.IsLightAlreadyInGateway(url) == false)
                             {
-                                Helpers.DoGetRequest(temp, true, GatewayActuatorsResourceDiscoveryCallback);
+                                Helpers.DoGetRequest(url, true, GatewayActuatorsResourceDiscoveryCallback);
                                 // A 100 ms gap between discovery requests so the gateway is not
                                 // flooded.
                                 Thread.Sleep(100);
@@ -783,11 +783,11 @@ namespace BelbeZo
                         {
                             urlSenList.Add(parts[2]);
 
-                            string temp = "coap://" + g.IPv4Address + ":5683/" + parts[0] + "/" + parts[1] + "/" + parts[2];
+                            string url = "coap://" + g.IPv4Address + ":5683/" + parts[0] + "/" + parts[1] + "/" + parts[2];
 
-                            if (g.IsSensorAlreadyInGateway(temp) == false)
+                            if (g.IsSensorAlreadyInGateway(url) == false)
                             {
-                                Helpers.DoGetRequest(temp, true, GatewaySensorsResourceDiscoveryCallback);
+                                Helpers.DoGetRequest(url, true, GatewaySensorsResourceDiscoveryCallback);
                                 Thread.Sleep(100);
                             }
                         }
