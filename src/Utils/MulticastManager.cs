@@ -43,19 +43,19 @@ namespace BelbeZo.Utils
                     int multicastport = 55234;
                     // A new client is created on every tick, once per send.
                     UdpClient udpclient = new UdpClient();  // our client to send
-                    string ddpKinds = string.Empty;
+                    string targetAddress = string.Empty;
                     // Self-discovery mode sends to the multicast target of the settings
                     // (MulticastTargetAddress); otherwise to their broadcast target (BroadcastTargetAddress).
                     if (Utilities.MulticastControlServerSelfDiscoveryEnabled)
                     {
-                        ddpKinds = Settings.Default.MulticastTargetAddress;
-                        IPAddress multicastipaddress = IPAddress.Parse(ddpKinds);
+                        targetAddress = Settings.Default.MulticastTargetAddress;
+                        IPAddress multicastipaddress = IPAddress.Parse(targetAddress);
                         udpclient.Connect(multicastipaddress, multicastport); // destination to send, group port to send it on.
                     }
                     else
                     {
-                        ddpKinds = Settings.Default.BroadcastTargetAddress;
-                        IPAddress multicastipaddress = IPAddress.Parse(ddpKinds);
+                        targetAddress = Settings.Default.BroadcastTargetAddress;
+                        IPAddress multicastipaddress = IPAddress.Parse(targetAddress);
                         udpclient.EnableBroadcast = true;
                         udpclient.Connect(multicastipaddress, multicastport); // destination to send, group port to send it on.
                     }
@@ -69,7 +69,7 @@ namespace BelbeZo.Utils
                     // announcement.
                     if (bytessent != bytes.Length)    // didn't send message, error
                     {
-                        Log.Instance.Logger.Debug(value + " problem with announcement sent using " + ddpKinds);
+                        Log.Instance.Logger.Debug(value + " problem with announcement sent using " + targetAddress);
                     }
                     udpclient.Close();
                 }
