@@ -101,7 +101,7 @@ namespace BelbeZo.Utils
         /// </summary>
         public static BelbeZoFixture getProjectFixtureDetails(string proj_json, string fixString)
         {
-            int fixtureCount = 0;
+            int floorNumber = 0;
             int floorCount = 0;
             BelbeZoFixture modFixture;
             int fcounter, fixCounter;
@@ -120,15 +120,15 @@ namespace BelbeZo.Utils
             modFixture = new BelbeZoFixture();
             for (fcounter = 0; fcounter < floorCount; fcounter++)
             { 
-                fixtureCount = fcounter + 1;
+                floorNumber = fcounter + 1;
 
                 for (int tempcounter = 0; tempcounter < maxFixtures; tempcounter++)
                 {
                     fixCounter = tempcounter + 1;
                     // The floor number appears twice, in the floor node and in the fixture key,
                     // e.g. floor 2, fixture 7 gives floors.floor_2.fixtures.fixture-1-2_7.
-                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + fixtureCount.ToString() + ".fixtures.fixture-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
-                    fix_name = "fixture-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
+                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + floorNumber.ToString() + ".fixtures.fixture-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
+                    fix_name = "fixture-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
                     modFixture.name = (string)jo.SelectToken(fixStr + ".name");
                     // Other fields are read only for the matching key; name must also be present
                     // there.
@@ -162,7 +162,7 @@ namespace BelbeZo.Utils
         /// </summary>
         public static BelbeZoSensor getProjectSensorDetails(string proj_json, string fixString)
         {
-            int fixtureCount = 0;
+            int floorNumber = 0;
             int floorCount = 0;
 
             BelbeZoSensor modFixture;
@@ -182,13 +182,13 @@ namespace BelbeZo.Utils
             modFixture = new BelbeZoSensor();
             for (fcounter = 0; fcounter < floorCount; fcounter++)
             {
-                fixtureCount = fcounter + 1;
+                floorNumber = fcounter + 1;
 
                 for (int tempcounter = 0; tempcounter < maxSensors; tempcounter++)
                 {
                     fixCounter = tempcounter + 1;
-                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + fixtureCount.ToString() + ".sensors.sensor-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
-                    fix_name = "sensor-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
+                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + floorNumber.ToString() + ".sensors.sensor-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
+                    fix_name = "sensor-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
                     modFixture.name = (string)jo.SelectToken(fixStr + ".name");
                     if (modFixture.name != null && fix_name == fixString)
                     {
