@@ -223,7 +223,7 @@ namespace BelbeZo.Utils
             int space_count = 0;
             int active_fixture_count = 0;
             int active_sensor_count = 0;
-            string sensToken = "Prirotec.controllers.controller_1.spaces.user_space_";
+            string spaceToken = "Prirotec.controllers.controller_1.spaces.user_space_";
             space_count = getSpaceCount(proj_json);
             if (space_count == 0)
 
@@ -239,7 +239,7 @@ namespace BelbeZo.Utils
             for (i = 0; i < maxZones; i++)
             {
                 int zoneCount = i + 1;
-                string space_name = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".name");
+                string space_name = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".name");
                 // Spaces are taken as consecutively numbered; the first missing name ends the
                 // scan.
                 if (space_name == null)
@@ -250,9 +250,9 @@ namespace BelbeZo.Utils
                 modSpace[i] = new Space();
 
                 modSpace[i].name = space_name;
-                modSpace[i].layer = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".layer");
-                modSpace[i].defaultBrightness = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".defaultBrightness");
-                modSpace[i].type = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".type");
+                modSpace[i].layer = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".layer");
+                modSpace[i].defaultBrightness = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".defaultBrightness");
+                modSpace[i].type = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".type");
 
                 //fixture parse
                 if (active_fixture_count != 0)
@@ -260,7 +260,7 @@ namespace BelbeZo.Utils
                     modSpace[i].activeFixtures = new string[active_fixture_count];
                     for(int j=0; j < active_fixture_count; j++)
                     {
-                        modSpace[i].activeFixtures[j] = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".activeFixtures[" + (j).ToString() + "]");
+                        modSpace[i].activeFixtures[j] = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".activeFixtures[" + (j).ToString() + "]");
                         Console.WriteLine(modSpace[i].activeFixtures[j]);                  
                     }
                 }
@@ -270,7 +270,7 @@ namespace BelbeZo.Utils
                     modSpace[i].activeSensors = new string[active_sensor_count];
                     for (int j = 0; j < active_sensor_count; j++)
                     {
-                        modSpace[i].activeSensors[j] = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".activeSensors[" + (j).ToString() + "]");
+                        modSpace[i].activeSensors[j] = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".activeSensors[" + (j).ToString() + "]");
                         Console.WriteLine(modSpace[i].activeSensors[j]);
                     }
                 }
