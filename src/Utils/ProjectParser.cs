@@ -318,9 +318,9 @@ namespace BelbeZo.Utils
 
             {
 
-                string space_name = (string)jo.SelectToken("Prirotec.buildings.building_1.floors.floor_" + i.ToString() + ".name");
+                string floor_name = (string)jo.SelectToken("Prirotec.buildings.building_1.floors.floor_" + i.ToString() + ".name");
 
-                if (space_name == null)
+                if (floor_name == null)
                 {
                     break;
 
