@@ -165,7 +165,7 @@ namespace BelbeZo.Utils
             int floorNumber = 0;
             int floorCount = 0;
 
-            BelbeZoSensor modFixture;
+            BelbeZoSensor modSensor;
             int fcounter, fixCounter;
             string fixStr, fix_name;
             char[] charSeparators = new char[] { ':' };
@@ -179,7 +179,7 @@ namespace BelbeZo.Utils
 
             }
             JObject jo = JObject.Parse(proj_json);
-            modFixture = new BelbeZoSensor();
+            modSensor = new BelbeZoSensor();
             for (fcounter = 0; fcounter < floorCount; fcounter++)
             {
                 floorNumber = fcounter + 1;
@@ -189,23 +189,23 @@ namespace BelbeZo.Utils
                     fixCounter = tempcounter + 1;
                     fixStr = "Prirotec.buildings.building_1.floors.floor_" + floorNumber.ToString() + ".sensors.sensor-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
                     fix_name = "sensor-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
-                    modFixture.name = (string)jo.SelectToken(fixStr + ".name");
-                    if (modFixture.name != null && fix_name == fixString)
+                    modSensor.name = (string)jo.SelectToken(fixStr + ".name");
+                    if (modSensor.name != null && fix_name == fixString)
                     {
-                        modFixture.controller = (string)jo.SelectToken(fixStr + ".controller");
-                        modFixture.protocol = (string)jo.SelectToken(fixStr + ".protocol");
-                        modFixture.type = (string)jo.SelectToken(fixStr + ".type");
-                        modFixture.role = (string)jo.SelectToken(fixStr + ".role");
-                        modFixture.space = (string)jo.SelectToken(fixStr + ".space");
+                        modSensor.controller = (string)jo.SelectToken(fixStr + ".controller");
+                        modSensor.protocol = (string)jo.SelectToken(fixStr + ".protocol");
+                        modSensor.type = (string)jo.SelectToken(fixStr + ".type");
+                        modSensor.role = (string)jo.SelectToken(fixStr + ".role");
+                        modSensor.space = (string)jo.SelectToken(fixStr + ".space");
                         string ip_address = (string)jo.SelectToken(fixStr + ".address");
                         // An address without ":port" gives a null port, and a missing address null for both.
                         string[] ipSplit = ip_address?.Split(charSeparators) ?? new string[1];
-                        modFixture.address = ipSplit[0];
-                        modFixture.port = ipSplit.Length > 1 ? ipSplit[1] : null;
-                        modFixture.colorSpace = (string)jo.SelectToken(fixStr + ".colorSpace");
-                        modFixture.gridX = (string)jo.SelectToken(fixStr + ".gridX");
-                        modFixture.gridY = (string)jo.SelectToken(fixStr + ".gridY");
-                        return modFixture;
+                        modSensor.address = ipSplit[0];
+                        modSensor.port = ipSplit.Length > 1 ? ipSplit[1] : null;
+                        modSensor.colorSpace = (string)jo.SelectToken(fixStr + ".colorSpace");
+                        modSensor.gridX = (string)jo.SelectToken(fixStr + ".gridX");
+                        modSensor.gridY = (string)jo.SelectToken(fixStr + ".gridY");
+                        return modSensor;
                     }
                 }
             }
