@@ -82,23 +82,17 @@ namespace BelbeZo.Utils
             }
             catch (ArgumentNullException argex)
             {
-                string msg;
-                msg = "Exception: " + argex.ToString();
-                Log.Instance.Logger.Error(msg);
+                Log.Instance.Logger.Error("Exception: " + argex.ToString());
                 return false;
             }
             catch (FormatException fex)
             {
-                string msg;
-                msg = "Exception: " + fex.ToString();
-                Log.Instance.Logger.Error(msg);
+                Log.Instance.Logger.Error("Exception: " + fex.ToString());
                 return false;
             }
             catch (OverflowException oex)
             {
-                string msg;
-                msg = "Exception: " + oex.ToString();
-                Log.Instance.Logger.Error(msg);
+                Log.Instance.Logger.Error("Exception: " + oex.ToString());
                 return false;
             }
 
@@ -267,8 +261,7 @@ namespace BelbeZo.Utils
 
             if (request == null)
             {
-                string message = "Failed to create CoAP request";
-                Log.Instance.Logger.Info(message);
+                Log.Instance.Logger.Info("Failed to create CoAP request");
                 return;
             }
 
@@ -295,8 +288,7 @@ namespace BelbeZo.Utils
 
             if (request == null)
             {
-                string message = "DoGatewayGet: Failed to create CoAP request";
-                Log.Instance.Logger.Info(message);
+                Log.Instance.Logger.Info("DoGatewayGet: Failed to create CoAP request");
                 return response;
             }
 
