@@ -60,7 +60,7 @@ namespace BelbeZo.Utils
         private static Boolean IsOctetValid(String octet) // used internally by IsIPAddressValid
         {
             Int32 octet_number;
-            short result = 255;
+            short maxOctet = 255;
 
             //Handles any element which is more than 3 characters in length
             if (octet.Length > 3)
@@ -74,7 +74,7 @@ namespace BelbeZo.Utils
                 // int.Parse accepts a leading sign, so "-1" passes here because only the upper
                 // bound is checked.
                 octet_number = int.Parse(octet);
-                if (octet_number > result)
+                if (octet_number > maxOctet)
                 {
                     return false;
                 }
