@@ -19,9 +19,9 @@ namespace BelbeZo
     {
         public string ipAddress { get; set; }
 
-        public GwEventArgs(string add)
+        public GwEventArgs(string address)
         {
-            ipAddress = add;
+            ipAddress = address;
         }
     }
 

@@ -229,15 +229,15 @@ namespace BelbeZo.Utils
         /// Reuses the gateway already known at this address, otherwise creates one. Either way it
         /// is passed to addGateway, so that method sees repeat adds of an existing gateway.
         /// </summary>
-        public static gateway AddNewGatewayDevice(string add, MessageProcessor msgProcessor, Zone activeZone, GatewayManager gwManager)
+        public static gateway AddNewGatewayDevice(string address, MessageProcessor msgProcessor, Zone activeZone, GatewayManager gwManager)
         {
-            if (add == null || msgProcessor == null || gwManager == null)
+            if (address == null || msgProcessor == null || gwManager == null)
                 return null;
 
-            gateway g = gwManager.getGatewayByAddress(add);
+            gateway g = gwManager.getGatewayByAddress(address);
             if (g == null)
             {
-                g = new gateway(add, msgProcessor);
+                g = new gateway(address, msgProcessor);
                 if (g == null)
                     return null;
             }
