@@ -56,8 +56,6 @@ namespace BelbeZo.Utils
         {
             Response response = null;
 
-            new ASCIIEncoding();
-
             response = Helpers.DoGetRequest(url, false, null);
 
             if (response == null )
