@@ -30,7 +30,7 @@ namespace BelbeZo
         /// </summary>
         volatile bool cmdThreadStarted;
         private Thread commandThread;
-        private System.Timers.Timer MonitorThread;
+        private System.Timers.Timer MonitorTimer;
         private CoapServer coapServer;
 
         /// <summary>
@@ -307,11 +307,11 @@ namespace BelbeZo
 
             // System.Timers.Timer raises Elapsed on a thread-pool thread, so a slow poll can
             // overlap the next tick. IsInProgress guards against that.
-            MonitorThread = new System.Timers.Timer(2000);
-            if (MonitorThread != null)
+            MonitorTimer = new System.Timers.Timer(2000);
+            if (MonitorTimer != null)
             {
-                MonitorThread.Elapsed += MonitorThread_Elapsed;
-                MonitorThread.Start();
+                MonitorTimer.Elapsed += MonitorTimer_Elapsed;
+                MonitorTimer.Start();
             }
 
             // Removing the handler before adding it means a second call to startThreads does not
@@ -408,7 +408,7 @@ namespace BelbeZo
         /// identity, network, then each light, sensor and motor. Every reply is handled
         /// asynchronously through MonitoringQueue.
         /// </summary>
-        private void MonitorThread_Elapsed(object sender, ElapsedEventArgs e)
+        private void MonitorTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // This check and the assignment below it are not atomic. Two ticks that start at the
             // same moment can both get past the check.
@@ -593,9 +593,9 @@ namespace BelbeZo
 
                 Thread.Sleep(50);
 
-                MonitorThread.Stop();
+                MonitorTimer.Stop();
 
-                MonitorThread.Dispose();
+                MonitorTimer.Dispose();
 
                 Thread.Sleep(50);
                 // Terminate CoAP server
@@ -737,7 +737,7 @@ namespace BelbeZo
 
             string sourceIp = response.Source.ToString();
             string[] data = sourceIp.Split(delim);
-            if (response.ContentType == (int)MediaType.ApplicationLinkFormat)
+            if (response.ContentType == MediaType.ApplicationLinkFormat)
             {
                 IEnumerable<WebLink> weblinks = LinkFormat.Parse(response.PayloadString);
                 if (weblinks == null)
@@ -752,11 +752,11 @@ namespace BelbeZo
                 
       	        foreach (WebLink wl in weblinks)
                 {
-                    string strTemp = wl.Uri.ToString();
+                    string path = wl.Uri.ToString();
                     // A path such as "/prirotec/actuators/12" splits, without its leading '/', into
                     // "prirotec", "actuators", "12". A link with fewer than two segments throws
                     // IndexOutOfRangeException.
-                    string[] parts = strTemp.TrimStart('/').Split(delim1);
+                    string[] parts = path.TrimStart('/').Split(delim1);
                     
                     if (parts[1] == "actuators")
                     {
@@ -766,11 +766,11 @@ namespace BelbeZo
                         {
                             urlActList.Add(parts[2]);
                             
-                            string temp = "coap://" + g.IPv4Address +":5683/"+ parts[0] + "/" + parts[1] + "/" + parts[2];  
+                            string url = "coap://" + g.IPv4Address +":5683/"+ parts[0] + "/" + parts[1] + "/" + parts[2];  
 
-                            if (g.IsLightAlreadyInGateway(temp) == false)
+                            if (g.IsLightAlreadyInGateway(url) == false)
                             {
-                                Helpers.DoGetRequest(temp, true, GatewayActuatorsResourceDiscoveryCallback);
+                                Helpers.DoGetRequest(url, true, GatewayActuatorsResourceDiscoveryCallback);
                                 // A 100 ms gap between discovery requests so the gateway is not
                                 // flooded.
                                 Thread.Sleep(100);
@@ -783,11 +783,11 @@ namespace BelbeZo
                         {
                             urlSenList.Add(parts[2]);
 
-                            string temp = "coap://" + g.IPv4Address + ":5683/" + parts[0] + "/" + parts[1] + "/" + parts[2];
+                            string url = "coap://" + g.IPv4Address + ":5683/" + parts[0] + "/" + parts[1] + "/" + parts[2];
 
-                            if (g.IsSensorAlreadyInGateway(temp) == false)
+                            if (g.IsSensorAlreadyInGateway(url) == false)
                             {
-                                Helpers.DoGetRequest(temp, true, GatewaySensorsResourceDiscoveryCallback);
+                                Helpers.DoGetRequest(url, true, GatewaySensorsResourceDiscoveryCallback);
                                 Thread.Sleep(100);
                             }
                         }
@@ -922,12 +922,12 @@ namespace BelbeZo
                 }
             }
 	
-            foreach (CoapMotor l in g.CoapMotors)
+            foreach (CoapMotor m in g.CoapMotors)
             {
                 var uuid = Helpers.ExtractUuid(child);
-                if(uuid == l.uuid)
+                if(uuid == m.uuid)
                 {
-                    Helpers.ExtractActuatorInfo(child, l);
+                    Helpers.ExtractActuatorInfo(child, m);
                 }
             }
         }
@@ -1082,11 +1082,9 @@ namespace BelbeZo
                 return;
             }
 
-            String Server = Helpers.ExtractServerIP(child);
-            g.transcendServer = Server;
+            g.transcendServer = Helpers.ExtractServerIP(child);
 
-            String MAC = Helpers.ExtractMacAddress(child);
-            g.MACAddress = MAC;
+            g.MACAddress = Helpers.ExtractMacAddress(child);
         }
         void ActuatorDataProcessor(CoAP.Response response)
         {
@@ -1141,16 +1139,16 @@ namespace BelbeZo
                 return;
             }
 
-            foreach (CoapMotor l in g.CoapMotors)
+            foreach (CoapMotor m in g.CoapMotors)
             {
                 var uuid = Helpers.ExtractUuid(child);
-                if (uuid == l.uuid)
+                if (uuid == m.uuid)
                 {
                     g.ContentType = response.ContentType;
                     
-                    l.SetName(Helpers.ExtractMotorName(child));
+                    m.SetName(Helpers.ExtractMotorName(child));
 
-                    l.SetPresentValue(Helpers.ExtractMotorPresentValue(child));
+                    m.SetPresentValue(Helpers.ExtractMotorPresentValue(child));
                 }
             }
         }
@@ -1196,8 +1194,7 @@ namespace BelbeZo
             char[] delim = { ':' };
             string sourceIp = response.Source.ToString();
             string[] data = sourceIp.Split(delim);
-            gateway g = getGatewayByAddress(data[0]);
-            return g;
+            return getGatewayByAddress(data[0]);
         }
 
         void GatewayActuatorsResourceDiscoveryCallback(object sender, CoAP.ResponseEventArgs e)
@@ -1220,23 +1217,23 @@ namespace BelbeZo
             }
 
 
-            CoapActuator l = Helpers.CreateCoapActuatorInstance(response, g, URI);
-            if (l == null)
+            CoapActuator actuator = Helpers.CreateCoapActuatorInstance(response, g, URI);
+            if (actuator == null)
             {
                 return;
             }
-            Console.WriteLine("-- adding " + l.name + " to default zone and gateway " + g.IPv4Address);
+            Console.WriteLine("-- adding " + actuator.name + " to default zone and gateway " + g.IPv4Address);
 
             // Finding any motor changes the whole gateway's class to MotorGateway.
-            if (l.deviceType == "motor")
+            if (actuator.deviceType == "motor")
             {
-                g.AddCoapMotor((CoapMotor)l);
+                g.AddCoapMotor((CoapMotor)actuator);
                 g.Class = GatewayType.MotorGateway;
             }
             else
             {
 
-                g.AddCoapLight(l);
+                g.AddCoapLight(actuator);
             }
         }
 

@@ -60,7 +60,7 @@ namespace BelbeZo.Utils
         private static Boolean IsOctetValid(String octet) // used internally by IsIPAddressValid
         {
             Int32 octet_number;
-            short result = 255;
+            short maxOctet = 255;
 
             //Handles any element which is more than 3 characters in length
             if (octet.Length > 3)
@@ -74,7 +74,7 @@ namespace BelbeZo.Utils
                 // int.Parse accepts a leading sign, so "-1" passes here because only the upper
                 // bound is checked.
                 octet_number = int.Parse(octet);
-                if (octet_number > result)
+                if (octet_number > maxOctet)
                 {
                     return false;
                 }
@@ -82,23 +82,17 @@ namespace BelbeZo.Utils
             }
             catch (ArgumentNullException argex)
             {
-                string msg;
-                msg = "Exception: " + argex.ToString();
-                Log.Instance.Logger.Error(msg);
+                Log.Instance.Logger.Error("Exception: " + argex.ToString());
                 return false;
             }
             catch (FormatException fex)
             {
-                string msg;
-                msg = "Exception: " + fex.ToString();
-                Log.Instance.Logger.Error(msg);
+                Log.Instance.Logger.Error("Exception: " + fex.ToString());
                 return false;
             }
             catch (OverflowException oex)
             {
-                string msg;
-                msg = "Exception: " + oex.ToString();
-                Log.Instance.Logger.Error(msg);
+                Log.Instance.Logger.Error("Exception: " + oex.ToString());
                 return false;
             }
 
@@ -235,15 +229,15 @@ namespace BelbeZo.Utils
         /// Reuses the gateway already known at this address, otherwise creates one. Either way it
         /// is passed to addGateway, so that method sees repeat adds of an existing gateway.
         /// </summary>
-        public static gateway AddNewGatewayDevice(string add, MessageProcessor msgProcessor, Zone activeZone, GatewayManager gwManager)
+        public static gateway AddNewGatewayDevice(string address, MessageProcessor msgProcessor, Zone activeZone, GatewayManager gwManager)
         {
-            if (add == null || msgProcessor == null || gwManager == null)
+            if (address == null || msgProcessor == null || gwManager == null)
                 return null;
 
-            gateway g = gwManager.getGatewayByAddress(add);
+            gateway g = gwManager.getGatewayByAddress(address);
             if (g == null)
             {
-                g = new gateway(add, msgProcessor);
+                g = new gateway(address, msgProcessor);
                 if (g == null)
                     return null;
             }
@@ -267,8 +261,7 @@ namespace BelbeZo.Utils
 
             if (request == null)
             {
-                string message = "Failed to create CoAP request";
-                Log.Instance.Logger.Info(message);
+                Log.Instance.Logger.Info("Failed to create CoAP request");
                 return;
             }
 
@@ -295,8 +288,7 @@ namespace BelbeZo.Utils
 
             if (request == null)
             {
-                string message = "DoGatewayGet: Failed to create CoAP request";
-                Log.Instance.Logger.Info(message);
+                Log.Instance.Logger.Info("DoGatewayGet: Failed to create CoAP request");
                 return response;
             }
 
@@ -360,7 +352,7 @@ namespace BelbeZo.Utils
             g.ContentType = response.ContentType;
 
             // 60 is the CoAP content format number for CBOR and 0 is text/plain.
-            if (response.ContentType == 60) //application/cbor
+            if (response.ContentType == MediaType.ApplicationCbor)
             {
                 try
                 {
@@ -390,7 +382,7 @@ namespace BelbeZo.Utils
                     return null;
                 }
             }
-             else if (response.ContentType == 0) //plain text
+             else if (response.ContentType == MediaType.TextPlain)
             {
                 Utilities.DEBUG_MSG(LogLevel.None, MethodBase.GetCurrentMethod().Name + ": processing PLAIN TEXT", true);
 
@@ -497,7 +489,7 @@ namespace BelbeZo.Utils
             string url = "";
             string uuid="";
 
-            if (response.ContentType == 60) //application/cbor
+            if (response.ContentType == MediaType.ApplicationCbor)
             {
                 // Unlike the actuator path, this decode has no catch, so a malformed CBOR payload
                 // throws to the caller.
@@ -525,7 +517,7 @@ namespace BelbeZo.Utils
                 }
                 
             }
-            else if (response.ContentType == 0) //plain text
+            else if (response.ContentType == MediaType.TextPlain)
             {
                 Utilities.DEBUG_MSG(LogLevel.None, MethodBase.GetCurrentMethod().Name + ": processing PLAIN TEXT", true);
 
@@ -848,7 +840,7 @@ namespace BelbeZo.Utils
                 return null;
             }
 
-            if (response.ContentType == 60) //application/cbor
+            if (response.ContentType == MediaType.ApplicationCbor)
             {
                 try
                 {

@@ -101,7 +101,7 @@ namespace BelbeZo.Utils
         /// </summary>
         public static BelbeZoFixture getProjectFixtureDetails(string proj_json, string fixString)
         {
-            int fixtureCount = 0;
+            int floorNumber = 0;
             int floorCount = 0;
             BelbeZoFixture modFixture;
             int fcounter, fixCounter;
@@ -120,15 +120,15 @@ namespace BelbeZo.Utils
             modFixture = new BelbeZoFixture();
             for (fcounter = 0; fcounter < floorCount; fcounter++)
             { 
-                fixtureCount = fcounter + 1;
+                floorNumber = fcounter + 1;
 
                 for (int tempcounter = 0; tempcounter < maxFixtures; tempcounter++)
                 {
                     fixCounter = tempcounter + 1;
                     // The floor number appears twice, in the floor node and in the fixture key,
                     // e.g. floor 2, fixture 7 gives floors.floor_2.fixtures.fixture-1-2_7.
-                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + fixtureCount.ToString() + ".fixtures.fixture-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
-                    fix_name = "fixture-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
+                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + floorNumber.ToString() + ".fixtures.fixture-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
+                    fix_name = "fixture-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
                     modFixture.name = (string)jo.SelectToken(fixStr + ".name");
                     // Other fields are read only for the matching key; name must also be present
                     // there.
@@ -162,10 +162,10 @@ namespace BelbeZo.Utils
         /// </summary>
         public static BelbeZoSensor getProjectSensorDetails(string proj_json, string fixString)
         {
-            int fixtureCount = 0;
+            int floorNumber = 0;
             int floorCount = 0;
 
-            BelbeZoSensor modFixture;
+            BelbeZoSensor modSensor;
             int fcounter, fixCounter;
             string fixStr, fix_name;
             char[] charSeparators = new char[] { ':' };
@@ -179,33 +179,33 @@ namespace BelbeZo.Utils
 
             }
             JObject jo = JObject.Parse(proj_json);
-            modFixture = new BelbeZoSensor();
+            modSensor = new BelbeZoSensor();
             for (fcounter = 0; fcounter < floorCount; fcounter++)
             {
-                fixtureCount = fcounter + 1;
+                floorNumber = fcounter + 1;
 
                 for (int tempcounter = 0; tempcounter < maxSensors; tempcounter++)
                 {
                     fixCounter = tempcounter + 1;
-                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + fixtureCount.ToString() + ".sensors.sensor-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
-                    fix_name = "sensor-1-" + fixtureCount.ToString() + "_" + fixCounter.ToString();
-                    modFixture.name = (string)jo.SelectToken(fixStr + ".name");
-                    if (modFixture.name != null && fix_name == fixString)
+                    fixStr = "Prirotec.buildings.building_1.floors.floor_" + floorNumber.ToString() + ".sensors.sensor-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
+                    fix_name = "sensor-1-" + floorNumber.ToString() + "_" + fixCounter.ToString();
+                    modSensor.name = (string)jo.SelectToken(fixStr + ".name");
+                    if (modSensor.name != null && fix_name == fixString)
                     {
-                        modFixture.controller = (string)jo.SelectToken(fixStr + ".controller");
-                        modFixture.protocol = (string)jo.SelectToken(fixStr + ".protocol");
-                        modFixture.type = (string)jo.SelectToken(fixStr + ".type");
-                        modFixture.role = (string)jo.SelectToken(fixStr + ".role");
-                        modFixture.space = (string)jo.SelectToken(fixStr + ".space");
+                        modSensor.controller = (string)jo.SelectToken(fixStr + ".controller");
+                        modSensor.protocol = (string)jo.SelectToken(fixStr + ".protocol");
+                        modSensor.type = (string)jo.SelectToken(fixStr + ".type");
+                        modSensor.role = (string)jo.SelectToken(fixStr + ".role");
+                        modSensor.space = (string)jo.SelectToken(fixStr + ".space");
                         string ip_address = (string)jo.SelectToken(fixStr + ".address");
                         // An address without ":port" gives a null port, and a missing address null for both.
                         string[] ipSplit = ip_address?.Split(charSeparators) ?? new string[1];
-                        modFixture.address = ipSplit[0];
-                        modFixture.port = ipSplit.Length > 1 ? ipSplit[1] : null;
-                        modFixture.colorSpace = (string)jo.SelectToken(fixStr + ".colorSpace");
-                        modFixture.gridX = (string)jo.SelectToken(fixStr + ".gridX");
-                        modFixture.gridY = (string)jo.SelectToken(fixStr + ".gridY");
-                        return modFixture;
+                        modSensor.address = ipSplit[0];
+                        modSensor.port = ipSplit.Length > 1 ? ipSplit[1] : null;
+                        modSensor.colorSpace = (string)jo.SelectToken(fixStr + ".colorSpace");
+                        modSensor.gridX = (string)jo.SelectToken(fixStr + ".gridX");
+                        modSensor.gridY = (string)jo.SelectToken(fixStr + ".gridY");
+                        return modSensor;
                     }
                 }
             }
@@ -223,7 +223,7 @@ namespace BelbeZo.Utils
             int space_count = 0;
             int active_fixture_count = 0;
             int active_sensor_count = 0;
-            string sensToken = "Prirotec.controllers.controller_1.spaces.user_space_";
+            string spaceToken = "Prirotec.controllers.controller_1.spaces.user_space_";
             space_count = getSpaceCount(proj_json);
             if (space_count == 0)
 
@@ -239,7 +239,7 @@ namespace BelbeZo.Utils
             for (i = 0; i < maxZones; i++)
             {
                 int zoneCount = i + 1;
-                string space_name = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".name");
+                string space_name = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".name");
                 // Spaces are taken as consecutively numbered; the first missing name ends the
                 // scan.
                 if (space_name == null)
@@ -250,9 +250,9 @@ namespace BelbeZo.Utils
                 modSpace[i] = new Space();
 
                 modSpace[i].name = space_name;
-                modSpace[i].layer = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".layer");
-                modSpace[i].defaultBrightness = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".defaultBrightness");
-                modSpace[i].type = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".type");
+                modSpace[i].layer = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".layer");
+                modSpace[i].defaultBrightness = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".defaultBrightness");
+                modSpace[i].type = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".type");
 
                 //fixture parse
                 if (active_fixture_count != 0)
@@ -260,7 +260,7 @@ namespace BelbeZo.Utils
                     modSpace[i].activeFixtures = new string[active_fixture_count];
                     for(int j=0; j < active_fixture_count; j++)
                     {
-                        modSpace[i].activeFixtures[j] = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".activeFixtures[" + (j).ToString() + "]");
+                        modSpace[i].activeFixtures[j] = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".activeFixtures[" + (j).ToString() + "]");
                         Console.WriteLine(modSpace[i].activeFixtures[j]);                  
                     }
                 }
@@ -270,7 +270,7 @@ namespace BelbeZo.Utils
                     modSpace[i].activeSensors = new string[active_sensor_count];
                     for (int j = 0; j < active_sensor_count; j++)
                     {
-                        modSpace[i].activeSensors[j] = (string)jo.SelectToken(sensToken + zoneCount.ToString() + ".activeSensors[" + (j).ToString() + "]");
+                        modSpace[i].activeSensors[j] = (string)jo.SelectToken(spaceToken + zoneCount.ToString() + ".activeSensors[" + (j).ToString() + "]");
                         Console.WriteLine(modSpace[i].activeSensors[j]);
                     }
                 }
@@ -318,9 +318,9 @@ namespace BelbeZo.Utils
 
             {
 
-                string space_name = (string)jo.SelectToken("Prirotec.buildings.building_1.floors.floor_" + i.ToString() + ".name");
+                string floor_name = (string)jo.SelectToken("Prirotec.buildings.building_1.floors.floor_" + i.ToString() + ".name");
 
-                if (space_name == null)
+                if (floor_name == null)
                 {
                     break;
 
