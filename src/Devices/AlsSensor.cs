@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.Sockets;
-using System.Text;
 using System.Net.NetworkInformation;
 using System.Xml.Serialization;
 using System.Windows.Forms;

@@ -1,4 +1,3 @@
-using System.Text;
 using CoAP;
 using BelbeZo.Devices;
 using Newtonsoft.Json.Linq;
